@@ -116,10 +116,10 @@ namespace ILNumerics.Algorithms {
                     }
                     *(vec + lo + inc) = *(vec + j); *(vec + j) = pelem;
 
-                    // step 2: recursion into lower and upper ranges. Use smaller range as thread, if worthy
-                    // and push the smaller parts of the array onto the stack for later work
-                    if (hi - i + inc < j - lo)
-                    { // lower range is bigger --> 
+                    // step 2: recursion into lower and upper ranges. Use larger range as thread, if worthy
+                    // and push the larger parts of the array onto the stack for later work
+                    if (hi - i + inc >= j - lo)
+                    { // upper range is bigger --> 
                         if (s_threadCount < 100 && ((j - lo) / inc) > Settings.s_minParallelElement2Count)
                         {       // lower range is bing enough to do parallel process
                             Interlocked.Increment(ref s_threadCount);
@@ -137,7 +137,7 @@ namespace ILNumerics.Algorithms {
                             {
                                 s_quickSortStackMT = new int[100];
                             }
-                            // The smaller upper range i..hi is saved as a (hi, lo) pair, so that
+                            // The larger upper range i..hi is saved as a (hi, lo) pair, so that
                             // it pops as lo, then hi.
                             s_quickSortStackMT[++s_quickSortStackPos] = hi;
                             s_quickSortStackMT[++s_quickSortStackPos] = i;
@@ -145,7 +145,7 @@ namespace ILNumerics.Algorithms {
                         hi = j - inc;
                     }
                     else
-                    { // upper range is bigger -->
+                    { // lower range is bigger -->
                         if (s_threadCount < 100 && ((hi - i + inc) / inc) > Settings.s_minParallelElement2Count)
                         {       // upper range is big enough to do parallel process
                             Interlocked.Increment(ref s_threadCount);
@@ -292,10 +292,10 @@ namespace ILNumerics.Algorithms {
                     *(vec + lo + inc) = *(vec + j); *(vec + j) = pelem;
                     *(vecIdx + lo + inc) = *(vecIdx + j); *(vecIdx + j) = pelemidx;
 
-                    // step 2: recursion into lower and upper ranges. Use smaller range as thread, if worthy
-                    // and push the smaller parts of the array onto the stack for later work
-                    if (hi - i + inc < j - lo)
-                    { // lower range is bigger --> 
+                    // step 2: recursion into lower and upper ranges. Use larger range as thread, if worthy
+                    // and push the larger parts of the array onto the stack for later work
+                    if (hi - i + inc >= j - lo)
+                    { // upper range is bigger --> 
                         if (s_threadCount < 100 && ((j - lo) / inc) > Settings.s_minParallelElement2Count)
                         {       // lower range is bing enough to do parallel process
                             Interlocked.Increment(ref s_threadCount);
@@ -319,7 +319,7 @@ namespace ILNumerics.Algorithms {
                         hi = j - inc;
                     }
                     else
-                    { // upper range is bigger -->
+                    { // lower range is bigger -->
                         if (s_threadCount < 100 && ((hi - i + inc) / inc) > Settings.s_minParallelElement2Count)
                         {       // upper range is big enough to do parallel process
                             Interlocked.Increment(ref s_threadCount);
@@ -464,10 +464,10 @@ namespace ILNumerics.Algorithms {
                     *(vec + lo + inc) = *(vec + j); *(vec + j) = pelem;
                     *(vecIdx + lo + inc) = *(vecIdx + j); *(vecIdx + j) = pelemidx;
 
-                    // step 2: recursion into lower and upper ranges. Use smaller range as thread, if worthy
-                    // and push the smaller parts of the array onto the stack for later work
-                    if (hi - i + inc < j - lo)
-                    { // lower range is bigger --> 
+                    // step 2: recursion into lower and upper ranges. Use larger range as thread, if worthy
+                    // and push the larger parts of the array onto the stack for later work
+                    if (hi - i + inc >= j - lo)
+                    { // upper range is bigger --> 
                         if (s_threadCount < 100 && ((j - lo) / inc) > Settings.s_minParallelElement2Count)
                         {       // lower range is bing enough to do parallel process
                             Interlocked.Increment(ref s_threadCount);
@@ -491,7 +491,7 @@ namespace ILNumerics.Algorithms {
                         hi = j - inc;
                     }
                     else
-                    { // upper range is bigger -->
+                    { // lower range is bigger -->
                         if (s_threadCount < 100 && ((hi - i + inc) / inc) > Settings.s_minParallelElement2Count)
                         {       // upper range is big enough to do parallel process
                             Interlocked.Increment(ref s_threadCount);
@@ -543,12 +543,11 @@ namespace ILNumerics.Algorithms {
                 // every range is sorted.
                 s_threadCount = 1;
                 QuickSortAsc_ITMT_noNaN(vec, lo, hi, inc);
+                // This removes the caller's own share. The spin then waits for queued workers still
+                // writing into the array before the sorted result is handed back.
+                Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
             }
-
-            // This removes the caller's own share. The spin then waits for queued workers still
-            // writing into the array before the sorted result is handed back.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
         }
 
         public unsafe static void QuickSortDescMT(ushort[] vecP, int lo, int hi, int inc)
@@ -562,16 +561,15 @@ namespace ILNumerics.Algorithms {
 
             fixed (ushort* vec = vecP)
             {
-                // The calling thread counts as one running sorter until the decrement after the
+                // The calling thread counts as one running sorter until the decrement at the end of the
                 // fixed block.
                 s_threadCount = 1;
                 QuickSortDesc_ITMT_noNaN(vec, lo, hi, inc);
+                // This waits for all queued workers, which still write through the pinned pointer,
+                // before returning.
+                Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
             }
-
-            // This waits for all queued workers, which still write through the pinned pointer,
-            // before returning.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
         }
 
         /// <summary>
@@ -598,11 +596,10 @@ namespace ILNumerics.Algorithms {
                 // The index array is reordered in lockstep with the values, so idxP[k] always
                 // stays paired with the value now at vecP[k].
                 QuickSortAscIDX_ITMT_noNaN(vec, vecIdx, lo, hi, inc);
+                Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
                 } 
             } 
-
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
             
         }
 
@@ -627,13 +624,12 @@ namespace ILNumerics.Algorithms {
                     // of resetting the count to one as the other entry points do.
                     Interlocked.Increment(ref s_threadCount);
                     QuickSortDescIDX_ITMT_noNaN(vec, vecIdx, lo, hi, inc);
+                    // This removes the caller's share, then waits until every worker started for this sort
+                    // has finished.
+                    Interlocked.Decrement(ref s_threadCount);
+                    SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
                 }
             }
-
-            // This removes the caller's share, then waits until every worker started for this sort
-            // has finished.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
         }
 
 
@@ -764,10 +760,10 @@ namespace ILNumerics.Algorithms {
                     }
                     *(vec + lo + inc) = *(vec + j); *(vec + j) = pelem;
 
-                                     // step 2: recursion into lower and upper ranges. Use smaller range as thread, if worthy
-                                     // and push the smaller parts of the array onto the stack for later work
-                    if (hi - i + inc < j - lo)
-                    { // lower range is bigger --> 
+                                     // step 2: recursion into lower and upper ranges. Use larger range as thread, if worthy
+                                     // and push the larger parts of the array onto the stack for later work
+                    if (hi - i + inc >= j - lo)
+                    { // upper range is bigger --> 
                         // Workers are capped at 100 running counts. The size test divides by inc
                         // to count elements, not index steps.
                         if (s_threadCount < 100 && ((j - lo) / inc) > Settings.s_minParallelElement2Count)
@@ -804,7 +800,7 @@ s_threadCount);
                         hi = j - inc;
                     }
                     else
-                    { // upper range is bigger -->
+                    { // lower range is bigger -->
                         // The worker, or the stack, gets the lower range lo..j-inc, and this
                         // thread continues on i..hi.
                         if (s_threadCount < 100 && ((hi - i + inc) / inc) > Settings.s_minParallelElement2Count)
@@ -948,9 +944,9 @@ s_threadCount);
                     }
                     *(vec + lo + inc) = *(vec + j); *(vec + j) = pelem;
 
-                    // step 2: hand the smaller range to a worker thread, if worthy, or push it onto the stack
-                    if (hi - i + inc < j - lo)
-                    { // lower range is bigger --> 
+                    // step 2: hand the larger range to a worker thread, if worthy, or push it onto the stack
+                    if (hi - i + inc >= j - lo)
+                    { // upper range is bigger --> 
                         if (s_threadCount < 100 && ((j - lo) / inc) > Settings.s_minParallelElement2Count)
                         {
                             Interlocked.Increment(ref s_threadCount);
@@ -974,7 +970,7 @@ s_threadCount);
                         hi = j - inc;
                     }
                     else
-                    { // upper range is bigger -->
+                    { // lower range is bigger -->
                         if (s_threadCount < 100 && ((hi - i + inc) / inc) > Settings.s_minParallelElement2Count)
                         {
                             Interlocked.Increment(ref s_threadCount);

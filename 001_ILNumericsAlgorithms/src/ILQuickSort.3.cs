@@ -31,12 +31,11 @@ namespace ILNumerics.Algorithms {
                 // remove their own counts.
                 s_threadCount = 1;
                 QuickSortAsc_ITMT_noNaN(vec, lo, hi, inc);
+                // The caller's own count is removed here. The spin then waits until every queued work
+                // item has decremented, so the method returns only after the whole range is sorted.
+                System.Threading.Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
             }
-
-            // The caller's own count is removed here. The spin then waits until every queued work
-            // item has decremented, so the method returns only after the whole range is sorted.
-            System.Threading.Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
         }
         /// <summary>
         /// Desc-Quicksort with restriction to: a) non-NaNs, b) multi-threaded, c) double/long data
@@ -61,11 +60,10 @@ namespace ILNumerics.Algorithms {
                 // again after the sort.
                 s_threadCount = 1;
                 QuickSortDesc_ITMT_noNaN(vec, lo, hi, inc);
+                // Waits until all queued descending work items have finished.
+                System.Threading.Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
             }
-
-            // Waits until all queued descending work items have finished.
-            System.Threading.Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
         }
 
 
@@ -101,11 +99,10 @@ namespace ILNumerics.Algorithms {
                 // The counter starts at 1, standing for this calling thread.
                 s_threadCount = 1;
                 QuickSortAscIDX_ITMT_noNaN(vec, vecIdx, lo, hi, inc);
+                // Returns only after all queued work items have lowered the counter back to zero.
+                Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
             }
-
-            // Returns only after all queued work items have lowered the counter back to zero.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
         }
         /// <summary>
         /// Desc-Quicksort with restriction to: a) non-NaNs, b) multi-threaded, c) double/long data
@@ -136,11 +133,10 @@ namespace ILNumerics.Algorithms {
                 // again after the sort.
                 Interlocked.Increment(ref s_threadCount);
                 QuickSortDescIDX_ITMT_noNaN(vec, vecIdx, lo, hi, inc);
+                // Waits until every queued work item has finished.
+                Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
             }
-
-            // Waits until every queued work item has finished.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => { return s_threadCount <= 0; });
         }
 
         // sortings
@@ -251,11 +247,11 @@ namespace ILNumerics.Algorithms {
                     int ci = (int)(i - vec);
                     int cj = (int)(j - vec);
                     // The pivot now sits at cj. The left part is lo..cj-inc and the right part is
-                    // ci..hi. The smaller of the two is handed off (to a pool thread or the stack)
-                    // and the loop carries on with the larger. Example: with lo=0, ci=12, cj=10,
+                    // ci..hi. The larger of the two is handed off (to a pool thread or the stack)
+                    // and the loop carries on with the smaller. Example: with lo=0, ci=12, cj=10,
                     // hi=40 and inc=1, the right part holds 29 elements and the left holds 10, so
-                    // the left part is handed off and the loop continues with lo=12.
-                    if (hi - ci + inc < cj - lo) {
+                    // the right part is handed off and the loop continues with hi=9.
+                    if (hi - ci + inc >= cj - lo) {
                         // Work is queued only while fewer than 100 sorts are counted as running
                         // and the part is larger than s_minParallelElement2Count elements.
                         // Otherwise the part goes onto the explicit stack.
@@ -398,9 +394,9 @@ namespace ILNumerics.Algorithms {
                     *j = v;
                     int ci = (int)(i - vec);
                     int cj = (int)(j - vec);
-                    // The smaller side is handed off and the loop continues with the larger side,
+                    // The larger side is handed off and the loop continues with the smaller side,
                     // as in the ascending routine.
-                    if (hi - ci + inc < cj - lo) {
+                    if (hi - ci + inc >= cj - lo) {
                         if (s_threadCount < 100 && (cj - lo) / inc > Settings.s_minParallelElement2Count) {
                             System.Threading.Interlocked.Increment(ref s_threadCount);
                             ILQuickSortQueueItemData qsqid;
@@ -570,9 +566,9 @@ namespace ILNumerics.Algorithms {
 
                     int ci = (int)(i - vec);
                     int cj = (int)(j - vec);
-                    // The smaller side is deferred and the loop continues with the larger side, as
+                    // The larger side is deferred and the loop continues with the smaller side, as
                     // in the value-only routine.
-                    if (hi - ci + inc < cj - lo) {
+                    if (hi - ci + inc >= cj - lo) {
                         if (s_threadCount < 100 && (cj - lo) / inc > Settings.s_minParallelElement2Count) {
                             System.Threading.Interlocked.Increment(ref s_threadCount);
                             ILQuickSortQueueItemData qsqid;
@@ -733,7 +729,7 @@ namespace ILNumerics.Algorithms {
 
                     int ci = (int)(i - vec);
                     int cj = (int)(j - vec);
-                    if (hi - ci + inc < cj - lo) {
+                    if (hi - ci + inc >= cj - lo) {
                         if (s_threadCount < 100 && (cj - lo) / inc > Settings.s_minParallelElement2Count) {
                             System.Threading.Interlocked.Increment(ref s_threadCount);
                             ILQuickSortQueueItemData qsqid;
@@ -898,9 +894,9 @@ namespace ILNumerics.Algorithms {
 
                     int ci = (int)(i - vec);
                     int cj = (int)(j - vec);
-                    // The smaller side goes to a pool thread or the stack, and the loop continues
-                    // with the larger side.
-                    if (hi - ci + inc < cj - lo) {
+                    // The larger side goes to a pool thread or the stack, and the loop continues
+                    // with the smaller side.
+                    if (hi - ci + inc >= cj - lo) {
                         if (s_threadCount < 100 && (cj - lo) / inc > Settings.s_minParallelElement2Count) {
                             System.Threading.Interlocked.Increment(ref s_threadCount);
                             ILQuickSortQueueItemData qsqid;

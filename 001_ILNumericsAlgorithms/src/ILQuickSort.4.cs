@@ -45,16 +45,16 @@ namespace ILNumerics.Algorithms
                     fixed (short* pv = vecP)
                     {
                         // The count includes the calling thread itself, which is why it is
-                        // decremented again after the fixed block ends.
+                        // decremented again before the fixed block ends.
                         Interlocked.Increment(ref s_threadCount);
                         QuickSortDescIDX_ITMT_noNaN(pv, pidx, lo, hi, inc);
+                        Interlocked.Decrement(ref s_threadCount);
+                        // This waits until every queued worker has decremented the count. Only then is the
+                        // sort complete and the data safe to return to the caller.
+                        SpinWait.SpinUntil(() => s_threadCount <= 0);
                     }
                 }
             }
-            Interlocked.Decrement(ref s_threadCount);
-            // This waits until every queued worker has decremented the count. Only then is the
-            // sort complete and the data safe to return to the caller.
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
         unsafe static void QuickSortAsc_ITMT_noNaN(short* vec, int lo, int hi, int inc)
@@ -183,7 +183,7 @@ namespace ILNumerics.Algorithms
                 // The larger side is pushed or handed off, and the loop continues on the smaller
                 // side. This keeps the work done inline per call bounded. Note that the two sides
                 // being compared are measured in raw offsets, not in element counts.
-                if (hi - ii + inc < jj - lo)
+                if (hi - ii + inc >= jj - lo)
                 {
                     // The larger side goes to a pool thread only when fewer than
                     // localSortStackSize workers are counted and that side holds more than
@@ -356,7 +356,7 @@ namespace ILNumerics.Algorithms
                 var ii = (int)(pi - vec);
                 var jj = (int)(pj - vec);
 
-                if (hi - ii + inc < jj - lo)
+                if (hi - ii + inc >= jj - lo)
                 {
                     // Here the thread limit is the literal 100, which is equal to
                     // localSortStackSize.
@@ -545,7 +545,7 @@ namespace ILNumerics.Algorithms
                 (vecIdx + lo)[inc] = vecIdx[j];
                 vecIdx[j] = d;
 
-                if (hi - i + inc < j - lo)
+                if (hi - i + inc >= j - lo)
                 {
                     if (s_threadCount < localSortStackSize && (
                         (int)(j - lo)) / inc > Settings.s_minParallelElement2Count)
@@ -726,7 +726,7 @@ namespace ILNumerics.Algorithms
                 (vecIdx + lo)[inc] = vecIdx[j];
                 vecIdx[j] = d;
 
-                if (hi - i + inc < j - lo)
+                if (hi - i + inc >= j - lo)
                 {
                     if (s_threadCount < localSortStackSize && (
                         (int)(j - lo)) / inc > Settings.s_minParallelElement2Count)
@@ -814,15 +814,15 @@ namespace ILNumerics.Algorithms
                         if (checkNaNIDXAsc(lo, ref hi, inc, pidx, pv))
                             return;
                         // The count is set rather than incremented, so this call assumes no other
-                        // multithreaded sort is in progress. The decrement after the fixed block
+                        // multithreaded sort is in progress. The decrement inside the fixed block
                         // then brings it back to zero.
                         s_threadCount = 1;
                         QuickSortAscIDX_ITMT_noNaN(pv, pidx, lo, hi, inc);
+                        Interlocked.Decrement(ref s_threadCount);
+                        SpinWait.SpinUntil(() => s_threadCount <= 0);
                     }
                 }
             }
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
         /// <summary>
@@ -856,11 +856,11 @@ namespace ILNumerics.Algorithms
                         // of setting it to 1.
                         Interlocked.Increment(ref s_threadCount);
                         QuickSortDescIDX_ITMT_noNaN(pv, pidx, lo, hi, inc);
+                        Interlocked.Decrement(ref s_threadCount);
+                        SpinWait.SpinUntil(() => s_threadCount <= 0);
                     }
                 }
             }
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
 
@@ -889,10 +889,10 @@ namespace ILNumerics.Algorithms
                         return;
                     s_threadCount = 1;
                     QuickSortAsc_ITMT_noNaN(pv, lo, hi, inc);
+                    Interlocked.Decrement(ref s_threadCount);
+                    SpinWait.SpinUntil(() => s_threadCount <= 0);
                 }
             }
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
 
@@ -918,10 +918,10 @@ namespace ILNumerics.Algorithms
                         return;
                     s_threadCount = 1;
                     QuickSortDesc_ITMT_noNaN(pv, lo, hi, inc);
+                    Interlocked.Decrement(ref s_threadCount);
+                    SpinWait.SpinUntil(() => s_threadCount <= 0);
                 }
             }
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
         /// <summary>
@@ -1031,7 +1031,7 @@ namespace ILNumerics.Algorithms
                 var ii = (int)(pi - vec);
                 var jj = (int)(pj - vec);
 
-                if (hi - ii + inc < jj - lo)
+                if (hi - ii + inc >= jj - lo)
                 {
                     if (s_threadCount < localSortStackSize && (
                         (int)(jj - lo)) / inc > Settings.s_minParallelElement2Count)

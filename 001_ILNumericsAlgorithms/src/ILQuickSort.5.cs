@@ -1,8 +1,5 @@
 using System;
 using ILNumerics;
-using ILNumerics.Storage;
-using ILNumerics.Core_Operators;
-using ILNumerics.Arrays;
 using ILNumerics.Exceptions;
 
 namespace ILNumerics.Algorithms
@@ -10,7 +7,7 @@ namespace ILNumerics.Algorithms
     /// <summary>
     /// concrete quicksort implementations
     /// </summary>
-    internal class ILQuickSort
+    internal partial class ILQuickSort
     {
         /// <summary>
         /// ThreadStatic gives every thread its own copy of this stack, so sorts running on

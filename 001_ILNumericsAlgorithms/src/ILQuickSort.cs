@@ -1,4 +1,3 @@
-using ILNumerics.Misc;
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -150,9 +149,9 @@ namespace ILNumerics.Algorithms
 
                     // Compares the raw spans of the right part (hi - l + inc) and the left part (h
                     // - lo). Whichever side is handed off, the loop continues on the other one.
-                    if (hi - l + inc < h - lo)
+                    if (hi - l + inc >= h - lo)
                     {
-                        // try to repeat-recursively handle (vector) d- smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) d- larger part in a new thread (if available)
                         if (s_threadCount < 100  && (h - lo) / inc > Settings.s_minParallelElement2Count)
                         {
                             // The counter is raised before the work item is queued. That way the
@@ -188,7 +187,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (hi - l + inc) / inc > Settings.s_minParallelElement2Count)
                         {
                             Interlocked.Increment(ref s_threadCount);
@@ -342,9 +341,9 @@ namespace ILNumerics.Algorithms
 
                     // The right side is handed off or pushed, and the loop continues on the left
                     // side. Otherwise the roles swap.
-                    if (hi - l + inc < h - lo)
+                    if (hi - l + inc >= h - lo)
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (h - lo) / inc > Settings.s_minParallelElement2Count)
                         {
                             // Incremented before queueing so the caller's wait cannot finish
@@ -373,7 +372,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (hi - l + inc) / inc > Settings.s_minParallelElement2Count)
                         {
                             Interlocked.Increment(ref s_threadCount);
@@ -554,9 +553,9 @@ namespace ILNumerics.Algorithms
 
                     // The left part is lo..j-inc and the right part is i..hi. Their raw spans are
                     // compared to choose which one to hand off.
-                    if (hi - i + inc < j - lo)
+                    if (hi - i + inc >= j - lo)
                     {
-                        // try to repeat-recursively handle (vector) d- smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) d- larger part in a new thread (if available)
                         if (s_threadCount < 100 && (j - lo) / inc > Settings.s_minParallelElement2Count)
                         {
                             // Raised before queueing, so the waiting caller sees this part as
@@ -587,7 +586,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (hi - i + inc) / inc > Settings.s_minParallelElement2Count)
                         {
                             // Raised before queueing the left part.
@@ -767,9 +766,9 @@ namespace ILNumerics.Algorithms
 
                     // Compares the raw spans of the right part (i..hi) and the left part
                     // (lo..j-inc).
-                    if (hi - i + inc < j - lo)
+                    if (hi - i + inc >= j - lo)
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (j - lo) / inc > Settings.s_minParallelElement2Count)
                         {
                             // Raised before queueing so the caller keeps waiting.
@@ -798,7 +797,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (hi - i + inc) / inc > Settings.s_minParallelElement2Count)
                         {
                             // Raised before the left part is queued.
@@ -852,14 +851,13 @@ namespace ILNumerics.Algorithms
                 // is queued and removes one when it finishes.
                 s_threadCount = 1;
                 QuickSortAsc_ITMT_noNaN(vec, lo, hi, inc);
+                // Removes the caller's own share. The count reaches zero only after every queued
+                // worker has finished.
+                Interlocked.Decrement(ref s_threadCount);
+                // Blocks until all workers are done, so the array is fully sorted when the method
+                // returns.
+                SpinWait.SpinUntil(() => s_threadCount <= 0);
             }
-
-            // Removes the caller's own share. The count reaches zero only after every queued
-            // worker has finished.
-            Interlocked.Decrement(ref s_threadCount);
-            // Blocks until all workers are done, so the array is fully sorted when the method
-            // returns.
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
 
@@ -887,11 +885,10 @@ namespace ILNumerics.Algorithms
                 // The caller counts as one active sorter until it decrements below.
                 s_threadCount = 1;
                 QuickSortDesc_ITMT_noNaN(vec, lo, hi, inc);
+                // Removes the caller's share, then waits for all workers to finish.
+                Interlocked.Decrement(ref s_threadCount);
+                SpinWait.SpinUntil(() => s_threadCount <= 0);
             }
-
-            // Removes the caller's share, then waits for all workers to finish.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
 
@@ -925,12 +922,11 @@ namespace ILNumerics.Algorithms
                     // The caller counts as one active sorter.
                     s_threadCount = 1;
                     QuickSortAscIDX_ITMT_noNaN(vec, idx, lo, hi, inc);
+                    // Waits for every queued worker to finish before returning.
+                    Interlocked.Decrement(ref s_threadCount);
+                    SpinWait.SpinUntil(() => s_threadCount <= 0);
                 }
             }
-
-            // Waits for every queued worker to finish before returning.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
         /// <summary>
@@ -963,12 +959,11 @@ namespace ILNumerics.Algorithms
                     // Adds the caller as one active sorter.
                     Interlocked.Increment(ref s_threadCount);
                     QuickSortDescIDX_ITMT_noNaN(vec, idx, lo, hi, inc);
+                    // Removes the caller's share and waits until no workers remain.
+                    Interlocked.Decrement(ref s_threadCount);
+                    SpinWait.SpinUntil(() => s_threadCount <= 0);
                 }
             }
-
-            // Removes the caller's share and waits until no workers remain.
-            Interlocked.Decrement(ref s_threadCount);
-            SpinWait.SpinUntil(() => s_threadCount <= 0);
         }
 
         /// <summary>
@@ -1092,11 +1087,11 @@ namespace ILNumerics.Algorithms
                     int l = (int)(first - vec), h = (int)(last - vec);
 
 
-                    // The right side is handed off or pushed when its raw span is smaller, and the
+                    // The right side is handed off or pushed when its raw span is larger, and the
                     // loop keeps the left side. Otherwise the roles swap.
-                    if (hi - l + inc < h - lo)
+                    if (hi - l + inc >= h - lo)
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (h - lo) / inc > Settings.s_minParallelElement2Count)
                         {
                             // Raised before queueing so the waiting caller cannot see zero early.
@@ -1124,7 +1119,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        // try to repeat-recursively handle (vector) smaller part in a new thread (if available)
+                        // try to repeat-recursively handle (vector) larger part in a new thread (if available)
                         if (s_threadCount < 100 && (hi - l + inc) / inc > Settings.s_minParallelElement2Count)
                         {
                             // Raised before the left part is queued.
