@@ -12,7 +12,6 @@ using UInt4 = System.UInt32;
 using LInt = System.Int64;
 using ULint = System.UInt64;  // для char это будет тоже 64bit, а 32bitный char - не должен быть
 using ILNumerics.Drawing;
-using ILNumerics.Drawing.Plotting;
 using System.Drawing;
 using System.Reflection;
 

@@ -127,7 +127,6 @@ namespace _1DPC4all
             this.Font = new System.Drawing.Font("Segoe UI", 10F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
-            this.MdiChildrenMinimizedAnchorBottom = false;
             this.Name = "Form0MDIMain";
             this.ShowIcon = false;
             this.Text = "1D PC design";

@@ -596,7 +596,6 @@ namespace _1DPC4all
 			Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
 			Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
 			MaximizeBox = false;
-			MdiChildrenMinimizedAnchorBottom = false;
 			MinimizeBox = false;
 			Name = "Form1";
 			FormClosing += new System.Windows.Forms.FormClosingEventHandler(Form1_FormClosing);

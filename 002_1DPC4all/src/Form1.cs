@@ -78,7 +78,7 @@ namespace _1DPC4all
 			textBox4metalThickness.Text = P12.ReadSetting("dm") ?? "8";
 
 			entryNamesRIzip = PopulateEntryNamesRIzip("Resources\\allRI.zip");
-			entryNamesDispFormula = PopulateEntryNamesDispFormula("Resources\\calcRI\\");
+			entryNamesDispFormula = PopulateEntryNamesDispFormula(Path.Combine("Resources", "calcRI"));
 
 			List<string> defaultEntries4n2 = new() { "SiO2.nk", "TiO2.nk" };
 			ShowRowsLayerInput(dataGridView2n, defaultEntries4n2);
@@ -742,7 +742,8 @@ namespace _1DPC4all
 					DataGridViewComboBoxCell cellFS = ((DataGridViewComboBoxCell)senderGrid.Rows[e.RowIndex].Cells[2]);
 					var value = ((DataGridViewCheckBoxCell)senderGrid.Rows[e.RowIndex].Cells[3]).Value;
 					// Exactly one of the dataset and formula combos is active; the other is
-					// emptied and made read-only, and the active one defaults to its last item.
+					// emptied and made read-only, and the active one defaults to the last item of its
+					// DataSource (Mono does not fill Items from a DataSource).
 					if ((bool)value == true)
 					{
 						cellRI.Value = null; // make it empty
@@ -750,13 +751,13 @@ namespace _1DPC4all
 						cellRI.ReadOnly = true;
 						cellFS.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
 						cellFS.ReadOnly = false;
-						cellFS.Value = cellFS.Items[cellFS.Items.Count - 1];
+						cellFS.Value = ((List<string>)cellFS.DataSource).Last();
 					}
 					else //(false == value)
 					{
 						cellRI.DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox;
 						cellRI.ReadOnly = false;
-						cellRI.Value = cellRI.Items[cellRI.Items.Count - 1];
+						cellRI.Value = ((List<string>)cellRI.DataSource).Last();
 						cellFS.Value = null; // make it empty
 						cellFS.DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
 						cellFS.ReadOnly = true;
@@ -1418,7 +1419,7 @@ namespace _1DPC4all
 				pictureBox1.Image.Dispose();
 				pictureBox1.Image = null;
 			}
-			pictureBox1.Image = Image.FromFile("Resources\\" + fileName);
+			pictureBox1.Image = Image.FromFile(Path.Combine("Resources", fileName));
 		}
 		#endregion
 	}  // END of the Form1

@@ -3,20 +3,15 @@
 using ILNumerics;
 using ILNumerics.Exceptions;
 using ILNumerics.Drawing;
-using ILNumerics.Drawing.Plotting;
 using static ILNumerics.ILMath;
 
 using System;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization;
 using System.Linq;
-using static P12.frm1;
-using static P12.frm3;
-using ILNumerics.Drawing.VertexData;
+using static _1DPC4all.P12;
 using static System.Tuple;
 using static System.ValueTuple;
-using static P12.frm1;
-using static _1DPC4all.Settings;
 using static _1DPC4all.Form1;
 using static _1DPC4all.Form3;
 
@@ -50,7 +45,7 @@ namespace _1DPC4all
                 ILArray<complex> arT = tupleFinal.Ts;
                 ILArray<complex> nn = tupleFinal.Vs;
                 // Define layers in spheres on main layers
-                ILArray<double> wIL = str2dbl(P12.frm1.textBox4Lambda.Text);
+                ILArray<double> wIL = P12.frm1.str2dbl(P12.frm1.textBox4Lambda.Text);
                 int NN = arT.Length;
                 int kOut = 0; // starting z-length of layer vector
 
@@ -117,12 +112,12 @@ namespace _1DPC4all
                 // Only the real part of rho4in is kept. It acts as the invariant n·sin(angle) that
                 // is shared by every layer.
                 ILArray<complex> thiz2inf = tocomplex(real(rho4in));
-                ILArray<double> wIL = str2dbl(P12.frm1.textBox4Lambda.Text);
+                ILArray<double> wIL = P12.frm1.str2dbl(P12.frm1.textBox4Lambda.Text);
                 int NN = arT.Length;
                 ILArray<complex> zv = (0.0 * imUnit);
                 ILArray<complex> fv = (0.0 * imUnit);
-                CalculateToutR<complex>(wIL, thiz2inf, arT, nn, isPol_p, null, zv, fv);
-                var arDuplicate2 = ABfromT01R01(zv, fv, 0, maxN);
+                frm3.CalculateToutR<complex>(wIL, thiz2inf, arT, nn, isPol_p, null, zv, fv);
+                var arDuplicate2 = frm3.ABfromT01R01(zv, fv, 0, maxN);
                 ILArray<complex> aa = arDuplicate2.Item1;
                 ILArray<complex> bb = arDuplicate2.Item2;
                 ILArray<complex> ab1inf2inf1 = zeros<complex>(NN, 1);

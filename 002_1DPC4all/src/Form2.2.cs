@@ -2,18 +2,10 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using ILNumerics;
-using P12;
-using static P12.Form70DepolarizationMap;
-using static P12.frm1;
-using static P12.frm0;
-using static P12.frm2;
-using static P12.c4cMath;
-using static P12.frm3;
-using LivingPlotNS;
+using static _1DPC4all.P12;
 using System.Collections.Generic;
 using System.Threading;
 using static _1DPC4all.Form1;
-using LivingPlotNamespace;
 
 
 namespace _1DPC4all
@@ -30,7 +22,7 @@ namespace _1DPC4all
 		private void button2Step3_Click(object sender, EventArgs e)
 		{
 
-			if ((str2dbl(textBox4LambdaMin.Text) >= str2dbl(textBox4LambdaMax.Text)))
+			if ((frm1.str2dbl(textBox4LambdaMin.Text) >= frm1.str2dbl(textBox4LambdaMax.Text)))
 			{
 				// Both boxes are selected so the user sees which pair failed. Selection is cleared
 				// again only after the check passes.
@@ -42,7 +34,7 @@ namespace _1DPC4all
 			textBox4LambdaMin.DeselectAll();
 			textBox4LambdaMax.DeselectAll();
 
-			if ((str2dbl(textBox4RhoMin.Text) >= str2dbl(textBox4RhoMax.Text)))
+			if ((frm1.str2dbl(textBox4RhoMin.Text) >= frm1.str2dbl(textBox4RhoMax.Text)))
 			{
 				textBox4RhoMin.SelectAll();
 				textBox4RhoMax.SelectAll();
@@ -83,7 +75,7 @@ namespace _1DPC4all
 				// three or more, the third token carries the imaginary part after its first two
 				// characters, which Remove(0, 2) drops.
 				string[] _dnFinal = DGVcopy.Rows[i].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				dnFinal[i, 1] = (_dnFinal.Length < 3 ? ILMath.tocomplex(str2dbl(_dnFinal[0].ToString())) : ILMath.tocomplex(str2dbl(_dnFinal[0].ToString()) + Form0MDIMain.imUnit * str2dbl(_dnFinal[2].ToString().Remove(0, 2))));
+				dnFinal[i, 1] = (_dnFinal.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_dnFinal[2].ToString().Remove(0, 2))));
 				// The second token is read as a polarisation marker only when isCalc4Lum is true.
 				// A grid row whose marker matches none of the three leaves no entry.
 				if (isCalc4Lum && _dnFinal[1] == "++")
@@ -102,7 +94,7 @@ namespace _1DPC4all
 					dnFinal[i, 0] = inf4IL;
 				else
 				{
-					dnFinal[i, 0] = ILMath.tocomplex(str2dbl(DGVcopy.Rows[i].Cells[4].Value.ToString()));
+					dnFinal[i, 0] = ILMath.tocomplex(frm1.str2dbl(DGVcopy.Rows[i].Cells[4].Value.ToString()));
 				}
 			}
 			return dnFinal;
@@ -156,8 +148,8 @@ namespace _1DPC4all
 			// uncheck brings NL back to its old value.
 			if (checkBox4Film.Checked)
 			{
-				copyOfDataGridView2n.Rows.Insert(NL, CloneWithValues(copyOfDataGridView2n.Rows[NL]));
-				copyOfDataGridView2n.Rows.Insert(NL + 1, CloneWithValues(copyOfDataGridView2n.Rows[NL - 1]));
+				copyOfDataGridView2n.Rows.Insert(NL, frm1.CloneWithValues(copyOfDataGridView2n.Rows[NL]));
+				copyOfDataGridView2n.Rows.Insert(NL + 1, frm1.CloneWithValues(copyOfDataGridView2n.Rows[NL - 1]));
 				NL += 2;
 				RenumerateRows(NL);
 
@@ -184,21 +176,21 @@ namespace _1DPC4all
 
 				string[] _dnFinal = dataGridView4Film.Rows[0].Cells[0].Value.ToString()
 					   .Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				ILArray<complex> n_film = (_dnFinal.Length < 3 ? ILMath.tocomplex(str2dbl(_dnFinal[0].ToString())) : ILMath.tocomplex(str2dbl(_dnFinal[0].ToString()) + Form0MDIMain.imUnit * str2dbl(_dnFinal[2].ToString().Remove(0, 2))));
+				ILArray<complex> n_film = (_dnFinal.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_dnFinal[2].ToString().Remove(0, 2))));
 
 				string[] _n_m2 = dataGridView4Film.Rows[1].Cells[0].Value.ToString()
 					.Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				ILArray<complex> n_m2 = (_n_m2.Length < 3 ? ILMath.tocomplex(str2dbl(_n_m2[0].ToString())) : ILMath.tocomplex(str2dbl(_n_m2[0].ToString()) + Form0MDIMain.imUnit * str2dbl(_n_m2[2].ToString().Remove(0, 2))));
+				ILArray<complex> n_m2 = (_n_m2.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_n_m2[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_n_m2[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_n_m2[2].ToString().Remove(0, 2))));
 
 				// The last grid row is taken as the outer medium ne for the thickness formula.
 				DataGridViewRowCollection rowsAsincolumn = copyOfDataGridView2n.Rows;
 				string[] _ne = rowsAsincolumn[rowsAsincolumn.Count - 1].Cells[0].Value.ToString()
 						   .Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				ILArray<complex> ne = (_ne.Length < 3 ? ILMath.tocomplex(str2dbl(_ne[0].ToString())) : ILMath.tocomplex(str2dbl(_ne[0].ToString()) + Form0MDIMain.imUnit * str2dbl(_ne[2].ToString().Remove(0, 2))));
+				ILArray<complex> ne = (_ne.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_ne[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_ne[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_ne[2].ToString().Remove(0, 2))));
 
-				ILArray<complex> d_m2 = ActiveFilmThickness(str2dbl(frm1.textBox4Rho.Text),
-					str2dbl(frm1.textBox4Lambda.Text),
-					str2dbl(textBox2metalThickness.Text),
+				ILArray<complex> d_m2 = ActiveFilmThickness(frm1.str2dbl(frm1.textBox4Rho.Text),
+					frm1.str2dbl(frm1.textBox4Lambda.Text),
+					frm1.str2dbl(textBox2metalThickness.Text),
 					n_film,
 					n_m2,
 					ne

@@ -89,7 +89,7 @@ namespace _1DPC4all
                     }
                 }
                 // Update comboBoxes in DGV in-memory
-                P12.frm1.entryNamesDispFormula = P12.frm1.PopulateEntryNamesDispFormula(@"Resources\calcRI\"); // including the recently added file 'fName'
+                P12.frm1.entryNamesDispFormula = P12.frm1.PopulateEntryNamesDispFormula(Path.Combine("Resources", "calcRI")); // including the recently added file 'fName'
                 // NL counts only the inner layers, so NL + 2 also covers the first and last rows
                 // of the stack.
                 for (int i = 0; i < NL + 2; i++)

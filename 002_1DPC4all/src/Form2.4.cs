@@ -476,8 +476,9 @@ namespace _1DPC4all
             for (int i = 0; i < numChan; i++)
             {
                 // Hue i·360/n spreads the colours evenly. For n=4 that gives 0, 90, 180, 270.
-                // Saturation and luminance use the 0..240 scale.
-                var oldHSL = new HSLColor(i*360d/ numChan, 240, 240);
+                // Saturation and luminance use the 0..240 scale: full saturation, mid luminance
+                // (240 would be white for every hue).
+                var oldHSL = new HSLColor(i*360d/ numChan, 240, 120);
                 retColors[i] = oldHSL;
             }
             return retColors;

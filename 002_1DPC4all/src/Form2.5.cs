@@ -1,5 +1,4 @@
 using System;
-using System.Buffers;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Data;
@@ -114,7 +113,7 @@ namespace _1DPC4all
 
 
             #region Calculation the refractive index (maximal index) of each SliceN in 2D-profile:
-            Cursor.Current = Cursors.WaitCursor;
+            System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
             button2DCalc.Enabled = false;
             #region for each Layer (point Index = ri) calculation:
             List<int> neffIndx = new List<int>();
@@ -161,7 +160,7 @@ namespace _1DPC4all
             if (neffIndx.Count == totalSliceN)
             { 
                 AddNeffRadioButton(null);
-                Cursor.Current = Cursors.Default;
+                System.Windows.Forms.Cursor.Current = Cursors.Default;
                 button2DCalc.Enabled = true;
                 frm2.button2DCalc.Text = oldText;
                 return; 
@@ -257,7 +256,7 @@ namespace _1DPC4all
             #endregion
             #endregion
 
-            Cursor.Current = Cursors.Default;
+            System.Windows.Forms.Cursor.Current = Cursors.Default;
             button2DCalc.Enabled = true;
             frm2.button2DCalc.Text = oldText;
         }

@@ -1,8 +1,5 @@
 using ILNumerics;
 using ILNumerics.Drawing;
-using ILNumerics.Drawing.Plotting;
-using ILNumerics.ImageTypes.CpuArrayImage;
-using ILNumerics.Toolboxes;
 using System;
 using System.Drawing;
 using System.Linq;
@@ -98,13 +95,13 @@ public partial class Form2 : Form
             ILArray<complex> ze = tupleFinal.ze;
             ILArray<complex> out_z01out = 0 * imUnit;
             (int, int) tup_1;//tup wrapper
-            ILArray<complex> eps4_0 = ai((ze_01, ze),out tup_1,out_z01out, numPoints4lambda);
+            ILArray<complex> eps4_0 = AllZ2infTopLayersIL((ze_01, ze),out tup_1,out_z01out, numPoints4lambda);
 
             ILArray<complex> out_z01outRev = 0 * imUnit;
             (int, int) tup_1Rev;
             // The inputs are reversed before the pass and the result reversed back, so both passes
             // are indexed in the same direction before joining.
-            ILArray<complex> eps4_R2 = ai((ze_01.Reverse4IL(), ze.Reverse4IL()), out tup_1Rev, out_z01outRev,numPoints4lambda).Reverse4IL();
+            ILArray<complex> eps4_R2 = Extensions4FENVOVEL.Reverse4IL<complex>(AllZ2infTopLayersIL((ze_01.Reverse4IL(), ze.Reverse4IL()), out tup_1Rev, out_z01outRev,numPoints4lambda));
 
             var eps4 = out_z01out;// near field dispersive limit solution
             int indx1 = tup_1.Item1;// break at Real Range for Forward pass

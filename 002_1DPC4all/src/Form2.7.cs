@@ -1,6 +1,5 @@
 using ILNumerics;
 using ILNumerics.Drawing;
-using ILNumerics.Drawing.Plotting;
 using static ILNumerics.ILMath;
 namespace _1DPC4all;
 using System.Collections.Generic;
@@ -26,7 +25,7 @@ public partial class Form2 : Form
     {
         // The scope releases temporary ILNumerics arrays on exit. The result is returned through
         // the ILRetArray return type.
-        using var _ = ILScope.Enter(tupleFinal.kz0in, tupleFinal.Epsin, rho4in);
+        using var scope = ILScope.Enter(tupleFinal.kz0in, tupleFinal.Epsin, rho4in);
         ILArray<complex> kz0 = tupleFinal.kz0in;
         ILArray<complex> Eps = tupleFinal.Epsin;
         ILArray<complex> rho = rho4in;
@@ -44,12 +43,12 @@ public partial class Form2 : Form
         }
         ILArray<complex> RTs11 = 0.0 * imUnit, zNs = 0.0 * imUnit, RTs21 = 0.0 * imUnit, RBs21 = 0.0 * imUnit, RsA = 0.0 * imUnit;
         ILArray<complex> kzkn = tocomplex(0.0);
-        ILArray<complex> fieldsN = zLScreate((kz0, Eps), out (int, int) imEdges, isPol_p, rho, maxN, out (int, int) imIdxN, RTs11, zNs, RTs21, RBs21, numPoints4lambda, RsA, kzkn, imZnum);
+        ILArray<complex> fieldsN = AllZ1infLowerLayersIL((kz0, Eps), out (int, int) imEdges, isPol_p, rho, maxN, out (int, int) imIdxN, RTs11, zNs, RTs21, RBs21, numPoints4lambda, RsA, kzkn, imZnum);
         ILArray<complex> RTs11_ = 0.0 * imUnit, zPs = 0.0 * imUnit, RTs21_ = 0.0 * imUnit, RBs21_ = 0.0 * imUnit, RsA_ = 0.0 * imUnit;
         // The reversed pass runs over the layers in opposite order, so its split layer and image
         // layer are mirrored as nrLds - maxN - 1 and nrLds - 1 - imZnum. For example, with 5
         // layers and maxN = 1 the split is 3.
-        ILArray<complex> fieldsP = zLScreate((Extensions4FENVOVEL.Reverse4IL<complex>(kz0), Extensions4FENVOVEL.Reverse4IL<complex>(Eps)), out _, isPol_p, rho, nrLds - maxN - 1, out _, RTs11_, zPs, RTs21_, RBs21_, numPoints4lambda, RsA_, kzkn, nrLds - 1 - imZnum);
+        ILArray<complex> fieldsP = AllZ1infLowerLayersIL((Extensions4FENVOVEL.Reverse4IL<complex>(kz0), Extensions4FENVOVEL.Reverse4IL<complex>(Eps)), out _, isPol_p, rho, nrLds - maxN - 1, out _, RTs11_, zPs, RTs21_, RBs21_, numPoints4lambda, RsA_, kzkn, nrLds - 1 - imZnum);
         // The reversed-pass results are flipped back into forward layer order before they are
         // spliced with the forward-pass results.
         RTs11_ = Extensions4FENVOVEL.Reverse4IL<complex>(RTs11_);
@@ -142,11 +141,11 @@ public partial class Form2 : Form
             dictPars["nameY"] = "epsilon(x) [distribution along Layers]";
             dictPars["nameX"] = "x, nm";
             dictPars["color"] = "Blue";
-            P12.frm3.PlotInChart<double>(todouble(zNs), real(nProf * nProf), dictPars, frm4plot1.splitContainer.Panel1);
+            P12.frm3.PlotInChart(todouble(zNs), real(nProf * nProf), dictPars, frm4plot1.splitContainer.Panel1);
             dictPars["nameY"] = "I(x) [distribution along Layers]";
             dictPars["nameX"] = "x, nm";
             dictPars["color"] = "Red";
-            P12.frm3.PlotInChart<double>(Extensions4FENVOVEL.ToSystem<double>(out_xPlus), Extensions4FENVOVEL.ToSystem<double>(out_absPlus), dictPars, frm4plot1.splitContainer.Panel2);
+            P12.frm3.PlotInChart(Extensions4FENVOVEL.ToSystem<double>(out_xPlus), Extensions4FENVOVEL.ToSystem<double>(out_absPlus), dictPars, frm4plot1.splitContainer.Panel2);
         }
         return out_kz02_0;
     }

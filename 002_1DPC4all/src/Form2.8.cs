@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using ILNumerics;
-using static _1DPC4all.frmCommon;
+using static _1DPC4all.P12;
 
 using System.Runtime.CompilerServices;
 using static ILNumerics.ILMath;
@@ -71,7 +71,7 @@ namespace _1DPC4all
             bool dbg = false;
             // Alt held at click time turns on the debug flag passed to the image viewer.
             if (ModifierKeys == Keys.Alt) { dbg = true; }
-            Cursor.Current = Cursors.WaitCursor;
+            System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
             var rhoTuple = ((double nReal, double nImag, double rho, int Jm))((Button)sender).Tag;
 
             ILArray<double> z4MaxSlices = 0d;
@@ -89,23 +89,23 @@ namespace _1DPC4all
             // Repeated neighbouring coordinates at slice joints are dropped; the mask it fills is
             // then used to pick the matching intensity samples, so values and coordinates stay the
             // same length.
-            ILArray<double> z4MaxResRemoved = RemoveAdjacentDuplicates(z4MaxRes, logiDx4E2xY);
+            ILArray<double> z4MaxResRemoved = Extensions4FENVOVEL.RemoveAdjacentDuplicates(z4MaxRes, logiDx4E2xY);
             ILArray<double> z_h = z4MaxSlices[0, logiDx4E2xY];
 
             ILArray<double> linearAbsE2zDbl = todouble(linearAbsE2zBest);
             ILLogical logiDx4Layers = (ILLogical)true;
-            ILArray<double> z4MaxRemoved = RemoveAdjacentDuplicates(z4Max, logiDx4Layers);
+            ILArray<double> z4MaxRemoved = Extensions4FENVOVEL.RemoveAdjacentDuplicates(z4Max, logiDx4Layers);
             ILArray<double> linearAbsE2zSelected = linearAbsE2zDbl[0, logiDx4Layers];
 
             // The layer profile is reversed and repeated once per slice row, so each row
             // multiplied by that slice's weight gives the separable map I(y,x) = I(x)·w(y).
-            ILArray<double> linearAbsE2z4Matrix = repmat(Reverse4IL(linearAbsE2zSelected), new int[] { z_h.Length, 1 });
+            ILArray<double> linearAbsE2z4Matrix = repmat(Extensions4FENVOVEL.Reverse4IL(linearAbsE2zSelected), new int[] { z_h.Length, 1 });
             ILArray<double> aE2xy = multiplyElem(linearAbsE2z4Matrix, z_h.Reshape(z_h.Length));
 
-            ILArray<double> cumSum4d_eff = CumSum(todouble(Reverse4IL(d_eff)), false);
+            ILArray<double> cumSum4d_eff = Extensions4FENVOVEL.CumSum<double>(todouble(Extensions4FENVOVEL.Reverse4IL(d_eff)), false);
             // Slice edges are located on the reversed cumulative thicknesses, so slice ip runs
             // from edge ip to edge ip+1.
-            ILArray<int> slicesEdgeIndicesY = EdgeIndexesFor(cumSum4d_eff, z4MaxResRemoved);
+            ILArray<int> slicesEdgeIndicesY = Extensions4FENVOVEL.EdgeIndexesFor(cumSum4d_eff, z4MaxResRemoved);
 
             // Builds a 0/1 mask of layer boundaries on the same grid as the intensity map; any
             // indexing failure returns null and the image is drawn without boundaries.
@@ -116,7 +116,7 @@ namespace _1DPC4all
                     ILArray<int> yMaskNow = Mask4Slices.S[1] - 1;
                     for (int layerXInd = d_eff.Length - 2, ip = 0; ip < layerXInd; ip++) {
                         ILArray<double> revSumDxNow = revCumulativeSumDx[ILMath.full, ip];
-                        layerEdgeIndices[ILMath.full, ip] = EdgeIndexesFor(revSumDxNow, z4MaxRemoved);
+                        layerEdgeIndices[ILMath.full, ip] = Extensions4FENVOVEL.EdgeIndexesFor(revSumDxNow, z4MaxRemoved);
                         ILArray<int> layerStartOrEnd = yMaskNow - layerEdgeIndices[ILMath.r(1, ILMath.end - 2), ip];
                         ILArray<int> slicesStart = slicesEdgeIndicesY[ip], slicesEnd = slicesEdgeIndicesY[ip + 1];
 
@@ -143,7 +143,7 @@ namespace _1DPC4all
                             }
                         }
                     }
-                    return frm0.ILArrayToSystemMatrix(Mask4Slices);
+                    return frm0.ILArrayToSystemMatrix<int>(Mask4Slices);
                 } catch (Exception) {
                     return null;
                 }
@@ -163,7 +163,7 @@ namespace _1DPC4all
             ChartNames["nameY"] = "I(x) [distribution along Layers]";
             ChartNames["nameX"] = "x, nm";
             ChartNames["color"] = "RoyalBlue";
-            frm3.PlotInChart(Reverse4IL(offsetXPlotAreaLayers), linearAbsE2zSelected, ChartNames, frm4plot1.splitContainer.Panel1);
+            frm3.PlotInChart(Extensions4FENVOVEL.Reverse4IL(offsetXPlotAreaLayers), linearAbsE2zSelected, ChartNames, frm4plot1.splitContainer.Panel1);
 
             ChartNames["nameY"] = "I(y) [distribution along Slices]";
             ChartNames["nameX"] = "y, nm";
@@ -222,7 +222,7 @@ namespace _1DPC4all
             chart1.ChartAreas[0].AxisY.Title = "x, nm";
             chart1.ChartAreas[0].AxisX.TitleFont = new Font("Unicode", 14F);
             chart1.ChartAreas[0].AxisY.TitleFont = new Font("Unicode", 14F);
-            Cursor.Current = Cursors.Default;
+            System.Windows.Forms.Cursor.Current = Cursors.Default;
             frm0.step3ToolStripMenuItem_Click(null, null);
         }
 

@@ -189,7 +189,7 @@ namespace _1DPC4all
 
                 // The width is estimated from the curvature, sqrt(8·y·h²/|d²y|), so it assumes the
                 // peak shape is close to a parabola.
-                var FWHM_y = P12.frm0.ILArrayTo1DSystemArray(ILMath.sqrt(ILMath.abs((8 * yValues[index] * (xValues[index + 1] - xValues[index]) * (xValues[index + 1] - xValues[index])) / (d2ZZ[index]))))[0];
+                var FWHM_y = P12.frm0.ILArrayTo1DSystemArray<double>(ILMath.sqrt(ILMath.abs((8 * yValues[index] * (xValues[index + 1] - xValues[index]) * (xValues[index + 1] - xValues[index])) / (d2ZZ[index]))))[0];
                 results[i].FWHM_y =  FWHM_y;
                 results[i].originalIndex = peakIndices[i];
             }

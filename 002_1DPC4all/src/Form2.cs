@@ -1,6 +1,5 @@
 using ILNumerics;
 using ILNumerics.Drawing;
-using ILNumerics.Drawing.Plotting;
 using Microsoft.CSharp;
 using System;
 using System.Collections.Generic;

@@ -115,7 +115,6 @@ namespace _1DPC4all
             Icon = (Icon)resources.GetObject("$this.Icon");
             Margin = new Padding(2);
             MaximizeBox = false;
-            MdiChildrenMinimizedAnchorBottom = false;
             MinimizeBox = false;
             Name = "Form3";
             Load += new System.EventHandler(Form3_Load);

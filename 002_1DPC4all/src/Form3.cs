@@ -19,7 +19,7 @@ using static _1DPC4all.P12;
 
 using System.Threading;
 using System.Linq;
-using static Extensions4FENVOVEL;
+using static _1DPC4all.Extensions4FENVOVEL;
 using System.Runtime.CompilerServices;
 using static HSLColor;
 using System.Xml.Linq;
@@ -87,8 +87,8 @@ namespace _1DPC4all
                         // Counts grid values at or below the click, minus one, which gives the
                         // cell to the left. Clamping keeps clicks beyond the grid on the edge
                         // cells. This assumes an ascending grid.
-                        int indOfClickedPointX = Clamp((int)(ILMath.sum(ILMath.toint32(xx8click >= xDispImageDoubles)) - 1), 0, xDispImageDoubles.Length - 1); // X-index of the nearest  smaller grid x-value from the click position;
-                        int indOfClickedPointY = Clamp((int)(ILMath.sum(ILMath.toint32(yy8click >= yDispImageDoubles)) - 1), 0, yDispImageDoubles.Length - 1); // Y-index of the nearest  smaller grid y-value from the click position;
+                        int indOfClickedPointX = Extensions4FENVOVEL.Clamp((int)(ILMath.sum(ILMath.toint32(xx8click >= xDispImageDoubles)) - 1), 0, xDispImageDoubles.Length - 1); // X-index of the nearest  smaller grid x-value from the click position;
+                        int indOfClickedPointY = Extensions4FENVOVEL.Clamp((int)(ILMath.sum(ILMath.toint32(yy8click >= yDispImageDoubles)) - 1), 0, yDispImageDoubles.Length - 1); // Y-index of the nearest  smaller grid y-value from the click position;
                         if (isYreversed) zz8click = zDisplayImageDoubles[indOfClickedPointX, indOfClickedPointY];
                         else zz8click = zDisplayImageDoubles[indOfClickedPointX, yDispImageDoubles.Length - 1 - indOfClickedPointY];
                     }
@@ -155,8 +155,8 @@ namespace _1DPC4all
             ILArray<double> yy4out = yy4in;
             ILArray<double> d4vLines4out = d4vLines4in;
 
-            double[] xx4outDoubles = frm0.ILArrayTo1DSystemArray(xx4out);
-            double[] yy4outDoubles = frm0.ILArrayTo1DSystemArray(yy4out);
+            double[] xx4outDoubles = frm0.ILArrayTo1DSystemArray<double>(xx4out);
+            double[] yy4outDoubles = frm0.ILArrayTo1DSystemArray<double>(yy4out);
 
             Chart chart4img = new Chart();
             ChartArea ca = new ChartArea();
@@ -388,7 +388,7 @@ namespace _1DPC4all
             // The index is clamped to 2 because the second-difference array is 2 shorter and is
             // read at indOfMax-2.
             if ((indOfMax - 2) < 0) indOfMax = 2;
-            var widthHalfMax_nm = frm0.ILArrayTo1DSystemArray(sqrt(abs(-8 * Max * dx * dx / dy[indOfMax - 2])))[0];
+            var widthHalfMax_nm = frm0.ILArrayTo1DSystemArray<double>(sqrt(abs(-8 * Max * dx * dx / dy[indOfMax - 2])))[0];
             // The loss length is λ/(2π·Δρ). For example, λ=600 and Δρ=0.001 give about 95493,
             // which is divided by 1000 below for display in μm.
             var thickLossLength_um = frm1.str2dbl(frm1.textBox4Lambda.Text) / (2 * Math.PI * widthHalfMax_nm);
@@ -538,13 +538,13 @@ namespace _1DPC4all
                 corners[3] = rhoInLS4disp[0]; // rhoMin
                 corners[4] = frm1.str2dbl(frm1.textBox4Rho.Text); // rhoNow
                 corners[5] = rhoInLS4disp[end]; // rhoMax
-                double[] cornersDouble = frm0.ILArrayTo1DSystemArray(corners);
+                double[] cornersDouble = frm0.ILArrayTo1DSystemArray<double>(corners);
                 var isYreversed = true; // orientation of axis Y in the chart
 
                 splitContainer.Visible = false;// set one-column double-row CA
                 if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls.RemoveAt(frm3.Controls.IndexOfKey("chart4DispImg")); // clear previous chart4DispImg
                 // log10 of zero transmission gives -Infinity in the map.
-                frm0.ShowImageInNewForm("log10[T(ρ,λ)]", (rhoInLS4disp, lambdaInLS4disp, log10(aT4disp), null), isSurface: false, cornersDouble, frm3, isYreversed);
+                frm0.ShowImageInNewForm("log10[T(ρ,λ)]", (rhoInLS4disp, lambdaInLS4disp, log10(aT4disp), null), isGray: false, cornersDouble, frm3, isYreversed);
                 var currChart = frm3.Controls[frm3.Controls.IndexOfKey("chart4DispImg")] as Chart;
                 currChart.ChartAreas[0].AxisX.Title = "ρ = n₀×sin(θ₀) = kₓ(λ/2π)";
                 currChart.ChartAreas[0].AxisY.Title = "λ, nm";

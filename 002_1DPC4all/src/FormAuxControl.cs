@@ -1,4 +1,3 @@
-using ILNumerics.Misc;
 using System.Windows.Forms;
 
 namespace _1DPC4all

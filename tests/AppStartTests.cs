@@ -1,0 +1,58 @@
+using System;
+using System.Globalization;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using _1DPC4all;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class AppStartTests
+{
+    // WinForms needs an STA thread (the runner's are MTA). An exception in an event handler fails
+    // the test first: without a ThreadException handler Mono opens a modal dialog and the run hangs.
+    static void RunOnSta(Action action)
+    {
+        ExceptionDispatchInfo failure = null;
+        var thread = new Thread(() =>
+        {
+            Application.ThreadException += (s, e) => failure ??= ExceptionDispatchInfo.Capture(e.Exception);
+            try { action(); } catch (Exception e) { failure ??= ExceptionDispatchInfo.Capture(e); }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        failure?.Throw();
+    }
+
+    static void AssertIndex(DataGridView grid, int row, double n)
+    {
+        string[] parts = grid.Rows[row].Cells[0].Value.ToString().Split(' '); // "n + i×k"
+        Assert.Equal(n, double.Parse(parts[0], CultureInfo.InvariantCulture), 1e-3);
+        Assert.Equal("i×0", parts[2]);
+    }
+
+    [Fact]
+    public void StartOpensStep1MaximizedWithIndicesAtLambda()
+    {
+        RunOnSta(() =>
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory; // Resources\… are read relative to it
+            P12.CreateForms();
+            try
+            {
+                P12.frm0.Show(); // Form0's Load shows and loads Step 3, 2, 1
+                Application.DoEvents();
+
+                Assert.Equal(FormWindowState.Maximized, P12.frm1.WindowState);
+                Assert.Same(P12.frm0, P12.frm1.MdiParent);
+                // λ = 739 nm: SiO2 (Malitson) 1.4545, TiO2 (DeVore) 2.5371, air 1.0003, all lossless.
+                AssertIndex(P12.frm1.dataGridView2n, 0, 1.4545);
+                AssertIndex(P12.frm1.dataGridView2n, 1, 2.5371);
+                AssertIndex(P12.frm1.dataGridView4ne, 0, 1.0003);
+            }
+            finally { P12.frm0.Dispose(); } // left to the finalizers, Mono's controls fail at unload
+        });
+    }
+}
