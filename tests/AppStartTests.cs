@@ -12,7 +12,7 @@ public class AppStartTests
 {
     // WinForms needs an STA thread (the runner's are MTA). An exception in an event handler fails
     // the test first: without a ThreadException handler Mono opens a modal dialog and the run hangs.
-    static void RunOnSta(Action action)
+    internal static void RunOnSta(Action action)
     {
         ExceptionDispatchInfo failure = null;
         var thread = new Thread(() =>
@@ -24,6 +24,15 @@ public class AppStartTests
         thread.Start();
         thread.Join();
         failure?.Throw();
+    }
+
+    // The start as Main does it (call inside RunOnSta; dispose P12.frm0 at the end).
+    internal static void StartApp()
+    {
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory; // Resources\… are read relative to it
+        P12.CreateForms();
+        P12.frm0.Show(); // Form0's Load shows and loads Step 3, 2, 1
+        Application.DoEvents();
     }
 
     static void AssertIndex(DataGridView grid, int row, double n)
@@ -38,13 +47,9 @@ public class AppStartTests
     {
         RunOnSta(() =>
         {
-            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory; // Resources\… are read relative to it
-            P12.CreateForms();
             try
             {
-                P12.frm0.Show(); // Form0's Load shows and loads Step 3, 2, 1
-                Application.DoEvents();
-
+                StartApp();
                 Assert.Equal(FormWindowState.Maximized, P12.frm1.WindowState);
                 Assert.Same(P12.frm0, P12.frm1.MdiParent);
                 // λ = 739 nm: SiO2 (Malitson) 1.4545, TiO2 (DeVore) 2.5371, air 1.0003, all lossless.
@@ -52,7 +57,7 @@ public class AppStartTests
                 AssertIndex(P12.frm1.dataGridView2n, 1, 2.5371);
                 AssertIndex(P12.frm1.dataGridView4ne, 0, 1.0003);
             }
-            finally { P12.frm0.Dispose(); } // left to the finalizers, Mono's controls fail at unload
+            finally { P12.frm0?.Dispose(); } // left to the finalizers, Mono's controls fail at unload
         });
     }
 }

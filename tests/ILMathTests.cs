@@ -94,7 +94,7 @@ namespace _1DPC4all.Tests
         public void ComplexFunctions_PrincipalBranches()
         {
             double acosh2 = Math.Log(2 + Math.Sqrt(3));
-            Near(new complex(Math.PI / 2, acosh2), (complex)asin(new complex(2, 0)).GetArrayForRead()[0]);
+            Near(new complex(Math.PI / 2, -acosh2), (complex)asin(new complex(2, 0)).GetArrayForRead()[0]);
             Near(new complex(-Math.PI / 2, acosh2), asin(new complex(-2, 0)).GetArrayForRead()[0]);
             Near(new complex(Math.Asin(0.5), 0), asin(new complex(0.5, 0)).GetArrayForRead()[0]);
             Near(new complex(0, 2), sqrt(new complex(-4, 0)).GetArrayForRead()[0]);

@@ -65,6 +65,11 @@ namespace _1DPC4all.Tests
             Assert.Equal(new[] { 7.0, 7, 1, 2 }, V(A));
             Assert.Throws<ArgumentException>(() => A[r(0, 2)] = counter<double>(1, 1, 2, 1));
 
+            ILArray<double> Z = zeros(2, 3, 2);                     // three subscripts
+            Z[1, full, full] = counter<double>(1, 1, 3, 2);
+            Assert.Equal(new[] { 1.0, 2, 3, 4, 5, 6 }, V(Z[1, full, full]));
+            Assert.Equal(0.0, (double)sum(Z[0, full, full], 1)[0]);
+
             A[A == 7] = 3;                                          // masked assignment
             Assert.Equal(new[] { 3.0, 3, 1, 2 }, V(A));
 

@@ -95,11 +95,12 @@ namespace ILNumerics
             return new complex(Math.Sin(2 * a.real) / d, Math.Sinh(2 * a.imag) / d);
         }
 
-        // asin z = -i log(iz + sqrt((1-z)(1+z))); the product form keeps the sign of a zero
-        // imaginary part, so asin(x > 1) = pi/2 + i acosh(x), the principal value.
+        // asin z = -i log(iz + sqrt(1 - z*z)); asin(x > 1) = pi/2 - i acosh(x), the limit for a
+        // lossy n + ik (rho/n then has Im < 0): cos of it is +i sinh, so fields beyond total
+        // internal reflection decay (the program's d3 and R, T rely on that side).
         public static complex Asin(complex a)
         {
-            complex s = Sqrt(new complex(1 - a.real, -a.imag) * new complex(1 + a.real, a.imag));
+            complex s = Sqrt(1 - a * a);
             complex l = Log(new complex(-a.imag + s.real, a.real + s.imag));
             return new complex(l.imag, -l.real);
         }

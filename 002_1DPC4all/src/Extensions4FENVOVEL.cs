@@ -297,14 +297,14 @@ namespace _1DPC4all
             {
                 // эта процедура делает такой же авто-сдвиг вектора вдоль его размерности, который сам себя затирает, как и в функции heaviside
                 ILArray<Real> Arr = Arr4in;
-                // Both slices index row 0, so Arr is treated as a row vector. The two slices are
-                // the array shifted by one against itself, each one element shorter than Arr.
-                ILArray<Real> LookingForward = Arr[0, r(1, end)];  // looking forward
-                ILArray<Real> LookingBackWard = Arr[0, r(0, end - 1)];  // looking backward
+                // Both slices index row 0, so Arr is treated as a row vector. LookingBackWard is
+                // Arr shifted by one against itself (its first element repeated).
+                ILArray<Real> LookingBackWard = Arr.C;  // looking backward
+                LookingBackWard[0, r(1, end)] = Arr[0, r(0, end - 1)];
 
-                // mask[k] is true when element k+1 differs from element k, so equal neighbours
-                // give false.
-                ILLogical mask = neq(LookingForward, LookingBackWard);  // предполагаем, что LookingForward и LookingBackWard всегда имеют одинаковую длину
+                // mask[k] is true when element k differs from element k-1 and mask[0] is true, so
+                // the mask has Arr's length and the first of equal neighbours is kept.
+                ILLogical mask = neq(Arr, LookingBackWard);
                 mask[0] = true;
                
                 // When out_mask is given, it receives the mask through .a, so the caller's
@@ -326,10 +326,10 @@ namespace _1DPC4all
                 ILArray<complex> Arr = Arr4in;
                 // Same shifted comparison as the Real overload. Complex values count as equal only
                 // when both the real and the imaginary parts match.
-                ILArray<complex> LookingForward = Arr[0, r(1, end)];  // looking forward
-                ILArray<complex> LookingBackWard = Arr[0, r(0, end - 1)];  // looking backward
+                ILArray<complex> LookingBackWard = Arr.C;  // looking backward
+                LookingBackWard[0, r(1, end)] = Arr[0, r(0, end - 1)];
 
-                ILLogical mask = neq(LookingForward, LookingBackWard);  // предполагаем, что LookingForward и LookingBackWard всегда имеют одинаковую длину
+                ILLogical mask = neq(Arr, LookingBackWard);
                 mask[0] = true;
 
                 if (!isnull(out_mask))

@@ -116,7 +116,7 @@ namespace _1DPC4all
             this.toolStripTextBox1.ReadOnly = true;
             this.toolStripTextBox1.Size = new System.Drawing.Size(95, 19);
             this.toolStripTextBox1.Text = "F1-help";
-            this.toolStripTextBox1.Click += new System.EventHandler(this.toolStripTextBox1_Click);
+            this.toolStripTextBox1.TextBox.Click += new System.EventHandler(this.toolStripTextBox1_Click); // Mono's ToolStripTextBox does not pass on its box's Click
             // 
             // Form0MDIMain
             // 

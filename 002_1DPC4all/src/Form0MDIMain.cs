@@ -121,7 +121,7 @@ namespace _1DPC4all
             menuStrip1.Items[1].BackColor = SystemColors.GradientActiveCaption;
             menuStrip1.Items[2].BackColor = SystemColors.GradientActiveCaption;
             P12.frm0.Text = "1D PC design: [Step 1] → set (λ & ρ), choose (nₑ & n₁ & n₂) →  get optimal (d₁ & d₂)  for ∞1DPC";
-            P12.frm1.Size = Screen.PrimaryScreen.WorkingArea.Size;
+            P12.frm1.Size = Controls.OfType<MdiClient>().First().ClientSize; // the screen's size overflows a child that Mono leaves unresized
             P12.frm1.Location = Screen.PrimaryScreen.WorkingArea.Location;
             P12.frm1.WindowState = FormWindowState.Maximized;
             P12.frm1.Focus();
@@ -133,7 +133,7 @@ namespace _1DPC4all
             menuStrip1.Items[0].BackColor = SystemColors.GradientActiveCaption;
             menuStrip1.Items[2].BackColor = SystemColors.GradientActiveCaption;
             P12.frm0.Text = "1D PC design: [Step 2] → choose  # of layers  and check/modify the final 1D PC structure";
-            P12.frm2.Size = Screen.PrimaryScreen.WorkingArea.Size;
+            P12.frm2.Size = Controls.OfType<MdiClient>().First().ClientSize; // the screen's size overflows a child that Mono leaves unresized
             P12.frm2.Location = Screen.PrimaryScreen.WorkingArea.Location;
             P12.frm2.WindowState = FormWindowState.Maximized;
             P12.frm2.Focus();
@@ -145,7 +145,7 @@ namespace _1DPC4all
             menuStrip1.Items[0].BackColor = SystemColors.GradientActiveCaption;
             menuStrip1.Items[1].BackColor = SystemColors.GradientActiveCaption;
             P12.frm0.Text = "1D PC design: [Step 3] → visualization of results";
-            P12.frm3.Size = Screen.PrimaryScreen.WorkingArea.Size;
+            P12.frm3.Size = Controls.OfType<MdiClient>().First().ClientSize; // the screen's size overflows a child that Mono leaves unresized
             P12.frm3.Location = Screen.PrimaryScreen.WorkingArea.Location;
             P12.frm3.WindowState = FormWindowState.Maximized;
             P12.frm3.Focus();

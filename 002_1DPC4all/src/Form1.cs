@@ -223,6 +223,7 @@ namespace _1DPC4all
 			string[] ne = dataGridView4ne.Rows[0].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 			string[] n1 = dataGridView2n.Rows[0].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 			string[] n2 = dataGridView2n.Rows[1].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
+			string[] n3 = dataGridView2n.Rows.Count > 2 ? dataGridView2n.Rows[2].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries) : n1; // the n₃ row exists when ρ > nₑ
 			if (checkBox4lmbd4.Checked)
 			{
 				// Only one of the two thickness modes can be active; setting the other checkbox
@@ -240,7 +241,7 @@ namespace _1DPC4all
 					checkBox4lmbd4.Checked = false;
 					return;
 				}
-				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n1[0].ToString(), true, null, 200);
+				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n3[0].ToString(), true, null, 200);
 				d12 = P12.frm0.ILArrayTo1DSystemArray<double>(found_d123);
 				MessageBox.Show($" at the current λ, ρ, n₁ and n₂,\n the quarter-wavelength layer's thickness, which is: \n" +
 					$" d_(λ ̷ ₄) = λ/[4 sqrt(n² - ρ²)], \n for the corresponding n₁ and n₂, is equal to: " +
@@ -271,6 +272,7 @@ namespace _1DPC4all
 				string[] ne = dataGridView4ne.Rows[0].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 				string[] n1 = dataGridView2n.Rows[0].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 				string[] n2 = dataGridView2n.Rows[1].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
+				string[] n3 = dataGridView2n.Rows.Count > 2 ? dataGridView2n.Rows[2].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries) : n1; // the n₃ row exists when ρ > nₑ
 				if (str2dbl(n1[0].ToString()) < str2dbl(textBox4Rho.Text) || str2dbl(n2[0].ToString()) < str2dbl(textBox4Rho.Text))
 				{
 					MessageBox.Show(" TIR inside a layer!\n ρ must be less than RIs n₁ and n₂", "Total Internal Reflection", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -281,10 +283,10 @@ namespace _1DPC4all
 					checkBox4optimalD1D2.Checked = false;
 					return;
 				}
-				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n1[0].ToString(), false, null, 200);
+				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n3[0].ToString(), false, null, 200);
 				// The second call passes the first result, so the scan is narrowed to ±2 % around
 				// it and the answer gets finer.
-				ILArray<double> found_d123_2 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n1[0].ToString(), false, found_d123, 200);
+				ILArray<double> found_d123_2 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n3[0].ToString(), false, found_d123, 200);
 				d12 = P12.frm0.ILArrayTo1DSystemArray<double>(found_d123_2);
 				RadioButton checkedButton = panel4polarization.Controls.OfType<RadioButton>().FirstOrDefault(r => r.Checked);
 				richTextBox1.Text += "optimal layer's thicknesses: \n" +
@@ -328,16 +330,16 @@ namespace _1DPC4all
 				{
 					listBox4d3select.Items.Insert(i, d12[i + 2].ToString("0.##", CultureInfo.InvariantCulture));
 				}
-				// After an item is removed, the next item moves into slot i but is skipped, and
-				// d12[i + 2] no longer lines up with the shifted list.
-				for (int i = 0; i < listBox4d3select.Items.Count; i++)
+				// Backwards, so that item i still lines up with d12[i + 2] after a removal.
+				for (int i = listBox4d3select.Items.Count - 1; i >= 0; i--)
 				{
 					if (d12[i + 2] < 0)
 					{
 						listBox4d3select.Items.RemoveAt(i);
 					}
 				}
-				listBox4d3select.SetSelected(0, true);
+				if (listBox4d3select.Items.Count > 0) listBox4d3select.SetSelected(0, true);
+				else button2Next.Enabled = false; // no d₃ ≥ 0 for this n₃, so Step 2 would get no top-layer thickness
 			}
 		}
 
@@ -451,7 +453,7 @@ namespace _1DPC4all
 					ILArray<complex> d1_c = tocomplex(d1mesh);
 					ILArray<complex> d2_c = tocomplex(x);
 					ILArray<complex> tmp = tocomplex(0.0);
-					// The mesh of d1 values is passed as d1 and a scalar zero as d2, and tmp
+					// meshgrid writes the d2 mesh into x, so d1_c and d2_c are the d1 and d2 meshes; tmp
 					// receives Z_pc through the out argument; the plotted expression below relies
 					// on this pairing.
 					ILArray<complex> calculated_Z_pc = CalcZpc(ref CalcParams, d1_c, d2_c, false, tmp);   // 2. calculation
@@ -478,7 +480,8 @@ namespace _1DPC4all
 					tst[3] = d2lin[0];
 					tst[5] = d2lin[end];
 					var sysDbl = tst.ToSystem();   // extension from Extensions4FENVOVEL class
-					P12.frm0.ShowImageInNewForm(plotTitle, (d1lin, d2lin, Z_plot, (int[,])null), true, sysDbl, null, true);
+					// The map's X axis is d₂ (rows of Z_plot) and its Y axis d₁; the grids lose the same border as Z_plot.
+					P12.frm0.ShowImageInNewForm(plotTitle, (d2lin[r(1, end - 1)], d1lin[r(1, end - 1)], Z_plot, (int[,])null), true, sysDbl, null, true);
 				}
 				// Below the external index no top layer is needed, so the d3 entries stay zero;
 				// PrintOutputValues counts these zeros to hide the d3 list.
@@ -674,7 +677,7 @@ namespace _1DPC4all
 					wavelen = str2dbl(textBox4Lambda.Text),
 					mThickness = str2dbl(textBox4metalThickness.Text);
 				// ρ = ne(1 + 2(ne π dm / (2λ))²); for ne = 1.5, dm = 8 nm, λ = 739 nm this gives
-				// about 1.5013.
+				// about 1.5020.
 				console = currNe * (1 + 2 * Math.Pow(currNe * Math.PI * mThickness / (2 * wavelen), 2)); // (PHYS_STATUS_SOLID_G1) p.191
 				MessageBox.Show($" at the current λ = {textBox4Lambda.Text} nm, nₑ = {neStr[0]} and dₘ = {textBox4metalThickness.Text} nm \n" +
 					$"  ρ₁ ̷ ₂ = nₑ + 2nₑ³[(π dₘ)/(2λ)]² = {console.ToString("0.#####", CultureInfo.InvariantCulture)}",
@@ -992,7 +995,7 @@ namespace _1DPC4all
 				}
 				else
 				{
-					MessageBox.Show("Insert double from 1 to 20", "wrong format", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show("Insert double from 0 to 200", "wrong format", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					textBox4metalThickness.Text = "8";
 				}
 			}
@@ -1363,7 +1366,7 @@ namespace _1DPC4all
 					var values4change = senderGrid?.Rows?[rowIdx.Value]?.Cells?[0]?.Value; // check if the cell is empty (tag marks an empty Cell)
 					string[] currentRI = values4change?.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 					bool noLumLayer;
-					if (currentRI.Length > 2)
+					if (currentRI?.Length > 2)
 					{
 						MarkLumLayers(rowIdx, senderGrid);
 						// A second token of "+-", "--" or "++" marks a luminescent layer; such

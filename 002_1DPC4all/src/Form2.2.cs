@@ -77,16 +77,16 @@ namespace _1DPC4all
 				string[] _dnFinal = DGVcopy.Rows[i].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 				dnFinal[i, 1] = (_dnFinal.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_dnFinal[2].ToString().Remove(0, 2))));
 				// The second token is read as a polarisation marker only when isCalc4Lum is true.
-				// A grid row whose marker matches none of the three leaves no entry.
-				if (isCalc4Lum && _dnFinal[1] == "++")
+				// A grid row whose marker matches none of the three (or a bare "1.5") leaves no entry.
+				if (isCalc4Lum && _dnFinal.ElementAtOrDefault(1) == "++")
 				{
 					DicLumIndxPS.Add(i, "normTM_p"); 
 				}
-				else if (isCalc4Lum && _dnFinal[1] == "--")
+				else if (isCalc4Lum && _dnFinal.ElementAtOrDefault(1) == "--")
 				{
 					DicLumIndxPS.Add(i, "tanTE_s"); 
 				}
-				else if (isCalc4Lum && _dnFinal[1] == "+-")
+				else if (isCalc4Lum && _dnFinal.ElementAtOrDefault(1) == "+-")
 				{
 					DicLumIndxPS.Add(i, "both");
 				}
@@ -357,7 +357,7 @@ namespace _1DPC4all
 			// with "copy_". Slice grids read their data from listDGVfor2D at oldSliceN.
 			if ((copyOfCurrentDGV.Name.StartsWith("copy")) &&
 			  (e.ColumnIndex == 4) &&
-			  (e.RowIndex != -1) &&
+			  (e.RowIndex > 0) && (e.RowIndex < copyOfCurrentDGV.RowCount - 1) && // a layer between n₀ and nₑ, which have no cut-off
 			  (e.Button == MouseButtons.Left) && ModifierKeys == Keys.Alt)
 			{
 				ILArray<complex> dnFinal = ILMath.zeros<complex>(NL + 2, 2);

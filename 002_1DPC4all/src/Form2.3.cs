@@ -34,25 +34,25 @@ namespace _1DPC4all
                 str2[i] = (bool)copyOfDataGridView2n.Rows[listSelectedCells[i]].Cells[3].Value ? copyOfDataGridView2n.Rows[listSelectedCells[i]].Cells[2].Value.ToString() : copyOfDataGridView2n.Rows[listSelectedCells[i]].Cells[1].Value.ToString();
             }
             ILArray<double> ind = 0;
-            // Sorts the volume values ascending and writes the original positions into ind, so
-            // ind[0] is the layer with the smallest value; that layer becomes the host medium for
+            // Sorts the volume values descending and writes the original positions into ind, so
+            // ind[0] is the layer with the largest value; that layer becomes the host medium for
             // the mixing rule.
             ILArray<double> sortdF4 = sort(values, ind, 1, true);
             ILArray<complex> n_m_4in = re_n_m_4in[ind[0]];
             ILArray<double> sum = ILMath.sum(values, -1);
-            // f_4in is the share of everything except the host. For values 10, 30 and 60 the host
-            // is 10, sum is 100 and f_4in is 0.9, so the host share written to the file is 10.
+            // f_4in is the share of everything except the host. For values 60, 30 and 10 the host
+            // is 60, sum is 100 and f_4in is 0.4, so the host share written to the file is 60.
             ILArray<double> f_4in = (sum - sortdF4[0]) / sum;
-            // f1_4in leaves out both the host and the largest value, so it is the share of the
-            // middle layer; with 10, 30 and 60 it is 0.3, and f_4in - f1_4in = 0.6 belongs to the
-            // largest.
+            // f1_4in leaves out both the host and the smallest value, so it is the share of the
+            // middle layer; with 60, 30 and 10 it is 0.3, and f_4in - f1_4in = 0.1 belongs to the
+            // smallest.
             ILArray<double> f1_4in = (sum - sortdF4[0] - sortdF4[2]) / sum;
             // With only two selected layers, values[2] and re_n_m_4in[2] keep their defaults of 0
-            // and 1, so the empty slot sorts first and ind[0] points at it. The host then has
-            // index 1 and zero share, which Garn accepts.
+            // and 1, so the empty slot sorts last and ind[2] points at it with zero share, which
+            // Garn accepts.
             ILArray<complex> result = Garn(n_m_4in, f_4in, re_n_m_4in[ind[1]], f1_4in, re_n_m_4in[ind[2]]);// Garn_ch3(n_m_4in, f_4in, n1_4in, f1_4in, n2_4in
             // Only the first two selected layers carry a name in str2, so the two-layer case
-            // relies on ind[0] not landing on the empty slot.
+            // relies on the empty slot sorting last.
             var fName = Path.GetFileNameWithoutExtension(str2[(int)(double)ind[0]]) + "_" + Math.Round((double)((1 - f_4in) * 100))
                 + "__" + Path.GetFileNameWithoutExtension(str2[(int)(double)ind[1]]) + "_" + Math.Round((double)(f1_4in * 100));
             if (listSelectedCells.Count == 3)
@@ -67,7 +67,7 @@ namespace _1DPC4all
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 // save the 'gnt' to 'Resources / calcRI'
-                string filePath = AppDomain.CurrentDomain.BaseDirectory + @"Resources\calcRI\" + fName + ".gnt";
+                string filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "calcRI", fName + ".gnt");
                 {
                     // A false append flag means an existing recipe with the same name is
                     // overwritten without asking.
@@ -77,7 +77,7 @@ namespace _1DPC4all
                         outputFile.WriteLine("# Denial of responsibility: you use this data at your own risk! ");  // 2
                         outputFile.Write(outputFile.NewLine);  // 3  
                         // Each recipe line is a source name followed by its share in percent, in
-                        // the same order as the name: host, middle, largest.
+                        // the same order as the name: host, middle, smallest.
                         outputFile.Write(str2[(int)(double)ind[0]] + $"   {(double)((1 - f_4in) * 100)} \n");
                         outputFile.Write(str2[(int)(double)ind[1]] + $"   {(double)(f1_4in * 100)} \n");
                         if (listSelectedCells.Count == 3)
@@ -255,6 +255,8 @@ namespace _1DPC4all
                 // Determine whether the user selects a file from the dialog box.
                 string path = ofdProj.FileName;
                 DataGridView dgvTmp = copyOfDataGridView2n;
+                // Mono's cell indexer inserts the new cell instead of replacing the old one, which is then dropped.
+                void SetCell(int r, int c, DataGridViewCell cell) { dgvTmp.Rows[r].Cells[c] = cell; if (dgvTmp.Rows[r].Cells.Count > dgvTmp.ColumnCount) dgvTmp.Rows[r].Cells.RemoveAt(c + 1); }
                 dgvTmp.Rows.Clear();
                 using (BinaryReader reader = new BinaryReader(File.Open(path, FileMode.Open)))
                 {
@@ -278,12 +280,12 @@ namespace _1DPC4all
                                     str1 = val;// remember
                                     DataGridViewComboBoxCell gridComboBox = new DataGridViewComboBoxCell();
                                     gridComboBox.DataSource = P12.frm1.entryNamesRIzip;
-                                    dgvTmp.Rows[j].Cells[i] = gridComboBox;
+                                    SetCell(j, i, gridComboBox);
                                     dgvTmp.Rows[j].Cells[i].ValueType = typeof(String);
                                     // continue populating if one more type of comboboxes is specified in other columns
                                     DataGridViewComboBoxCell gridComboBox2 = new DataGridViewComboBoxCell();
                                     gridComboBox2.DataSource = P12.frm1.entryNamesDispFormula;
-                                    dgvTmp.Rows[j].Cells[(i + 1)] = gridComboBox2;
+                                    SetCell(j, i + 1, gridComboBox2);
                                     dgvTmp.Rows[j].Cells[(i + 1)].ValueType = typeof(String);
                                     // add 'null' and disable editing
                                     dgvTmp.Rows[j].Cells[(i + 1)].Value = null; // disable selection
@@ -295,7 +297,7 @@ namespace _1DPC4all
                                     str2 = val;
                                     DataGridViewComboBoxCell gridComboBox3 = new DataGridViewComboBoxCell();
                                     gridComboBox3.DataSource = P12.frm1.entryNamesRIzip;
-                                    dgvTmp.Rows[j].Cells[(i - 1)] = gridComboBox3;
+                                    SetCell(j, i - 1, gridComboBox3);
                                     dgvTmp.Rows[j].Cells[(i - 1)].ValueType = typeof(String);
                                     dgvTmp.Rows[j].Cells[(i - 1)].Value = null; // disable selection
                                     (dgvTmp.Rows[j].Cells[(i - 1)] as DataGridViewComboBoxCell).DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
@@ -303,7 +305,7 @@ namespace _1DPC4all
                                     // continue populating if one more type of comboboxes is specified in other columns
                                     DataGridViewComboBoxCell gridComboBox4 = new DataGridViewComboBoxCell();
                                     gridComboBox4.DataSource = P12.frm1.entryNamesDispFormula;
-                                    dgvTmp.Rows[j].Cells[i] = gridComboBox4;
+                                    SetCell(j, i, gridComboBox4);
                                     dgvTmp.Rows[j].Cells[i].ValueType = typeof(String);
 
                                 }
@@ -351,7 +353,7 @@ namespace _1DPC4all
             Bitmap memoryImage = new Bitmap(copyOfDataGridView2n.Size.Width + 10, copyOfDataGridView2n.Size.Height + 10);
             // The bitmap is 10 pixels larger in each direction than the grid, which leaves room
             // for the 10-pixel offset at which it is drawn.
-            copyOfDataGridView2n.DrawToBitmap(memoryImage, copyOfDataGridView2n.Bounds);
+            copyOfDataGridView2n.DrawToBitmap(memoryImage, new Rectangle(0, 0, copyOfDataGridView2n.Width, copyOfDataGridView2n.Height));
             //cast it to Image and clear the graphic object of the e object
             e.Graphics.DrawImage(memoryImage, 10, 10);
         }

@@ -282,7 +282,7 @@ namespace _1DPC4all
                 // editable with a width of 2, and the new last column takes "∞".
                 for (int i = 0; i < (newNS - totalSliceN); i++)
                 {
-                    SliceDiffDGV4width.Columns.Add("slice" + (totalSliceN + i).ToString(), "Slice" + (totalSliceN + i).ToString());
+                    SliceDiffDGV4width.Columns.Add("slice" + (totalSliceN + i + 1).ToString(), "Slice" + (totalSliceN + i + 1).ToString()); // one-based, like its radio button
                     SliceDiffDGV4width.Rows[0].Cells[totalSliceN + i].ReadOnly = false;
                     AddRadioButtonAndDGV(totalSliceN + i);
                     SliceDiffDGV4width.Rows[0].Cells[SliceDiffDGV4width.Rows[0].Cells.Count - 2].Value = 2;
@@ -440,7 +440,9 @@ namespace _1DPC4all
                 {
                     foreach (DataGridViewColumn dgvc in dgv_org.Columns)
                     {
-                        dgv_copy.Columns.Add(dgvc.Clone() as DataGridViewColumn);
+                        var column = dgvc.Clone() as DataGridViewColumn;
+                        column.HeaderCell = (DataGridViewColumnHeaderCell)dgvc.HeaderCell.Clone(); // Mono's Clone shares the header cell (text and colour)
+                        dgv_copy.Columns.Add(column);
                     }
                 }
                 DataGridViewRow row = new DataGridViewRow();

@@ -628,6 +628,7 @@ namespace _1DPC4all
             MinimizeBox = false;
             Name = "Form2";
             Load += Form2_Load;
+            KeyDown += Form2_KeyDown;
             ((System.ComponentModel.ISupportInitialize)copyOfDataGridView2n).EndInit();
             panel4NL.ResumeLayout(false);
             panel4NL.PerformLayout();

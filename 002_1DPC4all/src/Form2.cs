@@ -119,7 +119,7 @@ namespace _1DPC4all
             ToolTip ToolTipF2 = new ToolTip { AutoPopDelay = 25000 };
             ToolTipF2.SetToolTip(button4E2xу, @"[click with 'Alt'] for an alternative ColorMap for I(y,x)");
             ToolTipF2.SetToolTip(button2DCalc, "Cutoff-inclusive generalized Effective Index Method (gEIM) for waveguide design");
-            ToolTipF2.SetToolTip(button4Print, "[click with 'Alt'] - another view of Print");
+            ToolTipF2.SetToolTip(button4Print, "[click with 'Ctrl'] - another view of Print");
             ToolTipF2.SetToolTip(button2Step3, "[click with 'Alt'] for 'Dispersion' or '(ρ)' to calculate ∫ of luminescence from layers marked by: \n" +
                 "[nᵣ +- i×nᵢ] (↗) if both polarizations are emitted from the layer;\n" +
                 "[nᵣ ++ i×nᵢ] (↑ ͢ ) if normal, p-polarization (TM) is emitted from the layer;\n" +
@@ -262,9 +262,13 @@ namespace _1DPC4all
             // adds it once more to the freshly cloned rows.
             if (checkBox4loss.Checked)
             {
+                // The slice tables are not rebuilt here and already carry the loss, so they are
+                // left out of these toggles.
+                var slices4loss = listDGVfor2D; listDGVfor2D = new();
                 checkBox4loss.Checked = false;//to call checkBox4loss_CheckedChanged as for unchecked
                 checkBox4loss.Checked = true;//to call checkBox4loss_CheckedChanged as for checked
                 checkBox4loss_CheckedChanged(null, null);//plusPartOfImaginaryN manner has to be repeated
+                listDGVfor2D = slices4loss;
             }
             else
             {
@@ -558,12 +562,12 @@ namespace _1DPC4all
 
                 // A cell with fewer than three tokens holds a bare real index, so the imaginary
                 // part is just ±Im_n; otherwise the third token minus its first two characters is
-                // read as the existing imaginary part and ±Im_n is added to it. Example: "1.5 +
-                // i×0.01" with Im_n 0.002 checked gives "1.5 + i×0.012", unchecked gives "1.5 +
-                // i×0.008".
+                // read as the existing imaginary part and ±Im_n is added to it; the second token
+                // (the luminescence mark "+-", "--" or "++") is kept. Example: "1.5 + i×0.01" with
+                // Im_n 0.002 checked gives "1.5 + i×0.012", unchecked gives "1.5 + i×0.008".
                 string iniPiecewise = wordsOFinitPiecewise.Length < 3
                                       ? $"{wordsOFinitPiecewise[0].ToString()} + i×{(plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}"
-                                     : $"{wordsOFinitPiecewise[0].ToString()} + i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].ToString().Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
+                                     : $"{wordsOFinitPiecewise[0].ToString()} {wordsOFinitPiecewise[1]} i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].ToString().Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
                 copyOfDataGridView2n.Rows[i].Cells[0].Value = iniPiecewise;
             }
 
@@ -579,7 +583,7 @@ namespace _1DPC4all
 
                         string iniPiecewise = wordsOFinitPiecewise.Length < 3
                                               ? $"{wordsOFinitPiecewise[0].ToString()} + i×{(plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}"
-                                             : $"{wordsOFinitPiecewise[0].ToString()} + i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].ToString().Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
+                                             : $"{wordsOFinitPiecewise[0].ToString()} {wordsOFinitPiecewise[1]} i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].ToString().Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
                         listDGVfor2D[j].Rows[i].Cells[0].Value = iniPiecewise;
                     }
                 }

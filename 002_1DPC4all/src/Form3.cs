@@ -95,7 +95,7 @@ namespace _1DPC4all
                     catch (Exception) { }
 
                     var annDoubles = isYreversed ? "log(T)(at z=0)" : "T(y,x)";
-                    var label4annDoubles = annDoubles + " = " + zz8click.ToString("0.##", CultureInfo.InvariantCulture) + " for " + $"\n[{currArea.AxisX.Title} = {xx8click.ToString("0.####", CultureInfo.InvariantCulture)};" + $"\n{currArea.AxisY.Title} = {yy8click.ToString("0.##", CultureInfo.InvariantCulture)}]";
+                    var label4annDoubles = annDoubles + " = " + zz8click.ToString("G4", CultureInfo.InvariantCulture) + " for " + $"\n[{currArea.AxisX.Title} = {xx8click.ToString("0.####", CultureInfo.InvariantCulture)};" + $"\n{currArea.AxisY.Title} = {yy8click.ToString("0.##", CultureInfo.InvariantCulture)}]";
                     var myCallout = new CalloutAnnotation();
                     sendingChart.Series[0].Points.Add(new DataPoint(xx8click, yy8click)); // add  a new point
                     myCallout.AnchorDataPoint = sendingChart.Series[0].Points.Last(); // set last clicked point for annotation text
@@ -385,10 +385,10 @@ namespace _1DPC4all
             // - 4Δ²/w²)... the width follows as w = sqrt(8·Max·dx²/|d²y|).
             dy = diff(y4HalfWidthDPs, 2);
             ILArray<double> dx = sendingChartDPs[(int)(indOfMax + indofminX + 1)].XValue - sendingChartDPs[(int)(indOfMax + indofminX)].XValue;
-            // The index is clamped to 2 because the second-difference array is 2 shorter and is
-            // read at indOfMax-2.
-            if ((indOfMax - 2) < 0) indOfMax = 2;
-            var widthHalfMax_nm = frm0.ILArrayTo1DSystemArray<double>(sqrt(abs(-8 * Max * dx * dx / dy[indOfMax - 2])))[0];
+            // dy[k] is centred on sample k+1, so the peak's curvature is dy[indOfMax-1]; a maximum on
+            // the selection's edge takes the nearest centred value.
+            indOfMax = Math.Max(1, Math.Min((int)indOfMax, dy.Length));
+            var widthHalfMax_nm = frm0.ILArrayTo1DSystemArray<double>(sqrt(abs(-8 * Max * dx * dx / dy[indOfMax - 1])))[0];
             // The loss length is λ/(2π·Δρ). For example, λ=600 and Δρ=0.001 give about 95493,
             // which is divided by 1000 below for display in μm.
             var thickLossLength_um = frm1.str2dbl(frm1.textBox4Lambda.Text) / (2 * Math.PI * widthHalfMax_nm);
@@ -888,10 +888,10 @@ namespace _1DPC4all
                 ILArray<double> lambdaNowMatrix = ILMath.repmat(lambda0ILArray, new int[2] { 1, cntEnd });
 
                 // The index of the last grid wavelength at or below the current λ.
-                ind = ILMath.sum(ILMath.toint32(lambdaINLS4disMatrix >= lambdaNowMatrix)) - 1;
+                ind = ILMath.sum(ILMath.toint32(lambdaINLS4disMatrix <= lambdaNowMatrix)) - 1;
 
-                // Keeps the index valid when the current λ equals the first grid value.
-                ind[ind == cnt4init - 1] = cnt4init - 2; // for cases when Lambda0 == lambdaINLS4disp4in[0]
+                // Keeps the index valid when the current λ lies below the grid.
+                ind[ind < 0] = 0; // for cases when Lambda0 < lambdaINLS4disp4in[0]
             }
 
             for (int i = 0; i < frm2.NL + 2; i++) // starts from 0 ends in (NL + 1)
@@ -1162,7 +1162,7 @@ namespace _1DPC4all
                     else
                     {
                         eNorm[indx + cntZ] = 0 * imUnit;
-                        hTan[indx + cntZ] = (forward - backward) * n4[cntLayer, rho_lambdaIndex] * Sinth1[cntLayer];
+                        hTan[indx + cntZ] = (forward - backward) * n4[cntLayer, rho_lambdaIndex] * Costh1[cntLayer];
                     }
                     // Positions are cumulative from the back. Each layer's samples start at the
                     // edge of the previously filled layer. layerEdges[llllst] stays 0 as the
@@ -1281,9 +1281,8 @@ namespace _1DPC4all
             save1.Filter = "PNG Files (*.png) |*.png";
             if (save1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                // This uses this form's own splitContainer even when the button belongs to an
-                // undocked form.
-                if (splitContainer.Visible)
+                // The charts of the form whose button was clicked, or the map that Step 3 shows instead.
+                if (splitContainerFrm3.Visible)
                 {
                     var chart4img = splitContainerFrm3.Panel1.Controls[splitContainerFrm3.Panel1.Controls.IndexOfKey("chart4images1D")] as Chart;
                     chart4img.SaveImage(save1.FileName, System.Windows.Forms.DataVisualization.Charting.ChartImageFormat.Png);

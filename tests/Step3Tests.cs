@@ -1,0 +1,346 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using System.Windows.Forms.DataVisualization.Charting;
+using _1DPC4all;
+using ILNumerics;
+using Xunit;
+
+// Step 3 jobs, used through Form3's charts, buttons and handlers on the started program.
+public class Step3Tests
+{
+    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+    static Form3 F3 => P12.frm3;
+    static Form2 F2 => P12.frm2;
+    static SplitContainer Split(Form f) => (SplitContainer)f.Controls["splitContainer"];
+    static Chart Top(Form f) => (Chart)Split(f).Panel1.Controls["chart4images1D"];
+    static Chart Bottom(Form f) => (Chart)Split(f).Panel2.Controls["chart4images1D"];
+    static double[] Xs(Chart c) => c.Series[0].Points.Select(p => p.XValue).ToArray();
+    static double[] Ys(Chart c) => c.Series[0].Points.Select(p => p.YValues[0]).ToArray();
+    static ILArray<complex> Indices(Chart c) => ((ValueTuple<ILArray<complex>, ILArray<complex>, ILArray<double>, ILArray<complex>, ILArray<complex>, bool>)c.Tag).Item5;
+    static double N(int row) => double.Parse(F2.copyOfDataGridView2n.Rows[row].Cells[0].Value.ToString().Split(' ')[0], CultureInfo.InvariantCulture);
+    static string Shown(Chart c) => c.Annotations.OfType<TextAnnotation>().Single().Text;
+    static double Number(string text, string name) => double.Parse(text.Split('\n').Single(l => l.StartsWith(name + " = ")).Split(' ')[2], CultureInfo.InvariantCulture);
+    static object Raise(object control, string onEvent, object args) => control.GetType().GetMethod(onEvent, Any).Invoke(control, new[] { args });
+    static void Mouse(Chart c, string onEvent, Point p, MouseButtons b = MouseButtons.Left) => Raise(c, onEvent, new MouseEventArgs(b, 1, p.X, p.Y, 0));
+    static void Click(Control c) => Raise(c, "OnClick", EventArgs.Empty); // as a mouse click, which Mono's Checked setter is not
+    static Form Opened(string title) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Text.StartsWith(title));
+    static string savedAs; // the name a save dialog gets
+
+    // Mono reads Control.ModifierKeys from its X11 key table; a test holds Shift/Ctrl/Alt by setting it.
+    static void Hold(Keys keys)
+    {
+        object driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", Any).GetValue(null);
+        object keyboard = driver.GetType().GetField("Keyboard", Any).GetValue(driver);
+        var table = (byte[])keyboard.GetType().GetField("key_state_table", Any).GetValue(keyboard);
+        table[(int)Keys.ShiftKey] = (byte)((keys & Keys.Shift) != 0 ? 0x80 : 0);
+        table[(int)Keys.ControlKey] = (byte)((keys & Keys.Control) != 0 ? 0x80 : 0);
+        table[(int)Keys.Menu] = (byte)((keys & Keys.Alt) != 0 ? 0x80 : 0);
+    }
+
+    // The pixel of a point, from the chart's own pixel-to-value mapping.
+    static Point PixelOf(Chart c, double x, double y)
+    {
+        Axis ax = c.ChartAreas[0].AxisX, ay = c.ChartAreas[0].AxisY;
+        double x0 = ax.PixelPositionToValue(0), y0 = ay.PixelPositionToValue(0);
+        return new Point((int)Math.Round(100 * (x - x0) / (ax.PixelPositionToValue(100) - x0)), (int)Math.Round(100 * (y - y0) / (ay.PixelPositionToValue(100) - y0)));
+    }
+
+    static Point PixelOf(Chart c, int i) => PixelOf(c, c.Series[0].Points[i].XValue, c.Series[0].Points[i].YValues[0]);
+
+    // Runs a test on the started program. Message boxes are answered OK and recorded ("caption: text"),
+    // a save dialog gets the name savedAs, other dialogs (the number of layers) are accepted and recorded.
+    static void Run(Action<List<string>> test)
+    {
+        AppStartTests.RunOnSta(() =>
+        {
+            var seen = new List<string>();
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                    if (f.GetType().Name == "MessageBoxForm" && f.Text != "Hints")
+                    {
+                        seen.Add(f.Text + ": " + f.GetType().GetField("msgbox_text", Any).GetValue(f));
+                        f.DialogResult = DialogResult.OK;
+                    }
+                    else if (f.GetType().Name == "DialogForm" && f.GetType().GetField("owner", Any)?.GetValue(f) is FileDialog dialog)
+                    {
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = savedAs;
+                        ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
+                    }
+                    else if (f.Modal && f.AcceptButton != null) { seen.Add(f.Text); f.AcceptButton.PerformClick(); }
+            };
+            timer.Start();
+            try { AppStartTests.StartApp(); test(seen); }
+            finally { Hold(Keys.None); timer.Dispose(); foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose(); }
+        });
+    }
+
+    // Step 1 at λ = 739 nm, ρ = 1.2 (TIR against air): quarter-wave d₁, d₂ and d₃, then "To Step 2".
+    static void ToStep2()
+    {
+        P12.frm1.textBox4Rho.Text = "1.2";
+        ((CheckBox)P12.frm1.Controls.Find("checkBox4lmbd4", true)[0]).Checked = true;
+        ((Button)P12.frm1.Controls.Find("button2Next", true)[0]).PerformClick();
+    }
+
+    static void ToStep3() { F2.button2Step3.PerformClick(); Application.DoEvents(); } // shown, so the charts have their size
+
+    // T is |E|² at the exit, so below nₑ the power R + T·nₑcosθₑ/(n₀cosθ₀) of a lossless stack is 1;
+    // above nₑ all is reflected.
+    [Fact]
+    public void Job1_ScansConserveEnergyAndTakeEachLayersIndexFromItsSource()
+    {
+        Run(boxes =>
+        {
+            ToStep2();
+            F2.checkBox4loss.Checked = false;
+            F2.textBox4RhoMin.Text = "0";
+            ToStep3();
+            Assert.Equal(("R(ρ) and T(ρ)", "R", "T"), (F3.Text, Top(F3).ChartAreas[0].AxisY.Title, Bottom(F3).ChartAreas[0].AxisY.Title));
+            double[] rho = Xs(Top(F3)), r = Ys(Top(F3)), t = Ys(Bottom(F3));
+            double n0 = N(0), ne = N(F2.NL + 1);
+            for (int i = 0; rho[i] < ne; i += 50)
+                Assert.Equal(1, r[i] + t[i] * Math.Sqrt(ne * ne - rho[i] * rho[i]) / Math.Sqrt(n0 * n0 - rho[i] * rho[i]), 3);
+            F2.radioButton2Lambda.Checked = true;
+            ToStep3();
+            Assert.Equal(("R(λ) and T(λ)", "λ, nm"), (F3.Text, Top(F3).ChartAreas[0].AxisX.Title));
+            Assert.All(Ys(Top(F3)), x => Assert.Equal(1, x, 9)); // ρ = 1.2 > nₑ
+            var grid = F2.copyOfDataGridView2n;
+            grid.Rows[2].Cells[3].Value = true; grid.Rows[2].Cells[2].Value = "Au.drd";
+            grid.Rows[3].Cells[3].Value = true; grid.Rows[3].Cells[2].Value = "TiO2_70__air_30.gnt";
+            ToStep3();
+            // n(λ) of each layer (BK7 and air formulas, Drude, Maxwell-Garnett, .nk tables) meets Step 2's value at λ₀
+            int at = Array.FindLastIndex(Xs(Top(F3)), l => l <= 739);
+            for (int i = 0; i < F2.NL + 2; i++) Assert.Equal(N(i), Indices(Top(F3))[i, at].GetArrayForRead()[0].real, 3);
+            F2.radioButton2Rho.Checked = true;
+            Click(F2.checkBox2D); // a slice: the mode search plots T(ρ) and the peaks it found
+            ToStep3();
+            Assert.NotNull(Opened("peakIndices.Count="));
+        });
+    }
+
+    // A typed index (Step 2) shifts its layer's n(λ) to pass through the typed value at the grid point at or
+    // below λ₀ = 739 nm (it was the mirrored point, 861 nm on 400–1200; at the grid's start the index was −1).
+    [Theory]
+    [InlineData("400")]
+    [InlineData("739")]
+    public void TypedIndexIsMetAtLambda0(string lambdaMin)
+    {
+        Run(boxes =>
+        {
+            ToStep2();
+            F2.copyOfDataGridView2n.Rows[1].Cells[0].Value = "2.6 + i×0.0001";
+            P12.frm1.dataGridViewAny_CellEndEdit(F2.copyOfDataGridView2n, new DataGridViewCellEventArgs(0, 1));
+            F2.textBox4LambdaMin.Text = lambdaMin;
+            F2.textBox4LambdaMax.Text = "1200";
+            F2.radioButton2Lambda.Checked = true;
+            ToStep3();
+            int at = Array.FindLastIndex(Xs(Top(F3)), l => l <= 739);
+            Assert.Equal(2.6, Indices(Top(F3))[1, at].GetArrayForRead()[0].real, 9);
+        });
+    }
+
+    [Fact]
+    public void Job2_CtrlClickRightClickShiftClickAndAltClickOnACurve()
+    {
+        Run(boxes =>
+        {
+            ToStep2();
+            ToStep3();
+            Chart t = Bottom(F3);
+            Point p = PixelOf(t, Array.IndexOf(Ys(t), Ys(t).Max())); // the surface mode's peak
+            Mouse(t, "OnMouseMove", p, MouseButtons.None); // the tooltip takes the point under the mouse
+            Hold(Keys.Control);
+            Mouse(t, "OnMouseClick", p);
+            DataPoint point = t.Series[0].Points[F3.lastTipedPointIndex];
+            Assert.InRange(F3.lastTipedPointIndex, 5550, 5560);
+            Assert.Equal($"T = {point.YValues[0].ToString("0.##", CultureInfo.InvariantCulture)}\nρ = {point.XValue.ToString("0.######", CultureInfo.InvariantCulture)}", Shown(t));
+            Hold(Keys.None);
+            Mouse(t, "OnMouseClick", p, MouseButtons.Right);
+            Assert.Empty(t.Annotations);
+            Hold(Keys.Shift);
+            Mouse(Top(F3), "OnMouseClick", p);
+            Assert.Empty(F3.splitContainer.Panel1.Controls);
+            Assert.NotNull(Opened("Copy of R(ρ)"));
+            Hold(Keys.Alt);
+            foreach (bool pPol in new[] { false, true })
+            {
+                P12.frm1.radio4p_pol.Checked = pPol;
+                ToStep3();
+                p = PixelOf(Bottom(F3), 5555);
+                Mouse(Bottom(F3), "OnMouseMove", p, MouseButtons.None);
+                Mouse(Bottom(F3), "OnMouseClick", p); // asks for the number of layers: all 12
+            }
+            Assert.Equal(2, boxes.Count(b => b.StartsWith("To plot field spatial distribution")));
+            var windows = Application.OpenForms.OfType<FormAuxImages>().ToArray();
+            Assert.Equal(5, windows.Length); // s: Hₜₐₙ and |E|², E components; p: also the Poynting vector
+            foreach (var w in windows)
+                foreach (Chart c in new[] { Top(w), Bottom(w) })
+                {
+                    Assert.Equal(12, c.Annotations.OfType<VerticalLineAnnotation>().Count()); // the layer edges
+                    string y = c.ChartAreas[0].AxisY.Title;
+                    if (y.StartsWith("|Eₙₒᵣₘ") || y.StartsWith("|Eₜₒₜₐₗ") || y.StartsWith("Sₜₐₙ")) continue;
+                    // Eₜₐₙ, Hₜₐₙ and Sₙₒᵣₘ are continuous: the two samples at a layer edge agree
+                    double[] x = Xs(c), v = Ys(c);
+                    for (int i = 1; i < x.Length; i++) if (x[i] == x[i - 1]) Assert.Equal(v[i - 1], v[i], 6);
+                }
+        });
+    }
+
+    // The T(ρ) peak of the surface mode at ρ = 1.19996 is 2.52·10⁻⁴ wide at half maximum (from a 1.199–1.201 scan).
+    [Fact]
+    public void Job3_CtrlDragOverThePeakShowsItsWidthAndLength()
+    {
+        Run(boxes =>
+        {
+            ToStep2();
+            ToStep3();
+            Chart t = Bottom(F3);
+            Hold(Keys.Control);
+            Mouse(t, "OnMouseDown", PixelOf(t, 1.197, 100));
+            Mouse(t, "OnMouseMove", PixelOf(t, 1.203, 100));
+            Mouse(t, "OnMouseUp", PixelOf(t, 1.203, 100));
+            string shown = Shown(t);
+            Assert.Equal(1.2, Number(shown, "ρ"), 3);
+            double width = Number(shown, "Δρ");
+            Assert.InRange(width, 2.3e-4, 2.9e-4);
+            Assert.Equal(739 / (2 * Math.PI * width) / 1000, Number(shown, "Lₛₘ"), 0); // μm, from the rounded Δρ
+        });
+    }
+
+    // Ctrl+click in a cell of the log10 T(ρ,λ) map shows the cell's value.
+    [Fact]
+    public void Job4_CtrlClickOnTheMapShowsTheCellsValue()
+    {
+        Run(boxes =>
+        {
+            ToStep2();
+            F2.radioButton4Disp.Checked = true;
+            ToStep3();
+            var map = (Chart)F3.Controls["chart4DispImg"];
+            var (rho, lambda, z, _) = ((double[], double[], double[,], int[,]))F3.Tag;
+            int i = 150, j = 60;
+            Hold(Keys.Control);
+            Mouse(map, "OnMouseClick", PixelOf(map, (rho[i] + rho[i + 1]) / 2, (lambda[j] + lambda[j + 1]) / 2));
+            Assert.StartsWith($"log(T)(at z=0) = {z[i, j].ToString("G4", CultureInfo.InvariantCulture)} for", Shown(map));
+        });
+    }
+
+    // Names and sizes of the arrays in a MAT-file (level 5, uncompressed, as ILMatFile writes it).
+    static Dictionary<string, string> MatArrays(string file)
+    {
+        var arrays = new Dictionary<string, string>();
+        using (var r = new BinaryReader(File.OpenRead(file)))
+            for (r.BaseStream.Position = 128; r.BaseStream.Position < r.BaseStream.Length;)
+            {
+                Assert.Equal(14, r.ReadInt32()); // miMATRIX
+                long end = r.ReadInt32() + r.BaseStream.Position;
+                r.ReadBytes(20); // array flags, dimensions tag
+                int[] dims = Enumerable.Range(0, r.ReadInt32() / 4).Select(k => r.ReadInt32()).ToArray();
+                if (dims.Length % 2 == 1) r.ReadInt32();
+                r.ReadInt32();
+                arrays[Encoding.UTF8.GetString(r.ReadBytes(r.ReadInt32()))] = string.Join("x", dims);
+                r.BaseStream.Position = end;
+            }
+        return arrays;
+    }
+
+    // Checks one saved 1D chart: its .mat, the zipped .xml table and the MATLAB commands.
+    static void AssertSaved(string mat, string x, string y, int count)
+    {
+        Assert.Equal(new Dictionary<string, string> { [y] = "1x" + count, [x] = "1x" + count }, MatArrays(mat));
+        string name = Path.ChangeExtension(mat, null);
+        Assert.Equal(new[] { $"load(\"{F2.pathName4Dir}\\{Path.GetFileName(mat)}\");", $"figure; plot({x}, {y})" }, File.ReadAllLines(name + "_commandsForMatLab.txt"));
+        using (var zip = new ZipArchive(File.OpenRead(name + ".zip")))
+        {
+            var rows = System.Xml.Linq.XDocument.Load(zip.Entries.Single(e => e.Name == Path.GetFileName(name) + ".xml").Open()).Root.Elements().ToArray();
+            Assert.Equal(count, rows.Length);
+            Assert.Equal(new[] { x, y }, rows[0].Elements().Select(e => e.Name.LocalName));
+        }
+    }
+
+    // PNG, .mat, zipped .xml and MATLAB commands of Step 3's charts, its map and a field window, in savedResults/<date>.
+    [Fact]
+    public void Job5_SavesChartsMapAndDataFromStep3AndAFieldWindow()
+    {
+        Run(boxes =>
+        {
+            ToStep2();
+            ToStep3();
+            string dir = Path.GetFullPath(F2.pathName4Dir), tag = Guid.NewGuid().ToString("N"); // other runs may save there too
+            bool existed = Directory.Exists(dir);
+            string[] before = existed ? Directory.GetFiles(dir) : new string[0];
+            string[] Added(string pattern) => Directory.GetFiles(dir, pattern).Except(before).Select(Path.GetFileName).OrderBy(f => f).ToArray();
+            try
+            {
+                savedAs = tag + ".png";
+                F3.button4PNG2.PerformClick();
+                Assert.Equal(new[] { tag + ".png", tag + "_T2.png" }, Added(tag + "*"));
+                using (var png = new Bitmap(Path.Combine(dir, tag + "_T2.png"))) Assert.Equal(Bottom(F3).ClientSize, png.Size);
+                F3.buttonSaveMat2.PerformClick();
+                string[] mats = Added("?_rho_*.mat");
+                Assert.Equal(new[] { "R_rho", "T_rho" }, mats.Select(m => m.Substring(0, m.IndexOf("_739nm_"))));
+                AssertSaved(Path.Combine(dir, mats[1]), "rho", "T", 10000);
+                Assert.Empty(Added("*.xml")); // only zipped
+
+                Point p = PixelOf(Bottom(F3), 5555);
+                Mouse(Bottom(F3), "OnMouseMove", p, MouseButtons.None);
+                Hold(Keys.Alt);
+                Mouse(Bottom(F3), "OnMouseClick", p); // the field windows
+                Hold(Keys.None);
+                F2.radioButton4Disp.Checked = true;
+                ToStep3(); // Step 3 now shows the map
+                savedAs = tag + "map.png";
+                F3.button4PNG2.PerformClick();
+                Assert.Equal(new[] { tag + "map.png" }, Added(tag + "map*"));
+                F3.buttonSaveMat2.PerformClick();
+                string map = Added("T_rho_lambda_*.mat").Single();
+                Assert.Equal(new Dictionary<string, string> { ["rho"] = "1x200", ["lambda"] = "1x200", ["T"] = "200x200" }, MatArrays(Path.Combine(dir, map)));
+                Assert.Contains("contourf(rho, lambda, logT.', cm)", File.ReadAllText(Path.Combine(dir, Path.ChangeExtension(map, null) + "_commandsForMatLab.txt")));
+
+                var fields = (FormAuxImages)Opened("Spatial distribution of the optical E-field components");
+                Button Button(string text) => fields.Controls.OfType<Button>().Single(b => b.Text.Contains(text));
+                savedAs = tag + "fields.png"; // its own charts, not Step 3's map
+                Button("png").PerformClick();
+                Assert.Equal(new[] { tag + "fields.png", tag + "fields_T2.png" }, Added(tag + "fields*"));
+                Button("mat").PerformClick();
+                string[] fieldMats = Added("E_*.mat");
+                Assert.Equal(new[] { "E_norm_x_nm", "E_tan_x_nm" }, fieldMats.Select(m => m.Substring(0, m.IndexOf("_739nm_"))));
+                AssertSaved(Path.Combine(dir, fieldMats[1]), "x_nm", "E_tan", Bottom(fields).Series[0].Points.Count);
+                Assert.Equal("saved as\n.mat & .xml", fields.Controls["label1"].Text);
+            }
+            finally
+            {
+                foreach (string f in Added("*").Where(f => new[] { tag, "R_rho_", "T_rho_", "E_" }.Any(f.StartsWith))) File.Delete(Path.Combine(dir, f));
+                if (!existed && !Directory.EnumerateFileSystemEntries(dir).Any()) Directory.Delete(dir);
+            }
+        });
+    }
+
+    // The title shows the version (Form3_Load); Form0's F1-help box, while Step 3 is the active step, shows the hints.
+    [Fact]
+    public void Job6_TitleShowsTheVersionAndF1HelpTheHints()
+    {
+        Run(boxes =>
+        {
+            Assert.Equal($"www.photonic-solver.example (version {typeof(Form3).Assembly.GetName().Version})", F3.Text);
+            P12.frm0.step3ToolStripMenuItem_Click(null, null);
+            var help = (ToolStripTextBox)((MenuStrip)P12.frm0.Controls["menuStrip1"]).Items["toolStripTextBox1"];
+            Click(help.TextBox);
+            Form hints = null;
+            for (int i = 0; i < 100 && hints == null; i++) { Thread.Sleep(50); hints = Opened("Hints"); }
+            Assert.StartsWith("[Shift+leftMouseClick] inside Plot", (string)hints.GetType().GetField("msgbox_text", Any).GetValue(hints));
+            hints.Invoke(new Action(() => hints.DialogResult = DialogResult.OK)); // it runs on its own thread
+        });
+    }
+}
