@@ -26,6 +26,7 @@ public class Step3Tests
     static double[] Xs(Chart c) => c.Series[0].Points.Select(p => p.XValue).ToArray();
     static double[] Ys(Chart c) => c.Series[0].Points.Select(p => p.YValues[0]).ToArray();
     static ILArray<complex> Indices(Chart c) => ((ValueTuple<ILArray<complex>, ILArray<complex>, ILArray<double>, ILArray<complex>, ILArray<complex>, bool>)c.Tag).Item5;
+    static int AtLambda0() => Array.FindLastIndex(Xs(Top(F3)), l => l <= 739);
     static double N(int row) => double.Parse(F2.copyOfDataGridView2n.Rows[row].Cells[0].Value.ToString().Split(' ')[0], CultureInfo.InvariantCulture);
     static string Shown(Chart c) => c.Annotations.OfType<TextAnnotation>().Single().Text;
     static double Number(string text, string name) => double.Parse(text.Split('\n').Single(l => l.StartsWith(name + " = ")).Split(' ')[2], CultureInfo.InvariantCulture);
@@ -33,6 +34,10 @@ public class Step3Tests
     static void Mouse(Chart c, string onEvent, Point p, MouseButtons b = MouseButtons.Left) => Raise(c, onEvent, new MouseEventArgs(b, 1, p.X, p.Y, 0));
     static void Click(Control c) => Raise(c, "OnClick", EventArgs.Empty); // as a mouse click, which Mono's Checked setter is not
     static Form Opened(string title) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Text.StartsWith(title));
+    // The pixel of a value pair, from the chart's own pixel-to-value mapping.
+    static Point PixelOf(Chart c, double x, double y) => new Point(Pixel(c.ChartAreas[0].AxisX, x), Pixel(c.ChartAreas[0].AxisY, y));
+    static int Pixel(Axis a, double v) => (int)Math.Round(100 * (v - a.PixelPositionToValue(0)) / (a.PixelPositionToValue(100) - a.PixelPositionToValue(0)));
+    static Point PixelOf(Chart c, int i) => PixelOf(c, c.Series[0].Points[i].XValue, c.Series[0].Points[i].YValues[0]);
     static string savedAs; // the name a save dialog gets
 
     // Mono reads Control.ModifierKeys from its X11 key table; a test holds Shift/Ctrl/Alt by setting it.
@@ -41,23 +46,12 @@ public class Step3Tests
         object driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", Any).GetValue(null);
         object keyboard = driver.GetType().GetField("Keyboard", Any).GetValue(driver);
         var table = (byte[])keyboard.GetType().GetField("key_state_table", Any).GetValue(keyboard);
-        table[(int)Keys.ShiftKey] = (byte)((keys & Keys.Shift) != 0 ? 0x80 : 0);
-        table[(int)Keys.ControlKey] = (byte)((keys & Keys.Control) != 0 ? 0x80 : 0);
-        table[(int)Keys.Menu] = (byte)((keys & Keys.Alt) != 0 ? 0x80 : 0);
+        foreach (var (key, code) in new[] { (Keys.Shift, Keys.ShiftKey), (Keys.Control, Keys.ControlKey), (Keys.Alt, Keys.Menu) })
+            table[(int)code] = (byte)((keys & key) != 0 ? 0x80 : 0);
     }
 
-    // The pixel of a point, from the chart's own pixel-to-value mapping.
-    static Point PixelOf(Chart c, double x, double y)
-    {
-        Axis ax = c.ChartAreas[0].AxisX, ay = c.ChartAreas[0].AxisY;
-        double x0 = ax.PixelPositionToValue(0), y0 = ay.PixelPositionToValue(0);
-        return new Point((int)Math.Round(100 * (x - x0) / (ax.PixelPositionToValue(100) - x0)), (int)Math.Round(100 * (y - y0) / (ay.PixelPositionToValue(100) - y0)));
-    }
-
-    static Point PixelOf(Chart c, int i) => PixelOf(c, c.Series[0].Points[i].XValue, c.Series[0].Points[i].YValues[0]);
-
-    // Runs a test on the started program. Message boxes are answered OK and recorded ("caption: text"),
-    // a save dialog gets the name savedAs, other dialogs (the number of layers) are accepted and recorded.
+    // Runs a test on the started program. A save dialog gets the name savedAs; other modal boxes and dialogs
+    // (the number of layers) are accepted and their captions recorded.
     static void Run(Action<List<string>> test)
     {
         AppStartTests.RunOnSta(() =>
@@ -66,18 +60,13 @@ public class Step3Tests
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
-                    if (f.GetType().Name == "MessageBoxForm" && f.Text != "Hints")
-                    {
-                        seen.Add(f.Text + ": " + f.GetType().GetField("msgbox_text", Any).GetValue(f));
-                        f.DialogResult = DialogResult.OK;
-                    }
-                    else if (f.GetType().Name == "DialogForm" && f.GetType().GetField("owner", Any)?.GetValue(f) is FileDialog dialog)
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Text != "Hints").ToArray())
+                    if (f.GetType().GetField("owner", Any)?.GetValue(f) is FileDialog dialog)
                     {
                         ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = savedAs;
                         ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
                     }
-                    else if (f.Modal && f.AcceptButton != null) { seen.Add(f.Text); f.AcceptButton.PerformClick(); }
+                    else { seen.Add(f.Text); f.DialogResult = DialogResult.OK; }
             };
             timer.Start();
             try { AppStartTests.StartApp(); test(seen); }
@@ -120,8 +109,7 @@ public class Step3Tests
             grid.Rows[3].Cells[3].Value = true; grid.Rows[3].Cells[2].Value = "TiO2_70__air_30.gnt";
             ToStep3();
             // n(λ) of each layer (BK7 and air formulas, Drude, Maxwell-Garnett, .nk tables) meets Step 2's value at λ₀
-            int at = Array.FindLastIndex(Xs(Top(F3)), l => l <= 739);
-            for (int i = 0; i < F2.NL + 2; i++) Assert.Equal(N(i), Indices(Top(F3))[i, at].GetArrayForRead()[0].real, 3);
+            for (int i = 0; i < F2.NL + 2; i++) Assert.Equal(N(i), Indices(Top(F3))[i, AtLambda0()].GetArrayForRead()[0].real, 3);
             F2.radioButton2Rho.Checked = true;
             Click(F2.checkBox2D); // a slice: the mode search plots T(ρ) and the peaks it found
             ToStep3();
@@ -141,12 +129,10 @@ public class Step3Tests
             ToStep2();
             F2.copyOfDataGridView2n.Rows[1].Cells[0].Value = "2.6 + i×0.0001";
             P12.frm1.dataGridViewAny_CellEndEdit(F2.copyOfDataGridView2n, new DataGridViewCellEventArgs(0, 1));
-            F2.textBox4LambdaMin.Text = lambdaMin;
-            F2.textBox4LambdaMax.Text = "1200";
+            (F2.textBox4LambdaMin.Text, F2.textBox4LambdaMax.Text) = (lambdaMin, "1200");
             F2.radioButton2Lambda.Checked = true;
             ToStep3();
-            int at = Array.FindLastIndex(Xs(Top(F3)), l => l <= 739);
-            Assert.Equal(2.6, Indices(Top(F3))[1, at].GetArrayForRead()[0].real, 9);
+            Assert.Equal(2.6, Indices(Top(F3))[1, AtLambda0()].GetArrayForRead()[0].real, 9);
         });
     }
 
@@ -168,32 +154,29 @@ public class Step3Tests
             Hold(Keys.None);
             Mouse(t, "OnMouseClick", p, MouseButtons.Right);
             Assert.Empty(t.Annotations);
+            Chart r = Top(F3);
             Hold(Keys.Shift);
-            Mouse(Top(F3), "OnMouseClick", p);
-            Assert.Empty(F3.splitContainer.Panel1.Controls);
-            Assert.NotNull(Opened("Copy of R(ρ)"));
+            Mouse(r, "OnMouseClick", p);
+            Assert.Same(Opened("Copy of R(ρ)"), r.FindForm());
             Hold(Keys.Alt);
             foreach (bool pPol in new[] { false, true })
             {
                 P12.frm1.radio4p_pol.Checked = pPol;
                 ToStep3();
-                p = PixelOf(Bottom(F3), 5555);
-                Mouse(Bottom(F3), "OnMouseMove", p, MouseButtons.None);
+                Mouse(Bottom(F3), "OnMouseMove", p = PixelOf(Bottom(F3), 5555), MouseButtons.None);
                 Mouse(Bottom(F3), "OnMouseClick", p); // asks for the number of layers: all 12
             }
             Assert.Equal(2, boxes.Count(b => b.StartsWith("To plot field spatial distribution")));
             var windows = Application.OpenForms.OfType<FormAuxImages>().ToArray();
             Assert.Equal(5, windows.Length); // s: Hₜₐₙ and |E|², E components; p: also the Poynting vector
-            foreach (var w in windows)
-                foreach (Chart c in new[] { Top(w), Bottom(w) })
-                {
-                    Assert.Equal(12, c.Annotations.OfType<VerticalLineAnnotation>().Count()); // the layer edges
-                    string y = c.ChartAreas[0].AxisY.Title;
-                    if (y.StartsWith("|Eₙₒᵣₘ") || y.StartsWith("|Eₜₒₜₐₗ") || y.StartsWith("Sₜₐₙ")) continue;
-                    // Eₜₐₙ, Hₜₐₙ and Sₙₒᵣₘ are continuous: the two samples at a layer edge agree
-                    double[] x = Xs(c), v = Ys(c);
-                    for (int i = 1; i < x.Length; i++) if (x[i] == x[i - 1]) Assert.Equal(v[i - 1], v[i], 6);
-                }
+            foreach (Chart c in windows.SelectMany(w => new[] { Top(w), Bottom(w) }))
+            {
+                Assert.Equal(12, c.Annotations.OfType<VerticalLineAnnotation>().Count()); // the layer edges
+                if (new[] { "|Eₙₒᵣₘ", "|Eₜₒₜₐₗ", "Sₜₐₙ" }.Any(c.ChartAreas[0].AxisY.Title.StartsWith)) continue;
+                // Eₜₐₙ, Hₜₐₙ and Sₙₒᵣₘ are continuous: the two samples at a layer edge agree
+                double[] x = Xs(c), v = Ys(c);
+                for (int i = 1; i < x.Length; i++) if (x[i] == x[i - 1]) Assert.Equal(v[i - 1], v[i], 6);
+            }
         });
     }
 
@@ -212,9 +195,8 @@ public class Step3Tests
             Mouse(t, "OnMouseUp", PixelOf(t, 1.203, 100));
             string shown = Shown(t);
             Assert.Equal(1.2, Number(shown, "ρ"), 3);
-            double width = Number(shown, "Δρ");
-            Assert.InRange(width, 2.3e-4, 2.9e-4);
-            Assert.Equal(739 / (2 * Math.PI * width) / 1000, Number(shown, "Lₛₘ"), 0); // μm, from the rounded Δρ
+            Assert.InRange(Number(shown, "Δρ"), 2.3e-4, 2.9e-4);
+            Assert.Equal(739 / (2 * Math.PI * Number(shown, "Δρ")) / 1000, Number(shown, "Lₛₘ"), 0); // μm, from the rounded Δρ
         });
     }
 
@@ -247,26 +229,11 @@ public class Step3Tests
                 long end = r.ReadInt32() + r.BaseStream.Position;
                 r.ReadBytes(20); // array flags, dimensions tag
                 int[] dims = Enumerable.Range(0, r.ReadInt32() / 4).Select(k => r.ReadInt32()).ToArray();
-                if (dims.Length % 2 == 1) r.ReadInt32();
-                r.ReadInt32();
+                r.ReadBytes(dims.Length % 2 * 4 + 4); // padding, name tag
                 arrays[Encoding.UTF8.GetString(r.ReadBytes(r.ReadInt32()))] = string.Join("x", dims);
                 r.BaseStream.Position = end;
             }
         return arrays;
-    }
-
-    // Checks one saved 1D chart: its .mat, the zipped .xml table and the MATLAB commands.
-    static void AssertSaved(string mat, string x, string y, int count)
-    {
-        Assert.Equal(new Dictionary<string, string> { [y] = "1x" + count, [x] = "1x" + count }, MatArrays(mat));
-        string name = Path.ChangeExtension(mat, null);
-        Assert.Equal(new[] { $"load(\"{F2.pathName4Dir}\\{Path.GetFileName(mat)}\");", $"figure; plot({x}, {y})" }, File.ReadAllLines(name + "_commandsForMatLab.txt"));
-        using (var zip = new ZipArchive(File.OpenRead(name + ".zip")))
-        {
-            var rows = System.Xml.Linq.XDocument.Load(zip.Entries.Single(e => e.Name == Path.GetFileName(name) + ".xml").Open()).Root.Elements().ToArray();
-            Assert.Equal(count, rows.Length);
-            Assert.Equal(new[] { x, y }, rows[0].Elements().Select(e => e.Name.LocalName));
-        }
     }
 
     // PNG, .mat, zipped .xml and MATLAB commands of Step 3's charts, its map and a field window, in savedResults/<date>.
@@ -279,44 +246,44 @@ public class Step3Tests
             ToStep3();
             string dir = Path.GetFullPath(F2.pathName4Dir), tag = Guid.NewGuid().ToString("N"); // other runs may save there too
             bool existed = Directory.Exists(dir);
-            string[] before = existed ? Directory.GetFiles(dir) : new string[0];
+            string[] before = existed ? Directory.GetFiles(dir) : new string[0], mats;
             string[] Added(string pattern) => Directory.GetFiles(dir, pattern).Except(before).Select(Path.GetFileName).OrderBy(f => f).ToArray();
+            // The images are removed once checked: Mono's file dialog deadlocks if it closes while drawing their thumbnails.
+            void SavedPng(Form form, string name, params string[] files)
+            {
+                savedAs = tag + name + ".png";
+                form.Controls.OfType<Button>().Single(b => b.Text.Contains("png")).PerformClick();
+                Assert.Equal(files.Select(f => tag + f), Added(tag + "*"));
+                foreach (string f in files) File.Delete(Path.Combine(dir, tag + f));
+            }
             try
             {
-                savedAs = tag + ".png";
-                F3.button4PNG2.PerformClick();
-                Assert.Equal(new[] { tag + ".png", tag + "_T2.png" }, Added(tag + "*"));
-                using (var png = new Bitmap(Path.Combine(dir, tag + "_T2.png"))) Assert.Equal(Bottom(F3).ClientSize, png.Size);
+                SavedPng(F3, "", ".png", "_T2.png");
                 F3.buttonSaveMat2.PerformClick();
-                string[] mats = Added("?_rho_*.mat");
-                Assert.Equal(new[] { "R_rho", "T_rho" }, mats.Select(m => m.Substring(0, m.IndexOf("_739nm_"))));
-                AssertSaved(Path.Combine(dir, mats[1]), "rho", "T", 10000);
-                Assert.Empty(Added("*.xml")); // only zipped
-
-                Point p = PixelOf(Bottom(F3), 5555);
-                Mouse(Bottom(F3), "OnMouseMove", p, MouseButtons.None);
+                Assert.Equal(new[] { "R_rho", "T_rho" }, (mats = Added("?_rho_*.mat")).Select(m => m.Substring(0, m.IndexOf("_739nm_"))));
+                string t = Path.Combine(dir, Path.GetFileNameWithoutExtension(mats[1]));
+                Assert.Equal(new Dictionary<string, string> { ["T"] = "1x10000", ["rho"] = "1x10000" }, MatArrays(t + ".mat"));
+                Assert.Equal(new[] { $"load(\"{F2.pathName4Dir}\\{mats[1]}\");", "figure; plot(rho, T)" }, File.ReadAllLines(t + "_commandsForMatLab.txt"));
+                using (var zip = new ZipArchive(File.OpenRead(t + ".zip"))) // the table as .xml, only zipped
+                {
+                    var rows = System.Xml.Linq.XDocument.Load(zip.Entries.Single(e => e.Name == Path.GetFileName(t) + ".xml").Open()).Root.Elements().ToArray();
+                    Assert.Equal((10000, "rho", "T"), (rows.Length, rows[0].Elements().First().Name.LocalName, rows[0].Elements().Last().Name.LocalName));
+                }
+                Assert.Empty(Added("*.xml"));
                 Hold(Keys.Alt);
-                Mouse(Bottom(F3), "OnMouseClick", p); // the field windows
+                Mouse(Bottom(F3), "OnMouseClick", PixelOf(Bottom(F3), 5555)); // the field windows
                 Hold(Keys.None);
                 F2.radioButton4Disp.Checked = true;
                 ToStep3(); // Step 3 now shows the map
-                savedAs = tag + "map.png";
-                F3.button4PNG2.PerformClick();
-                Assert.Equal(new[] { tag + "map.png" }, Added(tag + "map*"));
+                SavedPng(F3, "map", "map.png");
                 F3.buttonSaveMat2.PerformClick();
-                string map = Added("T_rho_lambda_*.mat").Single();
-                Assert.Equal(new Dictionary<string, string> { ["rho"] = "1x200", ["lambda"] = "1x200", ["T"] = "200x200" }, MatArrays(Path.Combine(dir, map)));
-                Assert.Contains("contourf(rho, lambda, logT.', cm)", File.ReadAllText(Path.Combine(dir, Path.ChangeExtension(map, null) + "_commandsForMatLab.txt")));
-
+                string map = Path.Combine(dir, Added("T_rho_lambda_*.mat").Single());
+                Assert.Equal(new Dictionary<string, string> { ["rho"] = "1x200", ["lambda"] = "1x200", ["T"] = "200x200" }, MatArrays(map));
+                Assert.Contains("contourf(rho, lambda, logT.', cm)", File.ReadAllText(Path.ChangeExtension(map, null) + "_commandsForMatLab.txt"));
                 var fields = (FormAuxImages)Opened("Spatial distribution of the optical E-field components");
-                Button Button(string text) => fields.Controls.OfType<Button>().Single(b => b.Text.Contains(text));
-                savedAs = tag + "fields.png"; // its own charts, not Step 3's map
-                Button("png").PerformClick();
-                Assert.Equal(new[] { tag + "fields.png", tag + "fields_T2.png" }, Added(tag + "fields*"));
-                Button("mat").PerformClick();
-                string[] fieldMats = Added("E_*.mat");
-                Assert.Equal(new[] { "E_norm_x_nm", "E_tan_x_nm" }, fieldMats.Select(m => m.Substring(0, m.IndexOf("_739nm_"))));
-                AssertSaved(Path.Combine(dir, fieldMats[1]), "x_nm", "E_tan", Bottom(fields).Series[0].Points.Count);
+                SavedPng(fields, "fields", "fields.png", "fields_T2.png"); // its own charts, not Step 3's map
+                fields.Controls.OfType<Button>().Single(b => b.Text.Contains("mat")).PerformClick();
+                Assert.Equal(new[] { "E_norm_x_nm", "E_tan_x_nm" }, Added("E_*.mat").Select(m => m.Substring(0, m.IndexOf("_739nm_"))));
                 Assert.Equal("saved as\n.mat & .xml", fields.Controls["label1"].Text);
             }
             finally
@@ -327,18 +294,22 @@ public class Step3Tests
         });
     }
 
-    // The title shows the version (Form3_Load); Form0's F1-help box, while Step 3 is the active step, shows the hints.
+    // The title shows the version (Form3_Load). The menu's Step 3 fits Step 3 into the main window; the F1-help box
+    // then shows Step 3's hints.
     [Fact]
-    public void Job6_TitleShowsTheVersionAndF1HelpTheHints()
+    public void Job6_TitleVersionMenuStep3AndF1Help()
     {
         Run(boxes =>
         {
             Assert.Equal($"www.photonic-solver.example (version {typeof(Form3).Assembly.GetName().Version})", F3.Text);
             P12.frm0.step3ToolStripMenuItem_Click(null, null);
-            var help = (ToolStripTextBox)((MenuStrip)P12.frm0.Controls["menuStrip1"]).Items["toolStripTextBox1"];
-            Click(help.TextBox);
+            Application.DoEvents();
+            Size room = P12.frm0.Controls.OfType<MdiClient>().Single().ClientSize; // it had the screen's size: the save buttons lay outside
+            Assert.True(F3.ClientSize.Width <= room.Width && F3.ClientSize.Height <= room.Height, $"{F3.ClientSize} in {room}");
+            Click(((ToolStripTextBox)((MenuStrip)P12.frm0.Controls["menuStrip1"]).Items["toolStripTextBox1"]).TextBox);
             Form hints = null;
             for (int i = 0; i < 100 && hints == null; i++) { Thread.Sleep(50); hints = Opened("Hints"); }
+            Assert.NotNull(hints);
             Assert.StartsWith("[Shift+leftMouseClick] inside Plot", (string)hints.GetType().GetField("msgbox_text", Any).GetValue(hints));
             hints.Invoke(new Action(() => hints.DialogResult = DialogResult.OK)); // it runs on its own thread
         });

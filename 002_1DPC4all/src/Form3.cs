@@ -1081,9 +1081,9 @@ namespace _1DPC4all
 
             ILArray<ILNumerics.complex> d4 = epsEall; // tag values saved with the chart
             ILArray<ILNumerics.complex> n4 = epsMall; // tag values saved with the chart
-            // The tuple slot named Rs carries the local reflections (out_R01) and Rp carries the
-            // transfers (out_T01). This follows the argument order in ShowInForm3, so the cross
-            // assignment is intended.
+            // The tuple slot named Rs carries the transfers (out_T01) and Rp the local reflections
+            // (out_R01), as ShowInForm3 passes them, so t and tr swap their meaning in
+            // CalculateToutR; ABfromT01R01 gets them in its own order.
             ILArray<ILNumerics.complex> t = Rs; // tag values saved with the chart
             ILArray<ILNumerics.complex> tr = Rp; // tag values saved with the chart
 
