@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -10,6 +11,20 @@ using Xunit;
 
 public class AppStartTests
 {
+    internal const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+    internal static object Raise(object control, string onEvent, object args) => control.GetType().GetMethod(onEvent, Any).Invoke(control, new[] { args });
+    internal static void Click(Control c) => Raise(c, "OnClick", EventArgs.Empty); // as a mouse click, which Mono's Checked setter is not
+
+    // Mono reads Control.ModifierKeys from its X11 key table; a test holds Shift/Ctrl/Alt by setting it.
+    internal static void Hold(Keys keys)
+    {
+        object driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", Any).GetValue(null);
+        object keyboard = driver.GetType().GetField("Keyboard", Any).GetValue(driver);
+        var table = (byte[])keyboard.GetType().GetField("key_state_table", Any).GetValue(keyboard);
+        foreach (var (key, code) in new[] { (Keys.Shift, Keys.ShiftKey), (Keys.Control, Keys.ControlKey), (Keys.Alt, Keys.Menu) })
+            table[(int)code] = (byte)((keys & key) != 0 ? 0x80 : 0);
+    }
+
     // WinForms needs an STA thread (the runner's are MTA). An exception in an event handler fails
     // the test first: without a ThreadException handler Mono opens a modal dialog and the run hangs.
     internal static void RunOnSta(Action action)

@@ -10,33 +10,20 @@ using System.Windows.Forms;
 using _1DPC4all;
 using ILNumerics;
 using Xunit;
+using static AppStartTests;
 using Chart = System.Windows.Forms.DataVisualization.Charting.Chart;
 
 // Step 2 jobs, used through Form2's own controls and handlers on the started program.
 public class Step2Tests
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
     static Form2 F2 => P12.frm2;
     static DataGridView Grid => P12.frm2.copyOfDataGridView2n;
     static T Ctl<T>(Form f, string name) where T : Control => (T)f.Controls.Find(name, true)[0];
     static string Cell(DataGridView g, int row, int col) => g.Rows[row].Cells[col].Value?.ToString();
     static double N(DataGridView g, int row, int token = 0) => double.Parse(Cell(g, row, 0).Split(' ')[token].Replace("i×", ""), CultureInfo.InvariantCulture);
-    static object Raise(object control, string onEvent, object args) => control.GetType().GetMethod(onEvent, Any).Invoke(control, new[] { args });
     static void Enter(TextBox box, string text) { box.Text = text; Raise(box, "OnKeyPress", new KeyPressEventArgs('\r')); }
-    static void Click(Control c) => Raise(c, "OnClick", EventArgs.Empty); // as a mouse click, which Mono's Checked setter is not
     static DataGridViewCellMouseEventArgs Mouse(int col, int row, MouseButtons b) => new DataGridViewCellMouseEventArgs(col, row, 1, 1, new MouseEventArgs(b, 1, 1, 1, 0));
     static Form Opened(string title) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Text == title);
-
-    // Mono reads Control.ModifierKeys from its X11 key table; a test holds Shift/Ctrl/Alt by setting it.
-    static void Hold(Keys keys)
-    {
-        object driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", Any).GetValue(null);
-        object keyboard = driver.GetType().GetField("Keyboard", Any).GetValue(driver);
-        var table = (byte[])keyboard.GetType().GetField("key_state_table", Any).GetValue(keyboard);
-        table[(int)Keys.ShiftKey] = (byte)((keys & Keys.Shift) != 0 ? 0x80 : 0);
-        table[(int)Keys.ControlKey] = (byte)((keys & Keys.Control) != 0 ? 0x80 : 0);
-        table[(int)Keys.Menu] = (byte)((keys & Keys.Alt) != 0 ? 0x80 : 0);
-    }
 
     static string fileToOpen; // the file an open dialog picks
     static PrintDocument previewed; // the document of the last print preview

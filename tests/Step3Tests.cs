@@ -13,11 +13,11 @@ using System.Windows.Forms.DataVisualization.Charting;
 using _1DPC4all;
 using ILNumerics;
 using Xunit;
+using static AppStartTests;
 
 // Step 3 jobs, used through Form3's charts, buttons and handlers on the started program.
 public class Step3Tests
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
     static Form3 F3 => P12.frm3;
     static Form2 F2 => P12.frm2;
     static SplitContainer Split(Form f) => (SplitContainer)f.Controls["splitContainer"];
@@ -30,25 +30,13 @@ public class Step3Tests
     static double N(int row) => double.Parse(F2.copyOfDataGridView2n.Rows[row].Cells[0].Value.ToString().Split(' ')[0], CultureInfo.InvariantCulture);
     static string Shown(Chart c) => c.Annotations.OfType<TextAnnotation>().Single().Text;
     static double Number(string text, string name) => double.Parse(text.Split('\n').Single(l => l.StartsWith(name + " = ")).Split(' ')[2], CultureInfo.InvariantCulture);
-    static object Raise(object control, string onEvent, object args) => control.GetType().GetMethod(onEvent, Any).Invoke(control, new[] { args });
     static void Mouse(Chart c, string onEvent, Point p, MouseButtons b = MouseButtons.Left) => Raise(c, onEvent, new MouseEventArgs(b, 1, p.X, p.Y, 0));
-    static void Click(Control c) => Raise(c, "OnClick", EventArgs.Empty); // as a mouse click, which Mono's Checked setter is not
     static Form Opened(string title) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Text.StartsWith(title));
     // The pixel of a value pair, from the chart's own pixel-to-value mapping.
     static Point PixelOf(Chart c, double x, double y) => new Point(Pixel(c.ChartAreas[0].AxisX, x), Pixel(c.ChartAreas[0].AxisY, y));
     static int Pixel(Axis a, double v) => (int)Math.Round(100 * (v - a.PixelPositionToValue(0)) / (a.PixelPositionToValue(100) - a.PixelPositionToValue(0)));
     static Point PixelOf(Chart c, int i) => PixelOf(c, c.Series[0].Points[i].XValue, c.Series[0].Points[i].YValues[0]);
     static string savedAs; // the name a save dialog gets
-
-    // Mono reads Control.ModifierKeys from its X11 key table; a test holds Shift/Ctrl/Alt by setting it.
-    static void Hold(Keys keys)
-    {
-        object driver = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetField("driver", Any).GetValue(null);
-        object keyboard = driver.GetType().GetField("Keyboard", Any).GetValue(driver);
-        var table = (byte[])keyboard.GetType().GetField("key_state_table", Any).GetValue(keyboard);
-        foreach (var (key, code) in new[] { (Keys.Shift, Keys.ShiftKey), (Keys.Control, Keys.ControlKey), (Keys.Alt, Keys.Menu) })
-            table[(int)code] = (byte)((keys & key) != 0 ? 0x80 : 0);
-    }
 
     // Runs a test on the started program. A save dialog gets the name savedAs; other modal boxes and dialogs
     // (the number of layers) are accepted and their captions recorded.
