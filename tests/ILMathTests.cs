@@ -5,14 +5,12 @@ using System.Text;
 using ILNumerics;
 using Xunit;
 using static ILNumerics.ILMath;
+using static _1DPC4all.Tests.ILNumericsCoreTests;
 
 namespace _1DPC4all.Tests
 {
     public class ILMathTests
     {
-        static double[] V<T>(ILDenseArray<T> a) where T : struct =>
-            a.GetArrayForRead().Take(a.Length).Select(x => Convert.ToDouble(x)).ToArray();
-
         static int[] Dims<T>(ILDenseArray<T> a) => new[] { a.Size[0], a.Size[1] };
 
         static void Near(complex expected, complex actual)

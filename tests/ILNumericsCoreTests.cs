@@ -10,7 +10,7 @@ namespace _1DPC4all.Tests
 {
     public class ILNumericsCoreTests
     {
-        static double[] V<T>(ILDenseArray<T> a) where T : struct =>
+        internal static double[] V<T>(ILDenseArray<T> a) where T : struct =>
             a.GetArrayForRead().Take(a.Length).Select(x => Convert.ToDouble(x)).ToArray();
 
         static void Shape<T>(ILDenseArray<T> a, int rows, int cols)
