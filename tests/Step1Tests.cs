@@ -187,10 +187,13 @@ public class Step1Tests
             Assert.Equal(new[] { "SiO2.nk", "TiO2.nk", "TiO2.nk", "Au.nk" }, Layers.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value));
             Recompute();
             string[] withMetal = D3List;
+            object metal = Layers.Rows[3].Cells[0].Value; // n + i×k of Au
             F1.checkBox2addMetal.Checked = false; // "+metal" off: the metal row goes
             Assert.Equal(3, Layers.Rows.Count);
             Recompute();
             Assert.NotEqual(withMetal, D3List);
+            F1.checkBox2addMetal.Checked = true; // on again: the metal row comes back
+            Assert.Equal(("Au.nk", metal), (Layers.Rows[3].Cells[1].Value, Layers.Rows[3].Cells[0].Value));
             F1.checkBox4LRSPP.Checked = false;
             F1.textBox4Rho.Text = "1.2";
             Ctl<RadioButton>("radioButton1").Checked = true; // n₃ = n₁, then n₃ = n₂

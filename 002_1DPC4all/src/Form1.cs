@@ -1149,9 +1149,9 @@ namespace _1DPC4all
 			{
 				if (dataGridView2n.Rows.Count < 4)
 				{
-					// InsertCopy copies row 0 to index 3; DefaultEntries then overwrites it with
+					// A copy of row 0 goes to index 3; DefaultEntries then overwrites it with
 					// the metal material.
-					dataGridView2n.Rows.InsertCopy(0, 3);
+					dataGridView2n.Rows.Insert(3, CloneWithValues(dataGridView2n.Rows[0]));
 				}
 				string n4metal = P12.ReadSetting("nm") ?? "Au.nk";
 				P12.frm1.DefaultEntries(n4metal, dataGridView2n, 3);
