@@ -181,8 +181,12 @@ public class Step2Tests
         var before = Directory.GetFiles(F2.pathName4Dir);
         Ctl<Button>(F2, "button4Notepad").PerformClick();
         string dat = Directory.GetFiles(F2.pathName4Dir, "*.dat").Except(before).Single();
+        Grid.ClearSelection();
+        Grid.Rows[1].Cells[4].Selected = Grid.Rows[2].Cells[4].Selected = true;
+        Raise(Grid, "OnCellMouseDown", Mouse(4, 2, MouseButtons.Right)); // layer 1 becomes a Maxwell-Garnett (.gnt) layer
+        string gnt = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "calcRI", "SiO2_73__TiO2_27.gnt");
         Ctl<Button>(F2, "button4SaveDGV").PerformClick();
-        string bin = Directory.GetFiles(F2.pathName4Dir, "12Layers_*.bin").Except(before).Single();
+        string bin = Directory.GetFiles(F2.pathName4Dir, "11Layers_*.bin").Except(before).Single();
         try
         {
             string[] lines = File.ReadAllLines(dat);
@@ -190,13 +194,15 @@ public class Step2Tests
             Func<string[]> table = () => Grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray();
             string[] saved = table();
             Enter(Ctl<TextBox>(F2, "textBox4NL"), "5");
+            int shown = boxes.Count;
             fileToOpen = bin;
             Ctl<Button>(F2, "button4LoadDGV").PerformClick();
-            Assert.Equal((12, "12"), (F2.NL, Ctl<TextBox>(F2, "textBox4NL").Text));
-            Assert.Equal(saved, table());
-            Assert.DoesNotContain(boxes, b => b.Contains("Exception"));
+            Assert.Equal((11, "11"), (F2.NL, Ctl<TextBox>(F2, "textBox4NL").Text));
+            Assert.Equal("SiO2_73__TiO2_27.gnt", Cell(Grid, 1, 2));
+            Assert.Equal(saved, table()); // with the .gnt layer's n + i×k
+            Assert.Equal(shown, boxes.Count);
         }
-        finally { fileToOpen = null; File.Delete(dat); File.Delete(bin); }
+        finally { fileToOpen = null; File.Delete(dat); File.Delete(bin); File.Delete(gnt); }
         foreach (var keys in new[] { Keys.None, Keys.Control }) // the drawn table; with Ctrl the grid's snapshot
         {
             Hold(keys);

@@ -128,7 +128,7 @@ namespace _1DPC4all
 		public void DefaultEntries(string ne_str, DataGridView currTable, int indxRow)
 		{
 			string ext = Path.GetExtension(ne_str);
-			if (ext == ".slmr" || ext == ".drd")
+			if (ext == ".slmr" || ext == ".drd" || ext == ".gnt")
 			{
 				currTable.Rows[indxRow].Cells[3].Value = true;
 				this.dataGridViewAny_CellValueChanged(currTable, new DataGridViewCellEventArgs(3, indxRow));
