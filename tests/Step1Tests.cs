@@ -27,6 +27,7 @@ public class Step1Tests
     static void Type(Control c, char key) =>
         typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyPressEventArgs(key) });
 
+    static void DoubleClick(DataGridView g, int col, int row) => AppStartTests.Raise(g, "OnCellDoubleClick", new DataGridViewCellEventArgs(col, row));
     static void Enter(TextBox box, string text) { box.Text = text; Type(box, '\r'); }
     static void Recompute() { QuarterWave.Checked = false; QuarterWave.Checked = true; }
 
@@ -214,12 +215,13 @@ public class Step1Tests
     {
         Run(boxes =>
         {
-            F1.dataGridViewAny_CellContentDoubleClick(Layers, new DataGridViewCellEventArgs(1, 0)); // SiO2.nk
-            F1.dataGridViewAny_CellContentDoubleClick(F1.dataGridView4ne, new DataGridViewCellEventArgs(2, 0)); // air.slmr
+            // the double-click as Mono's grid reports it
+            DoubleClick(Layers, 1, 0); // SiO2.nk
+            DoubleClick(F1.dataGridView4ne, 2, 0); // air.slmr
             Layers.Rows[0].Cells[3].Value = true; Layers.Rows[0].Cells[2].Value = "Au.drd";
-            F1.dataGridViewAny_CellContentDoubleClick(Layers, new DataGridViewCellEventArgs(2, 0));
+            DoubleClick(Layers, 2, 0);
             Layers.Rows[0].Cells[2].Value = "TiO2_70__air_30.gnt";
-            F1.dataGridViewAny_CellContentDoubleClick(Layers, new DataGridViewCellEventArgs(2, 0));
+            DoubleClick(Layers, 2, 0);
             var plots = Application.OpenForms.OfType<FormAuxImages>().ToArray();
             Assert.Equal(new[] { "SiO2.nk", "air.slmr", "Au.drd", "TiO2_70__air_30.gnt" }, plots.Select(f => f.Text));
             foreach (var panel in plots.SelectMany(f => new[] { f.splitContainer.Panel1, f.splitContainer.Panel2 }))

@@ -111,12 +111,12 @@ public class Step2Tests
         ToStep2();
         Grid.Rows[1].Cells[1].Value = "SiO2.nk";
         Assert.Equal(1.4545, N(Grid, 1), 4);
-        Raise(Grid, "OnCellContentDoubleClick", new DataGridViewCellEventArgs(1, 1)); // n, k over Step 2's λ range
+        Raise(Grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(1, 1)); // n, k over Step 2's λ range
         var plot = (FormAuxImages)Opened("SiO2.nk");
         Assert.Equal((1, 1), (plot.splitContainer.Panel1.Controls.Count, plot.splitContainer.Panel2.Controls.Count));
-        Raise(Grid, "OnCellContentDoubleClick", new DataGridViewCellEventArgs(5, 2)); // clone layer 2
+        Raise(Grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(5, 2)); // clone layer 2
         Assert.Equal((13, "224.77", "3"), (F2.NL, Cell(Grid, 3, 4), Cell(Grid, 3, 5)));
-        Hold(Keys.Shift); Raise(Grid, "OnCellContentDoubleClick", new DataGridViewCellEventArgs(5, 1)); Hold(Keys.None); // delete layer 1
+        Hold(Keys.Shift); Raise(Grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(5, 1)); Hold(Keys.None); // delete layer 1
         Assert.Equal((12, "224.77"), (F2.NL, Cell(Grid, 1, 4)));
         Grid.Rows[2].Cells[0].Value = "1.4545 -- i×0.0001";
         P12.frm1.dataGridViewAny_CellEndEdit(Grid, new DataGridViewCellEventArgs(0, 2));

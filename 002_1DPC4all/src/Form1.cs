@@ -88,7 +88,7 @@ namespace _1DPC4all
 			dataGridView2n.CurrentCellDirtyStateChanged += this.dataGridViewAny_CurrentCellDirtyStateChanged;
 			this.dataGridViewAny_CellValueChanged(dataGridView2n, new DataGridViewCellEventArgs(1, 0));
 			this.dataGridViewAny_CellValueChanged(dataGridView2n, new DataGridViewCellEventArgs(1, 1));
-			dataGridView2n.CellContentDoubleClick += this.dataGridViewAny_CellContentDoubleClick;
+			dataGridView2n.CellDoubleClick += this.dataGridViewAny_CellContentDoubleClick;
 			dataGridView2n.CellEndEdit += this.dataGridViewAny_CellEndEdit;
 
 			dataGridView4ne.CellEndEdit += this.dataGridViewAny_CellEndEdit;
@@ -109,7 +109,7 @@ namespace _1DPC4all
 			ShowRowsLayerInput(dataGridView4ne, defaultEntries4ne);
 			dataGridView4ne.CellValueChanged += this.dataGridViewAny_CellValueChanged;
 			dataGridView4ne.CurrentCellDirtyStateChanged += this.dataGridViewAny_CurrentCellDirtyStateChanged;
-			dataGridView4ne.CellContentDoubleClick += this.dataGridViewAny_CellContentDoubleClick;
+			dataGridView4ne.CellDoubleClick += this.dataGridViewAny_CellContentDoubleClick;
 
 			string n0DefaultStringRI = P12.ReadSetting("ne") ?? "air.slmr";
 			DefaultEntries(n0DefaultStringRI, dataGridView4ne, 0);
