@@ -320,6 +320,7 @@ namespace _1DPC4all
 				DataGridViewCell cell = copyOfCurrentDGV[e.ColumnIndex, e.RowIndex];
 				if (cell.Selected)
 				{
+					copyOfCurrentDGV.EndEdit(); // Mono begins editing the current cell on a right-click too
 					List<int> listOfSelectedLayers = new List<int>(NL + 2);
 					for (int i = 0; i < NL + 2; i++)
 					{
