@@ -27,7 +27,6 @@ public class Step1Tests
     static void Type(Control c, char key) =>
         typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new KeyPressEventArgs(key) });
 
-    static void DoubleClick(DataGridView g, int col, int row) => AppStartTests.Raise(g, "OnCellDoubleClick", new DataGridViewCellEventArgs(col, row));
     static void Enter(TextBox box, string text) { box.Text = text; Type(box, '\r'); }
     static void Recompute() { QuarterWave.Checked = false; QuarterWave.Checked = true; }
 
@@ -215,15 +214,18 @@ public class Step1Tests
     {
         Run(boxes =>
         {
-            // the double-click as Mono's grid reports it
-            DoubleClick(Layers, 1, 0); // SiO2.nk
-            DoubleClick(F1.dataGridView4ne, 2, 0); // air.slmr
+            double n = N(Layers, 1);
+            AppStartTests.DoubleClick(Layers, 1, 1); // TiO2.nk
+            Layers.EndEdit();
+            Assert.Equal(("TiO2.nk", n), (Layers.Rows[1].Cells[1].Value?.ToString(), N(Layers, 1)));
+            AppStartTests.DoubleClick(F1.dataGridView4ne, 2, 0); // air.slmr
             Layers.Rows[0].Cells[3].Value = true; Layers.Rows[0].Cells[2].Value = "Au.drd";
-            DoubleClick(Layers, 2, 0);
+            AppStartTests.DoubleClick(Layers, 2, 0);
+            Layers.EndEdit();
             Layers.Rows[0].Cells[2].Value = "TiO2_70__air_30.gnt";
-            DoubleClick(Layers, 2, 0);
+            AppStartTests.DoubleClick(Layers, 2, 0);
             var plots = Application.OpenForms.OfType<FormAuxImages>().ToArray();
-            Assert.Equal(new[] { "SiO2.nk", "air.slmr", "Au.drd", "TiO2_70__air_30.gnt" }, plots.Select(f => f.Text));
+            Assert.Equal(new[] { "TiO2.nk", "air.slmr", "Au.drd", "TiO2_70__air_30.gnt" }, plots.Select(f => f.Text));
             foreach (var panel in plots.SelectMany(f => new[] { f.splitContainer.Panel1, f.splitContainer.Panel2 }))
                 Assert.NotEmpty(panel.Controls.OfType<Chart>().Single().Series[0].Points);
             Assert.Empty(boxes);

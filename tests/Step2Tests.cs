@@ -53,7 +53,7 @@ public class Step2Tests
             };
             timer.Start();
             try { AppStartTests.StartApp(); test(seen); }
-            finally { Hold(Keys.None); timer.Dispose(); P12.frm0?.Dispose(); }
+            finally { Hold(Keys.None); timer.Dispose(); foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose(); }
         });
     }
 
@@ -111,12 +111,14 @@ public class Step2Tests
         ToStep2();
         Grid.Rows[1].Cells[1].Value = "SiO2.nk";
         Assert.Equal(1.4545, N(Grid, 1), 4);
-        Raise(Grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(1, 1)); // n, k over Step 2's λ range
+        DoubleClick(Grid, 1, 1); // n, k over Step 2's λ range
+        Grid.EndEdit();
+        Assert.Equal(("SiO2.nk", 1.4545), (Cell(Grid, 1, 1), Math.Round(N(Grid, 1), 4)));
         var plot = (FormAuxImages)Opened("SiO2.nk");
         Assert.Equal((1, 1), (plot.splitContainer.Panel1.Controls.Count, plot.splitContainer.Panel2.Controls.Count));
-        Raise(Grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(5, 2)); // clone layer 2
+        DoubleClick(Grid, 5, 2); // clone layer 2
         Assert.Equal((13, "224.77", "3"), (F2.NL, Cell(Grid, 3, 4), Cell(Grid, 3, 5)));
-        Hold(Keys.Shift); Raise(Grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(5, 1)); Hold(Keys.None); // delete layer 1
+        Hold(Keys.Shift); DoubleClick(Grid, 5, 1); Hold(Keys.None); // delete layer 1
         Assert.Equal((12, "224.77"), (F2.NL, Cell(Grid, 1, 4)));
         Grid.Rows[2].Cells[0].Value = "1.4545 -- i×0.0001";
         P12.frm1.dataGridViewAny_CellEndEdit(Grid, new DataGridViewCellEventArgs(0, 2));

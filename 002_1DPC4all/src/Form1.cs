@@ -88,7 +88,8 @@ namespace _1DPC4all
 			dataGridView2n.CurrentCellDirtyStateChanged += this.dataGridViewAny_CurrentCellDirtyStateChanged;
 			this.dataGridViewAny_CellValueChanged(dataGridView2n, new DataGridViewCellEventArgs(1, 0));
 			this.dataGridViewAny_CellValueChanged(dataGridView2n, new DataGridViewCellEventArgs(1, 1));
-			dataGridView2n.CellDoubleClick += this.dataGridViewAny_CellContentDoubleClick;
+			dataGridView2n.CellMouseDown += this.dataGridViewAny_CellMouseDown;
+			dataGridView2n.EditingControlShowing += this.dataGridViewAny_EditingControlShowing;
 			dataGridView2n.CellEndEdit += this.dataGridViewAny_CellEndEdit;
 
 			dataGridView4ne.CellEndEdit += this.dataGridViewAny_CellEndEdit;
@@ -109,7 +110,8 @@ namespace _1DPC4all
 			ShowRowsLayerInput(dataGridView4ne, defaultEntries4ne);
 			dataGridView4ne.CellValueChanged += this.dataGridViewAny_CellValueChanged;
 			dataGridView4ne.CurrentCellDirtyStateChanged += this.dataGridViewAny_CurrentCellDirtyStateChanged;
-			dataGridView4ne.CellDoubleClick += this.dataGridViewAny_CellContentDoubleClick;
+			dataGridView4ne.CellMouseDown += this.dataGridViewAny_CellMouseDown;
+			dataGridView4ne.EditingControlShowing += this.dataGridViewAny_EditingControlShowing;
 
 			string n0DefaultStringRI = P12.ReadSetting("ne") ?? "air.slmr";
 			DefaultEntries(n0DefaultStringRI, dataGridView4ne, 0);
@@ -1350,6 +1352,18 @@ namespace _1DPC4all
 			{
 				return;
 			}
+		}
+
+		// Mono never raises a double-click on a combo cell (its editor takes the release); the second press comes as CellMouseDown with Clicks == 2
+		public void dataGridViewAny_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+		{
+			if (e.Clicks == 2) { dataGridViewAny_CellContentDoubleClick(sender, new DataGridViewCellEventArgs(e.ColumnIndex, e.RowIndex)); }
+		}
+
+		// Mono's combo editor does not select the cell's value when the cell has a DataSource, so it would commit item 0
+		public void dataGridViewAny_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+		{
+			if (e.Control is ComboBox comboBox) { comboBox.SelectedItem = ((DataGridView)sender).CurrentCell.Value; }
 		}
 
 		/// <summary>

@@ -333,7 +333,8 @@ namespace _1DPC4all
             listDGVfor2D[i].DataError += new DataGridViewDataErrorEventHandler(this.copyOfDataGridView2n_DataError);
             listDGVfor2D[i].CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(P12.frm1.dataGridViewAny_CellValueChanged);
             listDGVfor2D[i].CurrentCellDirtyStateChanged += new System.EventHandler(P12.frm1.dataGridViewAny_CurrentCellDirtyStateChanged);
-            listDGVfor2D[i].CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(P12.frm1.dataGridViewAny_CellContentDoubleClick);
+            listDGVfor2D[i].CellMouseDown += new DataGridViewCellMouseEventHandler(P12.frm1.dataGridViewAny_CellMouseDown);
+            listDGVfor2D[i].EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(P12.frm1.dataGridViewAny_EditingControlShowing);
             listDGVfor2D[i].CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(P12.frm1.dataGridViewAny_CellEndEdit);
         }
 

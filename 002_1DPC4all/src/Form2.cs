@@ -170,7 +170,8 @@ namespace _1DPC4all
             //events of the created DataGridView similar to those of frm1.dataGridView2
             createdDataGridView.CellValueChanged += P12.frm1.dataGridViewAny_CellValueChanged;
             createdDataGridView.CurrentCellDirtyStateChanged += P12.frm1.dataGridViewAny_CurrentCellDirtyStateChanged;
-            createdDataGridView.CellDoubleClick += P12.frm1.dataGridViewAny_CellContentDoubleClick;
+            createdDataGridView.CellMouseDown += P12.frm1.dataGridViewAny_CellMouseDown;
+            createdDataGridView.EditingControlShowing += P12.frm1.dataGridViewAny_EditingControlShowing;
             createdDataGridView.CellEndEdit += P12.frm1.dataGridViewAny_CellEndEdit;
         }
 
