@@ -15,12 +15,14 @@ public class AppStartTests
     internal static object Raise(object control, string onEvent, object args) => control.GetType().GetMethod(onEvent, Any).Invoke(control, new[] { args });
     internal static void Click(Control c) => Raise(c, "OnClick", EventArgs.Empty); // as a mouse click, which Mono's Checked setter is not
 
-    // A double-click on a grid cell as Mono delivers it: two presses, the second with Clicks == 2.
-    internal static void DoubleClick(DataGridView g, int col, int row)
+    // A mouse press on a grid cell, through the grid's OnMouseDown as Mono gets it.
+    internal static void Press(DataGridView g, int col, int row, MouseButtons button, int clicks = 1)
     {
         var at = g.GetCellDisplayRectangle(col, row, false);
-        foreach (int clicks in new[] { 1, 2 }) Raise(g, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, clicks, at.X + 5, at.Y + 5, 0));
+        Raise(g, "OnMouseDown", new MouseEventArgs(button, clicks, at.X + 5, at.Y + 5, 0));
     }
+    // A double-click on a grid cell as Mono delivers it: two presses, the second with Clicks == 2.
+    internal static void DoubleClick(DataGridView g, int col, int row) { Press(g, col, row, MouseButtons.Left); Press(g, col, row, MouseButtons.Left, 2); }
 
     // Mono reads Control.ModifierKeys from its X11 key table; a test holds Shift/Ctrl/Alt by setting it.
     internal static void Hold(Keys keys)

@@ -132,8 +132,7 @@ public class Step2Tests
         ToStep2();
         Grid.CurrentCell = Grid[4, 2]; // layers 2 and 1 picked by click and Ctrl+click
         Grid.Rows[1].Cells[4].Selected = true;
-        Rectangle at = Grid.GetCellDisplayRectangle(4, 2, false);
-        Raise(Grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, at.X + 5, at.Y + 5, 0)); // Mono begins editing the current cell
+        Press(Grid, 4, 2, MouseButtons.Right); // Mono begins editing the current cell
         Grid.EndEdit(); // as the next click does
         string gnt = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "calcRI", "SiO2_73__TiO2_27.gnt");
         try
