@@ -234,6 +234,12 @@ public class Step2Tests
         Hold(Keys.None);
         Assert.Equal(new Dictionary<int, string> { [3] = "both" }, F2.DicLumIndxPS);
         Assert.Equal((true, false), (P12.frm3.Controls.ContainsKey("chart4DispImg"), P12.frm3.splitContainer.Visible)); // log10 T(ρ,λ)
+        P12.frm1.radio4p_pol.Checked = true;
+        Grid.Rows[3].Cells[0].Value = "1.4545 ++ i×0.0001"; // a normal (TM) emitter, seen in p-polarization
+        Hold(Keys.Alt);
+        F2.button2Step3.PerformClick();
+        Hold(Keys.None);
+        Assert.Contains(((ValueTuple<double[], double[], double[,], int[,]>)P12.frm3.Tag).Item3.Cast<double>(), log10T => !double.IsInfinity(log10T));
         F2.textBox4RhoMax.Text = "0.5";
         F2.button2Step3.PerformClick();
         Assert.Equal((2, "wrong data range: Insert ρ_max > ρ_min"), (boxes.Count, boxes.Last())); // after Step 1's result box

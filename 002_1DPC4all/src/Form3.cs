@@ -718,8 +718,8 @@ namespace _1DPC4all
 
         /// <summary>
         /// Averages the standing-wave field of layer N_last over numPoints4lambda depth samples,
-        /// for one scan direction. Returns the mean tangential field E1 and, for s-polarisation
-        /// only, the mean normal term S1. For p-polarisation S1 is zero.
+        /// for one scan direction. Returns the mean tangential field E1 and, for p-polarisation
+        /// only, the mean normal term S1, as in SpatialDistrib. For s-polarisation S1 is zero.
         /// </summary>
         public (ILRetArray<ILNumerics.complex> E1, ILRetArray<ILNumerics.complex> S1) Zspatial4Lum(ILInArray<ILNumerics.complex> T01_4in, ILInArray<ILNumerics.complex> R01_4in,
             ILInArray<ILNumerics.complex> lambda4in, ILInArray<ILNumerics.complex> rho4in, ILInArray<ILNumerics.complex> d4in, ILInArray<ILNumerics.complex> n4in,
@@ -752,7 +752,7 @@ namespace _1DPC4all
             ILArray<ILNumerics.complex> b_N1 = b[N_last] * exp(k0z);  // backward wave
 
             ILArray<ILNumerics.complex> eTH = a_N1 + b_N1;
-            if (isPol_p)
+            if (!isPol_p)
             {
                 S1 = 0 * imUnit;
             }
