@@ -45,9 +45,9 @@ public partial class Form2 : Form
                 ze2_[0, r(0, indx0linInt)] = absE2_LI_01[0, r(0,indx0linInt)];
                 // The tail takes the magnitude of exp(2i·kz·Δz) relative to the break point, so it
                 // equals 1 there and decays with the imaginary part of the first propagation
-                // constant; the factor 2 matches the field being squared. It scales the last
-                // interpolated value, not the value at the break.
-                ze2_[0, r(indx0linInt, end)] = absE2_LI_01[0,end] * tocomplex(abs(exp(imUnit * kz0N4[0] * tocomplex(2 * (z4Max4[0, r(indx0linInt, end)] - z4Max4[indx0linInt])))));//exponential envelope beyond z_max
+                // constant; the factor 2 matches the field being squared. It scales the value at
+                // the break, so the profile stays continuous there.
+                ze2_[0, r(indx0linInt, end)] = absE2_LI_01[0, indx0linInt] * tocomplex(abs(exp(imUnit * kz0N4[0] * tocomplex(2 * (z4Max4[0, r(indx0linInt, end)] - z4Max4[indx0linInt])))));//exponential envelope beyond z_max
             }
             else
                 ze2_ = P12.frm0.LinearInterpolation(z01, tocomplex(absE24), tocomplex(z4Max4),false);///linear interpolation of absE2n
@@ -69,9 +69,9 @@ public partial class Form2 : Form
                 int indx0linInt = ((int)(sum(toint32(ge(dTotalSum_i4, z4Max4))) - 1)).Clamp(0, z4Max4.Length - 1);//get the index of z_max
                 ILArray<complex> eps_LI_01 = P12.frm0.LinearInterpolation(z01, eps4, tocomplex(z4Max4), false);
                 eps_[0, r(0, indx0linInt)] = eps_LI_01[0, r(0, indx0linInt)];
-                // eps_ still holds ones here, so this sets the tail to the last permittivity value
-                // without any blending at the break.
-                eps_[0, r(indx0linInt, end)] = eps_[0, r(indx0linInt, end)] * tocomplex(eps4[end]);//constant tail from the last permittivity value
+                // The tail, break point included, takes the last permittivity value without any
+                // blending at the break.
+                eps_[0, r(indx0linInt, end)] = tocomplex(eps4[end]);//constant tail from the last permittivity value
             }
             else
                 eps_ = P12.frm0.LinearInterpolation(z01, eps4, tocomplex(z4Max4), false);///linear interpolation, no extrapolation
