@@ -238,11 +238,12 @@ namespace _1DPC4all
                 {
                     ILArray<complex> m4clcxBst = ILMath.tocomplex(rho_peake_nmax_abs_sin[j].Item1) + imUnit * ILMath.tocomplex(rho_peake_nmax_abs_sin[j].Item3);
 
-                    // Entries with zero complex index mark no mode and are removed; the loop keeps
-                    // advancing j over the shortened array.
+                    // Entries with zero complex index mark no mode and are removed; j steps back, so
+                    // the entry that moves into slot j is checked as well.
                     if ((bool)(m4clcxBst == null) || (bool)(m4clcxBst == 0 * imUnit))
                     {
                         rho_peake_nmax_abs_sin = rho_peake_nmax_abs_sin.Where((val, idx) => idx != j).ToArray();
+                        j--;
                     }
 
                     if ((rho_peake_nmax_abs_sin != null) && (rho_peake_nmax_abs_sin.Length != 0))
