@@ -350,7 +350,7 @@ namespace _1DPC4all
         private void printDocument_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e)
         {
             //convert control's visual surface to bitmap
-            Bitmap memoryImage = new Bitmap(copyOfDataGridView2n.Size.Width + 10, copyOfDataGridView2n.Size.Height + 10);
+            using Bitmap memoryImage = new Bitmap(copyOfDataGridView2n.Size.Width + 10, copyOfDataGridView2n.Size.Height + 10);
             // The bitmap is 10 pixels larger in each direction than the grid, which leaves room
             // for the 10-pixel offset at which it is drawn.
             copyOfDataGridView2n.DrawToBitmap(memoryImage, new Rectangle(0, 0, copyOfDataGridView2n.Width, copyOfDataGridView2n.Height));

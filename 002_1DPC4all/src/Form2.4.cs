@@ -23,8 +23,8 @@ namespace _1DPC4all
             int myHeight = 0;
             int columnCount = copyOfDataGridView2n.ColumnCount;
             int rowCount = copyOfDataGridView2n.RowCount;
-            System.Drawing.Font fCell = new System.Drawing.Font("Tahoma", 12, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
-            System.Drawing.Font fHeader = new System.Drawing.Font("Tahoma", 12, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel);
+            using System.Drawing.Font fCell = new System.Drawing.Font("Tahoma", 12, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
+            using System.Drawing.Font fHeader = new System.Drawing.Font("Tahoma", 12, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel);
             int[] columnWidths = new int[columnCount];
             int colIndex = 0, rowIndex = 0;
             //поиск самой длинной строки в колонке
@@ -63,7 +63,7 @@ namespace _1DPC4all
             // each cell's own height.
             cellHeight = copyOfDataGridView2n[colIndex, rowIndex].Size.Height;
             //описание таблицы
-            System.Drawing.SolidBrush cellBrush = new System.Drawing.SolidBrush(Color.Black);
+            using System.Drawing.SolidBrush cellBrush = new System.Drawing.SolidBrush(Color.Black);
 
             for (; colIndex < columnCount; colIndex++)
             {
@@ -74,7 +74,7 @@ namespace _1DPC4all
                 System.Drawing.Rectangle cellRect = new System.Drawing.Rectangle(xposition, yposition, cellWidth, myHeight);
                 //значения колонок
                 text = copyOfDataGridView2n.Columns[colIndex].HeaderText.ToString();
-                g.DrawRectangle(new System.Drawing.Pen(Color.Black), cellRect);
+                g.DrawRectangle(System.Drawing.Pens.Black, cellRect);
                 g.DrawString(text, fHeader, cellBrush,
                                xposition, (int)Math.Round(yposition * 1.4));
                 //next column
@@ -94,7 +94,7 @@ namespace _1DPC4all
 
                     //ячейка с текстом
                     text = copyOfDataGridView2n[colIndex, rowIndex].Value?.ToString();
-                    g.DrawRectangle(new System.Drawing.Pen(Color.Black), cellRect);
+                    g.DrawRectangle(System.Drawing.Pens.Black, cellRect);
                     g.DrawString(text, fCell, cellBrush,
                                    xposition, yposition);
                     //next column
@@ -109,7 +109,7 @@ namespace _1DPC4all
 
         private void button4Print_Click(object sender, EventArgs e)
         {
-            PrintDocument pd = new PrintDocument();
+            using PrintDocument pd = new PrintDocument();
             // Holding Ctrl switches to the other print handler in landscape and clears the
             // selection first, so selected cells do not print highlighted.
             if (ModifierKeys == Keys.Control)
@@ -122,7 +122,7 @@ namespace _1DPC4all
             {
                 pd.PrintPage += new PrintPageEventHandler(printDocument1_PrintPage);
             }
-            PrintPreviewDialog preview = new PrintPreviewDialog();
+            using PrintPreviewDialog preview = new PrintPreviewDialog();
             preview.Document = pd;
             preview.ShowDialog();
         }
@@ -152,9 +152,9 @@ namespace _1DPC4all
                         // count is read after RestartOrNew(3) has already set totalSliceN to 3.
                         for (int i = 0; i < totalSliceN; i++)
                         {
-                            SliceDiffDGV4width.Controls.Remove(radioButtonList[radioButtonList.Count - 1]);
+                            radioButtonList[radioButtonList.Count - 1].Dispose(); // Dispose also takes a control off its parent
                             radioButtonList.RemoveAt(radioButtonList.Count - 1);
-                            this.Controls.Remove(listDGVfor2D[listDGVfor2D.Count - 1]);
+                            listDGVfor2D[listDGVfor2D.Count - 1].Dispose();
                             listDGVfor2D.RemoveAt(listDGVfor2D.Count - 1);
                         }
                         isIni = !isIni;
@@ -162,7 +162,7 @@ namespace _1DPC4all
                         n_eff = null;
                         d_eff = null;
                         if (flowLayoutPanel4nEff.Controls != null && flowLayoutPanel4nEff.Controls.Count > 0)
-                            while (flowLayoutPanel4nEff.Controls.Count > 0) flowLayoutPanel4nEff.Controls.RemoveAt(0);
+                            while (flowLayoutPanel4nEff.Controls.Count > 0) flowLayoutPanel4nEff.Controls[0].Dispose();
                         groupBox4Neff.Text = "";
                         button4E2xу.Enabled = false;
                     }
@@ -231,10 +231,10 @@ namespace _1DPC4all
             {
                 for (int i = 0; i < (totalSliceN - newNS); i++)
                 {
-                    SliceDiffDGV4width.Controls.Remove(radioButtonList[radioButtonList.Count - 1]);
+                    radioButtonList[radioButtonList.Count - 1].Dispose(); // Dispose also takes a control off its parent
                     radioButtonList.RemoveAt(radioButtonList.Count - 1);
 
-                    this.Controls.Remove(listDGVfor2D[listDGVfor2D.Count - 1]);
+                    listDGVfor2D[listDGVfor2D.Count - 1].Dispose();
                     listDGVfor2D.RemoveAt(listDGVfor2D.Count - 1);
 
                     SliceDiffDGV4width.Columns.RemoveAt(SliceDiffDGV4width.Columns.Count - 1);

@@ -27,7 +27,7 @@ namespace _1DPC4all
             // leaves the panel blank with only the "No modes" caption.
             if (flowLayoutPanel4nEff.Controls != null && flowLayoutPanel4nEff.Controls.Count > 0) {
                 while (flowLayoutPanel4nEff.Controls.Count > 0) {
-                    flowLayoutPanel4nEff.Controls.RemoveAt(0);
+                    flowLayoutPanel4nEff.Controls[0].Dispose(); // Dispose also takes it off the panel
                 }
             }
             if (rhoTuple4y != null && rhoTuple4y.Length > 0) {
@@ -190,7 +190,7 @@ namespace _1DPC4all
             double[] yxS4RectArray = yxS4Rect.ToSystem();
             frm3.splitContainer.Visible = false;
             if (frm3.Controls.ContainsKey("chart4DispImg")) {
-                frm3.Controls.RemoveAt(frm3.Controls.IndexOfKey("chart4DispImg"));
+                frm3.Controls["chart4DispImg"].Dispose(); // Dispose also takes it off the form
             }
             // Over 1e9 bytes of doubles (about 125 million pixels) the user is asked to confirm;
             // declining releases the map and mask and forces a full blocking collection before

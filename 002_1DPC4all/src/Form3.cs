@@ -433,7 +433,7 @@ namespace _1DPC4all
                 Text = "R(ρ) and T(ρ)";
                 ILArray<double> rhoInLS4outDouble = ILNumerics.ILMath.linspace(frm1.str2dbl(frm2.textBox4RhoMin.Text), frm1.str2dbl(frm2.textBox4RhoMax.Text), numPointsPerPlot);
                 splitContainer.Visible = true;// set one-column double-row CA
-                if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls.RemoveAt(frm3.Controls.IndexOfKey("chart4DispImg")); // clear previous chart4DispImg
+                if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls["chart4DispImg"].Dispose(); // clear previous chart4DispImg
 
                 ILArray<ILNumerics.complex> rs = 0 * imUnit;
                 ILArray<ILNumerics.complex> rp = 0 * imUnit;
@@ -491,7 +491,7 @@ namespace _1DPC4all
                 ILArray<double> rhoDoubleArray = frm1.str2dbl(frm1.textBox4Rho.Text);
                 ILArray<double> sTmArray = CalculateToutR<double>(lambdaInLS4outDouble, rhoDoubleArray, d4, n4Array, isPol_p, tmSpectrumDouble, rs, rp, false);
                 splitContainer.Visible = true;// set one-column double-row CA
-                if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls.RemoveAt(frm3.Controls.IndexOfKey("chart4DispImg")); // clear previous chart4DispImg
+                if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls["chart4DispImg"].Dispose(); // clear previous chart4DispImg
 
                 // In the lambda scan the tuple's lambda0Array slot holds rho. SpatialDistrib
                 // depends on this.
@@ -542,7 +542,7 @@ namespace _1DPC4all
                 var isYreversed = true; // orientation of axis Y in the chart
 
                 splitContainer.Visible = false;// set one-column double-row CA
-                if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls.RemoveAt(frm3.Controls.IndexOfKey("chart4DispImg")); // clear previous chart4DispImg
+                if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls["chart4DispImg"].Dispose(); // clear previous chart4DispImg
                 // log10 of zero transmission gives -Infinity in the map.
                 frm0.ShowImageInNewForm("log10[T(ρ,λ)]", (rhoInLS4disp, lambdaInLS4disp, log10(aT4disp), null), isGray: false, cornersDouble, frm3, isYreversed);
                 var currChart = frm3.Controls[frm3.Controls.IndexOfKey("chart4DispImg")] as Chart;
@@ -989,7 +989,7 @@ namespace _1DPC4all
             int inInt = inputInt;
 
             System.Drawing.Size size = new System.Drawing.Size(width, height);
-            Form inputBox = new Form();
+            using Form inputBox = new Form();
 
             inputBox.FormBorderStyle = FormBorderStyle.FixedDialog;
             inputBox.ClientSize = size;
