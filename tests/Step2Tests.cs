@@ -293,6 +293,6 @@ public class Step2Tests
         ILLogical mask = (ILLogical)true;
         ILArray<double> kept = (ILRetArray<double>)remove.Invoke(null, new object[] { row, mask });
         Assert.Equal(new[] { 1.0, 2, 3 }, kept.GetArrayForRead());
-        Assert.Equal(5, mask.Length); // the mask picks from parallel arrays (Form2.8)
+        Assert.Equal(5, mask.Length); // the mask picks from parallel arrays (Form2.ModeButtons)
     }
 }

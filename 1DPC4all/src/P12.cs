@@ -33,7 +33,7 @@ namespace _1DPC4all
         /// <summary>
         /// frm1 comes before frm2, whose constructor wires frm1's grid handlers.
         /// λ = 739.0 nm and ρ = 0.02 are Form1's Designer values. Form2's value is only used as
-        /// Math.Min(300, …) points per λ (Form2.8), so 300. Form3's N (N×N map, samples per λ) must
+        /// Math.Min(300, …) points per λ (Form2.ModeButtons), so 300. Form3's N (N×N map, samples per λ) must
         /// be > 0 and a multiple of 10 for its 10 % progress steps: 200.
         /// </summary>
         public static void CreateForms()

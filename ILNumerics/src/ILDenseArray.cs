@@ -176,9 +176,9 @@ namespace ILNumerics
         public IEnumerator<E> GetEnumerator() => ((IEnumerable<E>)st.d.Clone()).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        // A 1x1 array prints header and value on one line: Form2.3 and Form2.7 cut the first 28
+        // A 1x1 array prints header and value on one line: Form2.MaxwellGarnettAndFiles and Form2.LayerFields cut the first 28
         // characters (the header) off; larger arrays put their rows after the header line
-        // (Form2.2 drops the first line).
+        // (Form2.StackEditing drops the first line).
         public override string ToString()
         {
             string h = "<" + O.Name + "> [" + string.Join("x", st.dims) + "]";
@@ -394,7 +394,7 @@ namespace ILNumerics
             new ILLogical(Num.Bin(a.st.d, a.st.dims, b.st.d, b.st.dims, (x, y) => f(O.Cmp(x, y)), out int[] dr), dr);
 
         // == and != compare both parts of complex values. With a null operand they give a
-        // scalar (Form3, Form2.10 compare possibly-null arrays).
+        // scalar (Form3, Form2.LayerSampling compare possibly-null arrays).
         static ILLogical Eq(ILDenseArray<E> a, ILDenseArray<E> b, bool eq)
         {
             if ((object)a == null || (object)b == null)

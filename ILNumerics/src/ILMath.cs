@@ -50,7 +50,7 @@ namespace ILNumerics
         }
 
         // 1 x n row from start to end inclusive; a complex bound counts by its real part. The count
-        // is rounded, not truncated: Form2.5 and Form2.7 pass counts such as 29.999999999999996
+        // is rounded, not truncated: Form2.ModeSearch and Form2.LayerFields pass counts such as 29.999999999999996
         // that mean 30. Fewer than two points give [end] (zLSinLayer then doubles it).
         public static ILRetArray<double> linspace(ILBaseArray start, ILBaseArray end, ILBaseArray n)
         {
@@ -71,7 +71,7 @@ namespace ILNumerics
             var d = a.AsDouble();
             return new ILRetArray<float>(Array.ConvertAll(d.Data, x => (float)x), d.Dims);
         }
-        // Rounds half away from zero (Form2.7.cs:160 turns a computed point count into an integer).
+        // Rounds half away from zero (Form2.LayerFields.cs:160 turns a computed point count into an integer).
         public static ILRetArray<int> toint32(ILBaseArray a)
         {
             var d = a.AsDouble();

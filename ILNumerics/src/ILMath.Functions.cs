@@ -93,7 +93,7 @@ namespace ILNumerics
         public static ILRetArray<float> max(ILInArray<float> A, ILOutArray<double> I = null, int dim = -1) => Extreme(A, I, dim, 1, float.IsNaN);
         public static ILRetArray<double> min(ILInArray<double> A, ILOutArray<double> I = null, int dim = -1) => Extreme(A, I, dim, -1, double.IsNaN);
         public static ILRetArray<float> min(ILInArray<float> A, ILOutArray<double> I = null, int dim = -1) => Extreme(A, I, dim, -1, float.IsNaN);
-        // Element-wise for int (Form2.8); the double overloads above are the index form.
+        // Element-wise for int (Form2.ModeButtons); the double overloads above are the index form.
         public static ILRetArray<int> max(ILInArray<int> A, ILInArray<int> B) =>
             new ILRetArray<int>(Num.Bin(A.Data, A.Dims, B.Data, B.Dims, Math.Max, out int[] dr), dr);
 

@@ -113,7 +113,7 @@ namespace ILNumerics
         internal static R[] Bin<A, B, R>(A[] a, int[] da, B[] b, int[] db, Func<A, B, R> f, out int[] dr)
         {
             // A row and a column of the same length pair up element by element (result shaped
-            // like the left one): d30_k3ofLayer (Form2.9) combines its 2x1 layer impedances with
+            // like the left one): d30_k3ofLayer (Form2.ImpedanceAndPeaks) combines its 2x1 layer impedances with
             // 1x2 input impedances of the same two neighbours.
             if (a.Length == b.Length && a.Length > 1 && IsVec(da) && IsVec(db)) db = da;
             dr = BDims(da, db);
