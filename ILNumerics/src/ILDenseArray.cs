@@ -272,8 +272,8 @@ namespace ILNumerics
         bool IsVector => st.dims.Length == 2 && (st.dims[0] == 1 || st.dims[1] == 1) && Length > 1;
 
         // A single subscript: ":" gives a column; a vector keeps its orientation (so a row
-        // indexed by a row stays a row, LinearInterpolation); otherwise an index array keeps its
-        // shape and anything else gives a row.
+        // indexed by a row stays a row, LinearInterpolation); otherwise a logical mask gives a
+        // column, an index array keeps its shape and anything else gives a row.
         int[] LinearShape(ILBaseArray s, int n)
         {
             if (s.IsFull) return new[] { n, 1 };
@@ -394,7 +394,7 @@ namespace ILNumerics
             new ILLogical(Num.Bin(a.st.d, a.st.dims, b.st.d, b.st.dims, (x, y) => f(O.Cmp(x, y)), out int[] dr), dr);
 
         // == and != compare both parts of complex values. With a null operand they give a
-        // scalar (Form3, Form2.LayerSampling compare possibly-null arrays).
+        // scalar (Form3, Form2.ModeSearch compare possibly-null arrays).
         static ILLogical Eq(ILDenseArray<E> a, ILDenseArray<E> b, bool eq)
         {
             if ((object)a == null || (object)b == null)

@@ -186,7 +186,7 @@ namespace ILNumerics
             return new ILRetArray<T>(A.st).Get(I);
         }
 
-        // Rows follow Y and columns follow X (Form1.cs:470); the Y grid goes to outY.
+        // Rows follow Y and columns follow X (Form1's d1/d2 map); the Y grid goes to outY.
         public static ILRetArray<double> meshgrid(ILInArray<double> X, ILInArray<double> Y, ILOutArray<double> outY)
         {
             int nx = X.Length, ny = Y.Length;

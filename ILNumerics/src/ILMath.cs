@@ -71,7 +71,7 @@ namespace ILNumerics
             var d = a.AsDouble();
             return new ILRetArray<float>(Array.ConvertAll(d.Data, x => (float)x), d.Dims);
         }
-        // Rounds half away from zero (Form2.LayerFields.cs:160 turns a computed point count into an integer).
+        // Rounds half away from zero (zLSinLayer in Form2.LayerFields turns a computed point count into an integer).
         public static ILRetArray<int> toint32(ILBaseArray a)
         {
             var d = a.AsDouble();

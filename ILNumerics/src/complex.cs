@@ -45,7 +45,7 @@ namespace ILNumerics
 
         public override string ToString()
         {
-            string s = imag < 0 || (imag == 0 && 1 / imag < 0) ? "-" : "+";
+            string s = Negative(imag) ? "-" : "+";
             return real.ToString("G6", CultureInfo.CurrentCulture) + s
                 + Math.Abs(imag).ToString("G6", CultureInfo.CurrentCulture) + "i";
         }
