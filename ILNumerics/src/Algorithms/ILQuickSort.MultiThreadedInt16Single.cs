@@ -60,8 +60,8 @@ namespace ILNumerics.Algorithms
         unsafe static void QuickSortAsc_ITMT_noNaN(short* vec, int lo, int hi, int inc)
         {
             int localSortStackSize = 100;
-            // The position is reset at the start of each call, while s_quickSortStackMT is shared
-            // with all concurrent calls.
+            // The position is reset at the start of each call. s_quickSortStackMT is ThreadStatic,
+            // so each thread has its own stack.
             s_quickSortStackPos = -1;
             while (true)
             {
@@ -101,56 +101,56 @@ namespace ILNumerics.Algorithms
                 // This is the middle element, rounded down to a multiple of inc so that it stays
                 // in the same column. For example, with lo = 0, hi = 12 and inc = 3, (12 / 3) / 2
                 // * 3 = 6.
-                var j1 = lo + (hi - lo) / inc / 2 * inc;
-                short hiTValue = vec[lo];
-                var tVecI2 = vec[j1];
-                var lowTvalue = vec[hi];
+                var mid = lo + (hi - lo) / inc / 2 * inc;
+                short vLo = vec[lo];
+                var vMi = vec[mid];
+                var vHi = vec[hi];
                 // Before the three samples are written back, the element at lo + inc is moved into
                 // the middle slot. This frees lo + inc to receive the median, so no value is lost
                 // while the three are rearranged.
-                vec[j1] = (vec + lo)[inc];
+                vec[mid] = (vec + lo)[inc];
 
                 // The branches below put the smallest of the three samples at lo, the median at lo
                 // + inc and the largest at hi. This ordering is what the sentinel scans depend on.
-                if (hiTValue > tVecI2)
+                if (vLo > vMi)
                 {
-                    if (hiTValue > lowTvalue)
+                    if (vLo > vHi)
                     {
-                        if (lowTvalue > tVecI2)
+                        if (vHi > vMi)
                         {
-                            vec[hi] = hiTValue;
-                            vec[lo] = tVecI2;
-                            (vec + lo)[inc] = lowTvalue;
+                            vec[hi] = vLo;
+                            vec[lo] = vMi;
+                            (vec + lo)[inc] = vHi;
                         }
                         else
                         {
-                            vec[hi] = hiTValue;
-                            vec[lo] = lowTvalue;
-                            (vec + lo)[inc] = tVecI2;
+                            vec[hi] = vLo;
+                            vec[lo] = vHi;
+                            (vec + lo)[inc] = vMi;
                         }
                     }
                     else
                     {
-                        vec[lo] = tVecI2;
-                        (vec + lo)[inc] = hiTValue;
+                        vec[lo] = vMi;
+                        (vec + lo)[inc] = vLo;
                     }
                 }
-                else if (tVecI2 > lowTvalue)
+                else if (vMi > vHi)
                 {
-                    vec[hi] = tVecI2;
-                    if (lowTvalue > hiTValue)
+                    vec[hi] = vMi;
+                    if (vHi > vLo)
                     {
-                        (vec + lo)[inc] = lowTvalue;
+                        (vec + lo)[inc] = vHi;
                     }
                     else
                     {
-                        (vec + lo)[inc] = hiTValue;
-                        vec[lo] = lowTvalue;
+                        (vec + lo)[inc] = vLo;
+                        vec[lo] = vHi;
                     }
                 }
                 else
                 {
-                    (vec + lo)[inc] = tVecI2;
+                    (vec + lo)[inc] = vMi;
                 }
 
                 // The pivot is read from lo + inc after the median-of-three step. vec[lo] is then
@@ -187,10 +187,10 @@ namespace ILNumerics.Algorithms
                 {
                     // The larger side goes to a pool thread only when fewer than
                     // localSortStackSize workers are counted and that side holds more than
-                    // s_minParallelElement2Count elements. Otherwise it is pushed onto the shared
+                    // s_minParallelElement2Count elements. Otherwise it is pushed onto this thread's
                     // stack.
                     if (s_threadCount < localSortStackSize && (
-                        (int)(jj - lo)) / inc > Settings.s_minParallelElement2Count)
+                        jj - lo) / inc > Settings.s_minParallelElement2Count)
                     {
                         // The counter is incremented before queuing so that the outer caller's
                         // spin-wait cannot see zero while the item is still pending. Each worker
@@ -224,7 +224,7 @@ namespace ILNumerics.Algorithms
                 else
                 {
                     if (s_threadCount < localSortStackSize && (
-                        (int)(hi - ii + inc)) / inc > Settings.s_minParallelElement2Count)
+                        hi - ii + inc) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData pp;
@@ -286,54 +286,54 @@ namespace ILNumerics.Algorithms
                     continue;
                 }
 
-                var j1 = lo + (hi - lo) / inc / 2 * inc;
-                short hiTValue = vec[lo];
-                var tVecI2 = vec[j1];
-                var lowTvalue = vec[hi];
-                vec[j1] = (vec + lo)[inc];
+                var mid = lo + (hi - lo) / inc / 2 * inc;
+                short vLo = vec[lo];
+                var vMi = vec[mid];
+                var vHi = vec[hi];
+                vec[mid] = (vec + lo)[inc];
 
                 // The samples are ordered with the largest at lo, the median at lo + inc and the
                 // smallest at hi. Because of this, the reversed scans below also stop at
                 // sentinels.
-                if (hiTValue < tVecI2)
+                if (vLo < vMi)
                 {
-                    if (hiTValue < lowTvalue)
+                    if (vLo < vHi)
                     {
-                        if (lowTvalue < tVecI2)
+                        if (vHi < vMi)
                         {
-                            vec[hi] = hiTValue;
-                            vec[lo] = tVecI2;
-                            (vec + lo)[inc] = lowTvalue;
+                            vec[hi] = vLo;
+                            vec[lo] = vMi;
+                            (vec + lo)[inc] = vHi;
                         }
                         else
                         {
-                            vec[hi] = hiTValue;
-                            vec[lo] = lowTvalue;
-                            (vec + lo)[inc] = tVecI2;
+                            vec[hi] = vLo;
+                            vec[lo] = vHi;
+                            (vec + lo)[inc] = vMi;
                         }
                     }
                     else
                     {
-                        vec[lo] = tVecI2;
-                        (vec + lo)[inc] = hiTValue;
+                        vec[lo] = vMi;
+                        (vec + lo)[inc] = vLo;
                     }
                 }
-                else if (tVecI2 < lowTvalue)
+                else if (vMi < vHi)
                 {
-                    vec[hi] = tVecI2;
-                    if (lowTvalue < hiTValue)
+                    vec[hi] = vMi;
+                    if (vHi < vLo)
                     {
-                        (vec + lo)[inc] = lowTvalue;
+                        (vec + lo)[inc] = vHi;
                     }
                     else
                     {
-                        (vec + lo)[inc] = hiTValue;
-                        vec[lo] = lowTvalue;
+                        (vec + lo)[inc] = vLo;
+                        vec[lo] = vHi;
                     }
                 }
                 else
                 {
-                    (vec + lo)[inc] = tVecI2;
+                    (vec + lo)[inc] = vMi;
                 }
 
                 short* pi = vec + lo + inc;
@@ -358,10 +358,8 @@ namespace ILNumerics.Algorithms
 
                 if (hi - ii + inc >= jj - lo)
                 {
-                    // Here the thread limit is the literal 100, which is equal to
-                    // localSortStackSize.
-                    if (s_threadCount < 100 && (
-                        (int)(jj - lo)) / inc > Settings.s_minParallelElement2Count)
+                    if (s_threadCount < localSortStackSize && (
+                        jj - lo) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData tt;
@@ -386,8 +384,8 @@ namespace ILNumerics.Algorithms
                 }
                 else
                 {
-                    if (s_threadCount < 100 && (
-                        (int)(hi - ii + inc)) / inc > Settings.s_minParallelElement2Count)
+                    if (s_threadCount < localSortStackSize && (
+                        hi - ii + inc) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData pp;
@@ -454,17 +452,17 @@ namespace ILNumerics.Algorithms
                     continue;
                 }
 
-                var j1 = lo + (hi - lo) / inc / 2 * inc;
+                var mid = lo + (hi - lo) / inc / 2 * inc;
                 var t1 = vec[lo];
-                var t2 = vec[j1];
+                var t2 = vec[mid];
                 var t3 = vec[hi];
                 // The index samples are saved together with their values, so each index can be
                 // written back next to its value in every median branch.
                 var d1 = vecIdx[lo];
-                var d2 = vecIdx[j1];
+                var d2 = vecIdx[mid];
                 var d3 = vecIdx[hi];
-                vec[j1] = (vec + lo)[inc];
-                vecIdx[j1] = (vecIdx + lo)[inc];
+                vec[mid] = (vec + lo)[inc];
+                vecIdx[mid] = (vecIdx + lo)[inc];
 
                 if (t1 > t2)
                 {
@@ -548,7 +546,7 @@ namespace ILNumerics.Algorithms
                 if (hi - i + inc >= j - lo)
                 {
                     if (s_threadCount < localSortStackSize && (
-                        (int)(j - lo)) / inc > Settings.s_minParallelElement2Count)
+                        j - lo) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData tt;
@@ -574,7 +572,7 @@ namespace ILNumerics.Algorithms
                 else
                 {
                     if (s_threadCount < localSortStackSize && (
-                        (int)(hi - i + inc)) / inc > Settings.s_minParallelElement2Count)
+                        hi - i + inc) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData pp;
@@ -639,15 +637,15 @@ namespace ILNumerics.Algorithms
                     continue;
                 }
 
-                var j1 = lo + (hi - lo) / inc / 2 * inc;
+                var mid = lo + (hi - lo) / inc / 2 * inc;
                 var t1 = vec[lo];
-                var t2 = vec[j1];
+                var t2 = vec[mid];
                 var t3 = vec[hi];
                 var d1 = vecIdx[lo];
-                var d2 = vecIdx[j1];
+                var d2 = vecIdx[mid];
                 var d3 = vecIdx[hi];
-                vec[j1] = (vec + lo)[inc];
-                vecIdx[j1] = (vecIdx + lo)[inc];
+                vec[mid] = (vec + lo)[inc];
+                vecIdx[mid] = (vecIdx + lo)[inc];
 
                 if (t1 < t2)
                 {
@@ -729,7 +727,7 @@ namespace ILNumerics.Algorithms
                 if (hi - i + inc >= j - lo)
                 {
                     if (s_threadCount < localSortStackSize && (
-                        (int)(j - lo)) / inc > Settings.s_minParallelElement2Count)
+                        j - lo) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData tt;
@@ -755,7 +753,7 @@ namespace ILNumerics.Algorithms
                 else
                 {
                     if (s_threadCount < localSortStackSize && (
-                        (int)(hi - i + inc)) / inc > Settings.s_minParallelElement2Count)
+                        hi - i + inc) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData pp;
@@ -962,51 +960,51 @@ namespace ILNumerics.Algorithms
 
                 // The same column-aligned middle pick is used here, for example lo = 2, hi = 14,
                 // inc = 4 gives 2 + 3 / 2 * 4 = 6.
-                var j1 = lo + (hi - lo) / inc / 2 * inc;
-                float hiTValue = vec[lo];
-                var tVecI2 = vec[j1];
-                var lowTvalue = vec[hi];
-                vec[j1] = (vec + lo)[inc];
+                var mid = lo + (hi - lo) / inc / 2 * inc;
+                float vLo = vec[lo];
+                var vMi = vec[mid];
+                var vHi = vec[hi];
+                vec[mid] = (vec + lo)[inc];
 
-                if (hiTValue > tVecI2)
+                if (vLo > vMi)
                 {
-                    if (hiTValue > lowTvalue)
+                    if (vLo > vHi)
                     {
-                        if (lowTvalue > tVecI2)
+                        if (vHi > vMi)
                         {
-                            vec[hi] = hiTValue;
-                            vec[lo] = tVecI2;
-                            (vec + lo)[inc] = lowTvalue;
+                            vec[hi] = vLo;
+                            vec[lo] = vMi;
+                            (vec + lo)[inc] = vHi;
                         }
                         else
                         {
-                            vec[hi] = hiTValue;
-                            vec[lo] = lowTvalue;
-                            (vec + lo)[inc] = tVecI2;
+                            vec[hi] = vLo;
+                            vec[lo] = vHi;
+                            (vec + lo)[inc] = vMi;
                         }
                     }
                     else
                     {
-                        vec[lo] = tVecI2;
-                        (vec + lo)[inc] = hiTValue;
+                        vec[lo] = vMi;
+                        (vec + lo)[inc] = vLo;
                     }
                 }
-                else if (tVecI2 > lowTvalue)
+                else if (vMi > vHi)
                 {
-                    vec[hi] = tVecI2;
-                    if (lowTvalue > hiTValue)
+                    vec[hi] = vMi;
+                    if (vHi > vLo)
                     {
-                        (vec + lo)[inc] = lowTvalue;
+                        (vec + lo)[inc] = vHi;
                     }
                     else
                     {
-                        (vec + lo)[inc] = hiTValue;
-                        vec[lo] = lowTvalue;
+                        (vec + lo)[inc] = vLo;
+                        vec[lo] = vHi;
                     }
                 }
                 else
                 {
-                    (vec + lo)[inc] = tVecI2;
+                    (vec + lo)[inc] = vMi;
                 }
 
                 float* pi = vec + lo + inc;
@@ -1034,7 +1032,7 @@ namespace ILNumerics.Algorithms
                 if (hi - ii + inc >= jj - lo)
                 {
                     if (s_threadCount < localSortStackSize && (
-                        (int)(jj - lo)) / inc > Settings.s_minParallelElement2Count)
+                        jj - lo) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData tt;
@@ -1060,7 +1058,7 @@ namespace ILNumerics.Algorithms
                 else
                 {
                     if (s_threadCount < localSortStackSize && (
-                        (int)(hi - ii + inc)) / inc > Settings.s_minParallelElement2Count)
+                        hi - ii + inc) / inc > Settings.s_minParallelElement2Count)
                     {
                         Interlocked.Increment(ref s_threadCount);
                         ILQuickSortQueueItemData pp;

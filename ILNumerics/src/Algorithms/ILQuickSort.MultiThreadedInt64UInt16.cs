@@ -409,7 +409,7 @@ namespace ILNumerics.Algorithms {
                             }, qsqid);
                         } else {
                             if (s_quickSortStackMT == null)
-                                s_quickSortStackMT = new int[100]; ;
+                                s_quickSortStackMT = new int[100];
                             s_quickSortStackMT[++s_quickSortStackPos] = hi;
                             s_quickSortStackMT[++s_quickSortStackPos] = ci;
                         }

@@ -51,7 +51,7 @@ namespace ILNumerics.Algorithms {
                 { // use quicksort for longer vectors
                     // step 1.2: analyze lo, middle, hi and sort them to [lo], [middle], [hi] elements
                     int mid = lo + ((((hi - lo) / inc) >> 1) * inc);
-                    uint ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi), tmp;
+                    uint ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi);
                     *(vec + mid) = *(vec + lo + inc);        // use middle element to be partition element. Move it to first
                     // The median of three goes to [lo+inc] as the pivot, the largest to [lo] and
                     // the smallest to [hi]. These act as guards for the two unbounded scans below.
@@ -111,7 +111,7 @@ namespace ILNumerics.Algorithms {
                             // implizit check: since the paritition element is at [lo+1]
                             // we can not be out of lower bounds! 
                             itmtmp = *(vec + i);
-                            *(vec + i) = *(vec + j); *(vec + j) = (uint)itmtmp;
+                            *(vec + i) = *(vec + j); *(vec + j) = itmtmp;
                         }
                     }
                     *(vec + lo + inc) = *(vec + j); *(vec + j) = pelem;
@@ -218,8 +218,8 @@ namespace ILNumerics.Algorithms {
                 { // use quicksort for longer vectors
                     // step 1.2: analyze lo, middle, hi and sort them to [lo], [middle], [hi] elements
                     int mid = lo + ((((hi - lo) / inc) >> 1) * inc);
-                    uint ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi), tmp;
-                    double lnidx = *(vecIdx + lo), mdidx = *(vecIdx + mid), hnidx = *(vecIdx + hi), cidxtmp;
+                    uint ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi);
+                    double lnidx = *(vecIdx + lo), mdidx = *(vecIdx + mid), hnidx = *(vecIdx + hi);
                     *(vec + mid) = *(vec + lo + inc); *(vecIdx + mid) = *(vecIdx + lo + inc);        // use middle element to be partition element. Move it to first
                     // Median of three with the index values moved alongside. The smallest goes to
                     // [lo], the median to [lo+inc], the largest to [hi].
@@ -285,7 +285,7 @@ namespace ILNumerics.Algorithms {
                             // we can not be out of lower bounds! 
                             itmtmp = *(vec + i);
                             itmtmpidx = *(vecIdx + i);
-                            *(vec + i) = *(vec + j); *(vec + j) = (uint)itmtmp;
+                            *(vec + i) = *(vec + j); *(vec + j) = itmtmp;
                             *(vecIdx + i) = *(vecIdx + j); *(vecIdx + j) = itmtmpidx;
                         }
                     }
@@ -392,8 +392,8 @@ namespace ILNumerics.Algorithms {
                 { // use quicksort for longer vectors
                     // step 1.2: analyze lo, middle, hi and sort them to [lo], [middle], [hi] elements
                     int mid = lo + ((((hi - lo) / inc) >> 1) * inc);
-                    uint ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi), tmp;
-                    double lnidx = *(vecIdx + lo), mdidx = *(vecIdx + mid), hnidx = *(vecIdx + hi), cidxtmp;
+                    uint ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi);
+                    double lnidx = *(vecIdx + lo), mdidx = *(vecIdx + mid), hnidx = *(vecIdx + hi);
                     *(vec + mid) = *(vec + lo + inc); *(vecIdx + mid) = *(vecIdx + lo + inc);        // use middle element to be partition element. Move it to first
                     // The largest value and its index go to [lo], the median to [lo+inc], and the
                     // smallest to [hi].
@@ -457,7 +457,7 @@ namespace ILNumerics.Algorithms {
                             // we can not be out of lower bounds! 
                             itmtmp = *(vec + i);
                             itmtmpidx = *(vecIdx + i);
-                            *(vec + i) = *(vec + j); *(vec + j) = (uint)itmtmp;
+                            *(vec + i) = *(vec + j); *(vec + j) = itmtmp;
                             *(vecIdx + i) = *(vecIdx + j); *(vecIdx + j) = itmtmpidx;
                         }
                     }
@@ -573,7 +573,7 @@ namespace ILNumerics.Algorithms {
         }
 
         /// <summary>
-        /// Ascending QuickSort for prepared single values with index vector
+        /// Ascending QuickSort for prepared ushort values with index vector
         /// </summary>
         public unsafe static void QuickSortAscIDXMT(ushort[] vecP, double[] idxP, int lo, int hi, int inc)
         {
@@ -604,7 +604,7 @@ namespace ILNumerics.Algorithms {
         }
 
         /// <summary>
-        /// Descending QuickSort for prepared single values with index vector
+        /// Descending QuickSort for prepared ushort values with index vector
         /// </summary>
         public unsafe static void QuickSortDescIDXMT(ushort[] vecP, double[] idxP, int lo, int hi, int inc)
         {
@@ -686,7 +686,7 @@ namespace ILNumerics.Algorithms {
                 { // use quicksort for longer vectors
                                      // step 1.2: analyze lo, middle, hi and sort them to [lo], [middle], [hi] elements
                     int mid = lo + ((((hi - lo) / inc) >> 1) * inc);
-                    ushort ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi), tmp;
+                    ushort ln = *(vec + lo), md = *(vec + mid), hn = *(vec + hi);
                     *(vec + mid) = *(vec + lo + inc);        // use middle element to be partition element. Move it to first
                     // This is a median-of-three step for ascending order. The smallest of ln, md
                     // and hn ends at [lo], the median at [lo+inc] as the pivot, and the largest at
@@ -755,7 +755,7 @@ namespace ILNumerics.Algorithms {
                                 // implizit check: since the paritition element is at [lo+1]
                                 // we can not be out of lower bounds! 
                             itmtmp = *(vec + i);
-                            *(vec + i) = *(vec + j); *(vec + j) = (ushort)itmtmp;
+                            *(vec + i) = *(vec + j); *(vec + j) = itmtmp;
                         }
                     }
                     *(vec + lo + inc) = *(vec + j); *(vec + j) = pelem;

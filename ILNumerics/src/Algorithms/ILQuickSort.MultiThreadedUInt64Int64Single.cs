@@ -135,7 +135,7 @@ namespace ILNumerics.Algorithms
         #endregion
 
         #region multithreaded cores for long and float
-        // Written like their ulong siblings above, for the element types whose wrappers call them.
+        // Written like their ulong siblings in ILQuickSort.cs, for the element types whose wrappers call them.
         unsafe static void QuickSortDescIDX_ITMT_noNaN(long* vec, double* vecIdx, int lo, int hi, int inc)
         {
             s_quickSortStackPos = -1;
@@ -174,7 +174,7 @@ namespace ILNumerics.Algorithms
 
                     int mid = lo + (hi - lo) / inc / 2 * inc;
                     long lov = vec[lo];
-                    long niv = vec[mid];
+                    long miv = vec[mid];
                     long hiv = vec[hi];
 
                     double lvIdx = vecIdx[lo];
@@ -183,14 +183,14 @@ namespace ILNumerics.Algorithms
                     vec[mid] = (vec + lo)[inc];
                     vecIdx[mid] = (vecIdx + lo)[inc];
 
-                    if (lov < niv)
+                    if (lov < miv)
                     {
                         if (lov < hiv)
                         {
-                            if (hiv < niv)
+                            if (hiv < miv)
                             {
                                 vec[hi] = lov;
-                                vec[lo] = niv;
+                                vec[lo] = miv;
                                 (vec + lo)[inc] = hiv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = mvIdx;
@@ -200,7 +200,7 @@ namespace ILNumerics.Algorithms
                             {
                                 vec[hi] = lov;
                                 vec[lo] = hiv;
-                                (vec + lo)[inc] = niv;
+                                (vec + lo)[inc] = miv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = hvIdx;
                                 (vecIdx + lo)[inc] = mvIdx;
@@ -208,16 +208,16 @@ namespace ILNumerics.Algorithms
                         }
                         else
                         {
-                            vec[lo] = niv;
+                            vec[lo] = miv;
                             (vec + lo)[inc] = lov;
                             vecIdx[lo] = mvIdx;
                             (vecIdx + lo)[inc] = lvIdx;
                         }
                     }
                     else
-                            if (niv < hiv)
+                            if (miv < hiv)
                     {
-                        vec[hi] = niv;
+                        vec[hi] = miv;
                         vecIdx[hi] = mvIdx;
                         if (hiv < lov)
                         {
@@ -234,7 +234,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        (vec + lo)[inc] = niv;
+                        (vec + lo)[inc] = miv;
                         (vecIdx + lo)[inc] = mvIdx;
                     }
                     int i = lo + inc, j = hi;
@@ -494,7 +494,7 @@ namespace ILNumerics.Algorithms
 
                     int mid = lo + (hi - lo) / inc / 2 * inc;
                     float lov = vec[lo];
-                    float niv = vec[mid];
+                    float miv = vec[mid];
                     float hiv = vec[hi];
 
                     double lvIdx = vecIdx[lo];
@@ -502,14 +502,14 @@ namespace ILNumerics.Algorithms
                     double hvIdx = vecIdx[hi];
                     vec[mid] = (vec + lo)[inc];
                     vecIdx[mid] = (vecIdx + lo)[inc];
-                    if (lov > niv)
+                    if (lov > miv)
                     {
                         if (lov > hiv)
                         {
-                            if (hiv > niv)
+                            if (hiv > miv)
                             {
                                 vec[hi] = lov;
-                                vec[lo] = niv;
+                                vec[lo] = miv;
                                 (vec + lo)[inc] = hiv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = mvIdx;
@@ -519,7 +519,7 @@ namespace ILNumerics.Algorithms
                             {
                                 vec[hi] = lov;
                                 vec[lo] = hiv;
-                                (vec + lo)[inc] = niv;
+                                (vec + lo)[inc] = miv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = hvIdx;
                                 (vecIdx + lo)[inc] = mvIdx;
@@ -527,16 +527,16 @@ namespace ILNumerics.Algorithms
                         }
                         else
                         {
-                            vec[lo] = niv;
+                            vec[lo] = miv;
                             (vec + lo)[inc] = lov;
                             vecIdx[lo] = mvIdx;
                             (vecIdx + lo)[inc] = lvIdx;
                         }
                     }
                     else
-                            if (niv > hiv)
+                            if (miv > hiv)
                     {
-                        vec[hi] = niv;
+                        vec[hi] = miv;
                         vecIdx[hi] = mvIdx;
                         if (hiv > lov)
                         {
@@ -553,7 +553,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        (vec + lo)[inc] = niv;
+                        (vec + lo)[inc] = miv;
                         (vecIdx + lo)[inc] = mvIdx;
                     }
                     int i = lo + inc, j = hi;
@@ -664,7 +664,7 @@ namespace ILNumerics.Algorithms
 
                     int mid = lo + (hi - lo) / inc / 2 * inc;
                     float lov = vec[lo];
-                    float niv = vec[mid];
+                    float miv = vec[mid];
                     float hiv = vec[hi];
 
                     double lvIdx = vecIdx[lo];
@@ -673,14 +673,14 @@ namespace ILNumerics.Algorithms
                     vec[mid] = (vec + lo)[inc];
                     vecIdx[mid] = (vecIdx + lo)[inc];
 
-                    if (lov < niv)
+                    if (lov < miv)
                     {
                         if (lov < hiv)
                         {
-                            if (hiv < niv)
+                            if (hiv < miv)
                             {
                                 vec[hi] = lov;
-                                vec[lo] = niv;
+                                vec[lo] = miv;
                                 (vec + lo)[inc] = hiv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = mvIdx;
@@ -690,7 +690,7 @@ namespace ILNumerics.Algorithms
                             {
                                 vec[hi] = lov;
                                 vec[lo] = hiv;
-                                (vec + lo)[inc] = niv;
+                                (vec + lo)[inc] = miv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = hvIdx;
                                 (vecIdx + lo)[inc] = mvIdx;
@@ -698,16 +698,16 @@ namespace ILNumerics.Algorithms
                         }
                         else
                         {
-                            vec[lo] = niv;
+                            vec[lo] = miv;
                             (vec + lo)[inc] = lov;
                             vecIdx[lo] = mvIdx;
                             (vecIdx + lo)[inc] = lvIdx;
                         }
                     }
                     else
-                            if (niv < hiv)
+                            if (miv < hiv)
                     {
-                        vec[hi] = niv;
+                        vec[hi] = miv;
                         vecIdx[hi] = mvIdx;
                         if (hiv < lov)
                         {
@@ -724,7 +724,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        (vec + lo)[inc] = niv;
+                        (vec + lo)[inc] = miv;
                         (vecIdx + lo)[inc] = mvIdx;
                     }
                     int i = lo + inc, j = hi;

@@ -452,7 +452,7 @@ namespace ILNumerics.Algorithms
                     // Median of three on keys. Each branch writes the same permutation to vecIdx
                     // as to vec, so indices stay attached.
                     ulong lov = vec[lo];
-                    ulong niv = vec[mid];
+                    ulong miv = vec[mid];
                     ulong hiv = vec[hi];
 
                     double lvIdx = vecIdx[lo];
@@ -462,14 +462,14 @@ namespace ILNumerics.Algorithms
                     // lo+inc receives the median.
                     vec[mid] = (vec + lo)[inc];
                     vecIdx[mid] = (vecIdx + lo)[inc];
-                    if (lov > niv)
+                    if (lov > miv)
                     {
                         if (lov > hiv)
                         {
-                            if (hiv > niv)
+                            if (hiv > miv)
                             {
                                 vec[hi] = lov;
-                                vec[lo] = niv;
+                                vec[lo] = miv;
                                 (vec + lo)[inc] = hiv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = mvIdx;
@@ -479,7 +479,7 @@ namespace ILNumerics.Algorithms
                             {
                                 vec[hi] = lov;
                                 vec[lo] = hiv;
-                                (vec + lo)[inc] = niv;
+                                (vec + lo)[inc] = miv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = hvIdx;
                                 (vecIdx + lo)[inc] = mvIdx;
@@ -487,16 +487,16 @@ namespace ILNumerics.Algorithms
                         }
                         else
                         {
-                            vec[lo] = niv;
+                            vec[lo] = miv;
                             (vec + lo)[inc] = lov;
                             vecIdx[lo] = mvIdx;
                             (vecIdx + lo)[inc] = lvIdx;
                         }
                     }
                     else
-                            if (niv > hiv)
+                            if (miv > hiv)
                     {
-                        vec[hi] = niv;
+                        vec[hi] = miv;
                         vecIdx[hi] = mvIdx;
                         if (hiv > lov)
                         {
@@ -513,7 +513,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        (vec + lo)[inc] = niv;
+                        (vec + lo)[inc] = miv;
                         (vecIdx + lo)[inc] = mvIdx;
                     }
                     // i starts at the pivot slot and j at hi. The pre-increment and pre-decrement
@@ -669,7 +669,7 @@ namespace ILNumerics.Algorithms
                     // Median of three in reversed order: largest to lo, smallest to hi, median to
                     // lo+inc. Indices follow the same permutation.
                     ulong lov = vec[lo];
-                    ulong niv = vec[mid];
+                    ulong miv = vec[mid];
                     ulong hiv = vec[hi];
 
                     double lvIdx = vecIdx[lo];
@@ -679,14 +679,14 @@ namespace ILNumerics.Algorithms
                     vec[mid] = (vec + lo)[inc];
                     vecIdx[mid] = (vecIdx + lo)[inc];
 
-                    if (lov < niv)
+                    if (lov < miv)
                     {
                         if (lov < hiv)
                         {
-                            if (hiv < niv)
+                            if (hiv < miv)
                             {
                                 vec[hi] = lov;
-                                vec[lo] = niv;
+                                vec[lo] = miv;
                                 (vec + lo)[inc] = hiv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = mvIdx;
@@ -696,7 +696,7 @@ namespace ILNumerics.Algorithms
                             {
                                 vec[hi] = lov;
                                 vec[lo] = hiv;
-                                (vec + lo)[inc] = niv;
+                                (vec + lo)[inc] = miv;
                                 vecIdx[hi] = lvIdx;
                                 vecIdx[lo] = hvIdx;
                                 (vecIdx + lo)[inc] = mvIdx;
@@ -704,16 +704,16 @@ namespace ILNumerics.Algorithms
                         }
                         else
                         {
-                            vec[lo] = niv;
+                            vec[lo] = miv;
                             (vec + lo)[inc] = lov;
                             vecIdx[lo] = mvIdx;
                             (vecIdx + lo)[inc] = lvIdx;
                         }
                     }
                     else
-                            if (niv < hiv)
+                            if (miv < hiv)
                     {
-                        vec[hi] = niv;
+                        vec[hi] = miv;
                         vecIdx[hi] = mvIdx;
                         if (hiv < lov)
                         {
@@ -730,7 +730,7 @@ namespace ILNumerics.Algorithms
                     }
                     else
                     {
-                        (vec + lo)[inc] = niv;
+                        (vec + lo)[inc] = miv;
                         (vecIdx + lo)[inc] = mvIdx;
                     }
                     // The scans begin past the pivot slot and are bounded by the sentinels at lo
@@ -914,7 +914,7 @@ namespace ILNumerics.Algorithms
             if (vecP.Length < 2)
                 return;
 
-            ILMemoryPool.Pool.New<int>((long)(2 * Settings.s_maxSafeQuicksortRecursionDepth));
+            ILMemoryPool.Pool.New<int>(2 * Settings.s_maxSafeQuicksortRecursionDepth);
             fixed (double* idx = idxP)
             {
                 fixed (uint* vec = vecP)
@@ -951,7 +951,7 @@ namespace ILNumerics.Algorithms
             if (vecP.Length < 2)
                 return;
 
-            ILMemoryPool.Pool.New<int>((long)(2 * Settings.s_maxSafeQuicksortRecursionDepth));
+            ILMemoryPool.Pool.New<int>(2 * Settings.s_maxSafeQuicksortRecursionDepth);
             fixed (double* idx = idxP)
             {
                 fixed (uint* vec = vecP)
