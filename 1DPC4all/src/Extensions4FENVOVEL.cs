@@ -274,7 +274,7 @@ namespace _1DPC4all
 
                 ILArray<Real> x_Grid = xGrid4in;
 
-                ILArray<int> mask = (ILArray<int>)zeros<int>(d_Boundaries.Length);
+                ILArray<int> edgeIndexes = (ILArray<int>)zeros<int>(d_Boundaries.Length);
                 
                 for (int i = 0; i < d_Boundaries.Length; i++)
                 {
@@ -283,9 +283,9 @@ namespace _1DPC4all
                     // below the boundary. With grid [0,1,2] and boundary 1.5 the count is 2, so
                     // the index is 1. A boundary below the whole grid gives -1.
                     ILLogical temp = ge(d_Boundaries[i], x_Grid);
-                    mask[i] = sum(toint32(temp),-1) -  1; // counts numbers of TRUE values, and subtracts 1 to get the last index
+                    edgeIndexes[i] = sum(toint32(temp),-1) -  1; // counts numbers of TRUE values, and subtracts 1 to get the last index
                 }
-                return mask;
+                return edgeIndexes;
             }
         }
         

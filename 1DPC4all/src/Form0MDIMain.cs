@@ -61,20 +61,18 @@ namespace _1DPC4all
             // and blue over the remainder. For m = 32: L2 = 12, so red ramps up to index 11, green
             // covers 12..23, and blue covers 24..31.
             var L2 = (int)Math.Floor(0.375 * m);
-            var L4 = L2;
-            var N = m;
-            var L1 = ILMath.zeros(m, 1);
-            var L3 = ILMath.zeros(m, 1);
-            var L5 = ILMath.zeros(m, 1);
-            if (L4 > 0) L1["0:" + (L4 - 1)] = ILMath.linspace(1.0 / L4, 1, L4);
-            if ((N - L4) > 0) L1[L4 + ":" + (N - 1)] = 1;
-            if (L2 > 0) L3[L2 + ":" + (2 * L2 - 1)] = ILMath.linspace(1.0 / L4, 1, L4);
-            if ((N - 2 * L2) > 0) L3[2 * L2 + ":" + (N - 1)] = 1;
-            if ((N - 2 * L2) > 0) L5[2 * L2 + ":" + (N - 1)] = ILMath.linspace(1.0 / (N - 2 * L2), 1, N - 2 * L2);
+            var red = ILMath.zeros(m, 1);
+            var green = ILMath.zeros(m, 1);
+            var blue = ILMath.zeros(m, 1);
+            if (L2 > 0) red["0:" + (L2 - 1)] = ILMath.linspace(1.0 / L2, 1, L2);
+            if ((m - L2) > 0) red[L2 + ":" + (m - 1)] = 1;
+            if (L2 > 0) green[L2 + ":" + (2 * L2 - 1)] = ILMath.linspace(1.0 / L2, 1, L2);
+            if ((m - 2 * L2) > 0) green[2 * L2 + ":" + (m - 1)] = 1;
+            if ((m - 2 * L2) > 0) blue[2 * L2 + ":" + (m - 1)] = ILMath.linspace(1.0 / (m - 2 * L2), 1, m - 2 * L2);
             var colorMap = ILMath.zeros(m, 3);
-            colorMap[":", 0] = L1;
-            colorMap[":", 1] = L3;
-            colorMap[":", 2] = L5;
+            colorMap[":", 0] = red;
+            colorMap[":", 1] = green;
+            colorMap[":", 2] = blue;
             return ILArrayToSystemMatrix<double>(colorMap * 255);
         }
 
@@ -177,8 +175,7 @@ namespace _1DPC4all
                 ILArray<double> ll = lambda * lambda;
                 // This is a three-term Sellmeier sum in λ². abs keeps sqrt real near poles, where
                 // a term goes negative. It needs 7 coefficients.
-                ILRetArray<double> n1 = ILMath.sqrt(ILMath.abs(c[0] + ((c[1] * ll) / (ll - c[2])) + ((c[3] * ll) / (ll - c[4])) + ((c[5] * ll) / (ll - c[6]))));
-                return n1;
+                return ILMath.sqrt(ILMath.abs(c[0] + ((c[1] * ll) / (ll - c[2])) + ((c[3] * ll) / (ll - c[4])) + ((c[5] * ll) / (ll - c[6]))));
             }
         }
 
@@ -189,15 +186,14 @@ namespace _1DPC4all
                 ILArray<double> lambda = lambda4in;
                 ILArray<double> cc = cc4in;
 
-                ILArray<complex> cccc = ILMath.tocomplex(cc);
+                ILArray<complex> coefs = ILMath.tocomplex(cc);
                 ILArray<complex> w1 = ILMath.tocomplex(1.0 / lambda);
                 ILArray<complex> w2 = w1 * w1;
                 // This is a Drude term plus two Lorentz oscillators, with ω = 1/λ. It needs 9
                 // coefficients and returns ε, not n.
-                ILRetArray<complex> n2 = (cccc[0] - ((cccc[1] * cccc[1]) / (w2 + imUnit * cccc[2] * w1))) +
-                                         ((cccc[3] * cccc[3]) / ((cccc[4] * cccc[4] - w2) - imUnit * cccc[5] * w1)) +
-                                         ((cccc[6] * cccc[6]) / ((cccc[7] * cccc[7] - w2) - imUnit * cccc[8] * w1));
-                return n2;
+                return (coefs[0] - ((coefs[1] * coefs[1]) / (w2 + imUnit * coefs[2] * w1))) +
+                       ((coefs[3] * coefs[3]) / ((coefs[4] * coefs[4] - w2) - imUnit * coefs[5] * w1)) +
+                       ((coefs[6] * coefs[6]) / ((coefs[7] * coefs[7] - w2) - imUnit * coefs[8] * w1));
             }
         }
 
@@ -208,10 +204,10 @@ namespace _1DPC4all
             {
                 ILArray<double> lambda = lambda4in;
                 ILArray<complex> nMG = ILMath.zeros<complex>(3, lambda.Length);
-                ILArray<double> nk = ILMath.zeros<double>(3);
+                ILArray<double> percents = ILMath.zeros<double>(3);
 
                 // This loop reads (file, fraction) pairs. With 6 entries the bound is 6/2+2 = 5,
-                // which gives i = 0, 2, 4, the three materials that nMG and nk are sized for. The
+                // which gives i = 0, 2, 4, the three materials that nMG and percents are sized for. The
                 // list must hold exactly three pairs.
                 for (int i = 0; i < namePercent.Count / 2 + 2; i += 2)
                 {
@@ -258,20 +254,20 @@ namespace _1DPC4all
                             break;
                     }
 
-                    nk[i / 2] = P12.frm1.str2dbl(namePercent[i + 1]);
+                    percents[i / 2] = P12.frm1.str2dbl(namePercent[i + 1]);
                 }
 
                 ILArray<double> ind = 0.0;
                 // The materials are sorted by fraction in descending order. ind holds the original
                 // rows, so nGarn1 is the majority component.
-                ILArray<double> nkSorted = ILMath.sort(nk, ind, 0, true);
+                ILArray<double> percentsSorted = ILMath.sort(percents, ind, 0, true);
                 ILArray<complex> nGarn1 = nMG[ind[0], ":"];
                 // fGarn1 is the share of everything except the largest component. fGarn2 also
-                // removes the smallest one. For example, with nk = {50,30,20}: fGarn1 = 50/100 =
+                // removes the smallest one. For example, with percents = {50,30,20}: fGarn1 = 50/100 =
                 // 0.5 and fGarn2 = 30/100 = 0.3.
-                ILArray<double> fGarn1 = (ILMath.sum(nk) - nkSorted[0]) / ILMath.sum(nk);
+                ILArray<double> fGarn1 = (ILMath.sum(percents) - percentsSorted[0]) / ILMath.sum(percents);
                 ILArray<complex> nGarn2 = nMG[ind[1], ":"];
-                ILArray<double> fGarn2 = (ILMath.sum(nk) - nkSorted[0] - nkSorted[2]) / ILMath.sum(nk);
+                ILArray<double> fGarn2 = (ILMath.sum(percents) - percentsSorted[0] - percentsSorted[2]) / ILMath.sum(percents);
                 ILArray<complex> nGarn3 = nMG[ind[2], ":"];
 
                 return P12.frm2.Garn(nGarn1, fGarn1, nGarn2, fGarn2, nGarn3);
@@ -374,7 +370,7 @@ namespace _1DPC4all
         }
 
         public ILRetArray<double> ReadStreamFromAnyTxtFile(StreamReader postedStream,
-                                                           ref List<string> listNamePercent23)
+                                                           ref List<string> listNamePercent)
         {
             // The using block disposes the caller's reader, so a stream passed in cannot be read
             // again after this call.
@@ -401,7 +397,7 @@ namespace _1DPC4all
                 else
                     str2split = wholeLines;
                 var allnumbers = str2split.Split(char4Split, StringSplitOptions.RemoveEmptyEntries);
-                if (listNamePercent23 is null)
+                if (listNamePercent is null)
                 {
                     // Decimal commas are turned into points and parsed in the invariant culture,
                     // so files read the same on any locale. A token that is not numeric throws.
@@ -410,19 +406,19 @@ namespace _1DPC4all
                     return (ILArray<double>)res.ToArray();
                 }
 
-                var listNamePercent23Local = new List<string>(6);
+                var listNamePercentLocal = new List<string>(6);
                 for (int i = 0; i < allnumbers.Length; i++)
-                    listNamePercent23Local.Add(allnumbers[i]);
-                listNamePercent23 = listNamePercent23Local;
+                    listNamePercentLocal.Add(allnumbers[i]);
+                listNamePercent = listNamePercentLocal;
                 return 1.010101;
             }
         }
 
-        public ILRetArray<double> ReadGarnettFile(string gntFileName, ref List<string> listNamePercent23)
+        public ILRetArray<double> ReadGarnettFile(string gntFileName, ref List<string> listNamePercent)
         {
             using (var streamReader = new StreamReader(Path.GetFullPath(gntFileName)))
             {
-                return ReadStreamFromAnyTxtFile(streamReader, ref listNamePercent23);
+                return ReadStreamFromAnyTxtFile(streamReader, ref listNamePercent);
             }
         }
 
@@ -470,8 +466,7 @@ namespace _1DPC4all
             {
                 // Only the three samples around λ are interpolated, which keeps the Nx by Ny mask
                 // small. If it fails, (0,0) is returned without any message.
-                var res = LinearInterpolation(lambdaNewGrid.T, dataToInterp, λλ * 10);
-                nk0 = res;
+                nk0 = LinearInterpolation(lambdaNewGrid.T, dataToInterp, λλ * 10);
             }
             catch (Exception)
             {
@@ -490,11 +485,11 @@ namespace _1DPC4all
             }
         }
 
-        public ILRetArray<T> System1DArrayToILArray<T>(T[] input2dArray)
+        public ILRetArray<T> System1DArrayToILArray<T>(T[] input1dArray)
         {
             using (ILScope.Enter())
             {
-                ILArray<T> ILArrayFrom1d = input2dArray;
+                ILArray<T> ILArrayFrom1d = input1dArray;
                 return ILArrayFrom1d;
             }
         }
@@ -536,7 +531,7 @@ namespace _1DPC4all
                     throw new ArgumentException("Matrix expected");
 
                 T[] res = (T[])Array.CreateInstance(typeof(T), A.Length);
-                Buffer.BlockCopy(((ILDenseArray<T>)A).GetArrayForRead(), 0, res, 0, Marshal.SizeOf(typeof(T)) * A.Length);
+                Buffer.BlockCopy(A.GetArrayForRead(), 0, res, 0, Marshal.SizeOf(typeof(T)) * A.Length);
                 return res;
             }
         }
@@ -547,8 +542,8 @@ namespace _1DPC4all
             {
                 using (ILScope.Enter(inputILArray4in))
                 {
-                    ILArray<float> res23 = inputILArray4in;
-                    ILSize size = res23.Size;
+                    ILArray<float> data = inputILArray4in;
+                    ILSize size = data.Size;
                     int numRows = size[0];
                     int numCols = size[1];
                     int[] intData = new int[numRows * numCols];
@@ -556,10 +551,10 @@ namespace _1DPC4all
                     // The data is scaled to colour indices 0..maxValue4color-1 using the global
                     // min and max. A flat image has a span of 0, which is replaced by 1 so every
                     // pixel maps to index 0.
-                    ILArray<float> data2OutMin = ILMath.min(ILMath.min(res23, null, -1), null, -1);
-                    ILArray<float> data2OutDiff = ILMath.max(ILMath.max(res23, null, -1), null, -1) - data2OutMin;
+                    ILArray<float> data2OutMin = ILMath.min(ILMath.min(data, null, -1), null, -1);
+                    ILArray<float> data2OutDiff = ILMath.max(ILMath.max(data, null, -1), null, -1) - data2OutMin;
                     if (data2OutDiff == 0) data2OutDiff = 1;
-                    ILMath.abs((res23 - data2OutMin) * (maxValue4color - 1) / data2OutDiff).ExportValues(
+                    ILMath.abs((data - data2OutMin) * (maxValue4color - 1) / data2OutDiff).ExportValues(
                         ref floatData);
                     for (int i = 0; i < floatData.Length; i++)
                     {
@@ -570,20 +565,16 @@ namespace _1DPC4all
                             floatData[i] = 0;
                         }
                     }
-                    var tmpColorTables = new double[maxValue4color, 3];
-                    if (isRedHot)
-                        tmpColorTables = colorMapHot;
-                    else
-                        tmpColorTables = colorMapHeat;
+                    var colorTable = isRedHot ? colorMapHot : colorMapHeat;
                     for (int m = 0; m < numCols; m++)
                     {
                         for (int n = 0; n < numRows; n++)
                         {
                             int pos = m * numRows + n;
                             int index = (int)floatData[pos];
-                            var red = (int)tmpColorTables[index, 0];
-                            var green = (int)tmpColorTables[index, 1];
-                            var blue = (int)tmpColorTables[index, 2];
+                            var red = (int)colorTable[index, 0];
+                            var green = (int)colorTable[index, 1];
+                            var blue = (int)colorTable[index, 2];
                             // Pixels are packed as 0x00RRGGBB for Format32bppRgb. The bitmap width
                             // is numRows, so each ILArray column becomes one image row.
                             intData[pos] = blue | green << 8 | red << 16;
@@ -608,17 +599,17 @@ namespace _1DPC4all
             }
         }
 
-        public Bitmap ApplyMaskToBitmapDS(Bitmap bitmapC2, int[,] mask2)
+        public Bitmap ApplyMaskToBitmapDS(Bitmap bitmap, int[,] mask)
         {
-            if (bitmapC2 == null)
+            if (bitmap == null)
                 return null;
             try
             {
                 // The first mask dimension is x (width) and the second is y. The mask must not be
                 // larger than the bitmap, or LockBits throws.
-                int width = mask2.GetLength(0);
-                int height = mask2.GetLength(1);
-                BitmapData bmpData = bitmapC2.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite,
+                int width = mask.GetLength(0);
+                int height = mask.GetLength(1);
+                BitmapData bmpData = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite,
                                                        PixelFormat.Format32bppRgb);
 
                 int bytesPerPixel = 4;
@@ -630,7 +621,7 @@ namespace _1DPC4all
                 {
                     for (int x = 0; x < width; x++)
                     {
-                        if (mask2[x, y] == 1)
+                        if (mask[x, y] == 1)
                         {
                             int index = (y * width + x) * bytesPerPixel;
                             pixels[index + 0] = 255; // B
@@ -640,8 +631,8 @@ namespace _1DPC4all
                     }
                 });
                 Marshal.Copy(pixels, 0, bmpData.Scan0, pixels.Length);
-                bitmapC2.UnlockBits(bmpData);
-                return bitmapC2;
+                bitmap.UnlockBits(bmpData);
+                return bitmap;
             }
             catch (Exception er)
             {
@@ -652,12 +643,12 @@ namespace _1DPC4all
 
         public void ShowImageInNewForm(string title,
                                        (ILInArray<double> xData, ILInArray<double> yData, ILInArray<double> zData,
-                                               int[,] mask) tupleXYZ, bool isGray = false,
+                                               int[,] mask) tupleXYZ, bool isRedHot = false,
                                        double[] d4imgAx = null, Form frm4pic = null, bool isYreversed = true)
         {
             using (ILScope.Enter(tupleXYZ.xData, tupleXYZ.yData, tupleXYZ.zData))
             {
-                ILArray<double> cCC = tupleXYZ.zData;
+                ILArray<double> zData = tupleXYZ.zData;
                 ILArray<double> xAxisT = tupleXYZ.xData;
                 ILArray<double> yAxisT = tupleXYZ.yData;
                 int[,] mask = tupleXYZ.mask;
@@ -666,7 +657,7 @@ namespace _1DPC4all
                 Image imgOut = null;
                 try
                 {
-                    imgOut = Array2dToImage(ILMath.tosingle(cCC), isGray);
+                    imgOut = Array2dToImage(ILMath.tosingle(zData), isRedHot);
                 }
                 catch (Exception er)
                 {
@@ -677,8 +668,7 @@ namespace _1DPC4all
 
                 if (d4imgAx != null)
                 {
-                    var tupleXYZsys = new ValueTuple<double[], double[], double[,], int[,]>(x, y,
-                                                                                            ILArrayToSystemMatrix<double>(cCC), mask);
+                    var tupleXYZsys = (x, y, ILArrayToSystemMatrix<double>(zData), mask);
                     SendImageInNewChartForm(imgOut, title, d4imgAx, tupleXYZsys, frm4pic,
                                             isYreversed);
                 }
@@ -708,7 +698,7 @@ namespace _1DPC4all
         }
 
         public void SendImageInNewChartForm(Image img, string title, double[] d4imgAx,
-                                        ValueTuple<double[], double[], double[,], int[,]> tupleXYZdbl,
+                                        (double[], double[], double[,], int[,]) tupleXYZdbl,
                                         System.Windows.Forms.Form form4Image = null, bool isYreversed = true)
         {
             if (img == null) return;
@@ -734,9 +724,9 @@ namespace _1DPC4all
                 chart1.Series.Add(series1);
                 form4Image.Controls.Add(chart1);
                 var area = chart1.ChartAreas[0];
-                chart1.MouseClick += (object sender, MouseEventArgs EventArgs) =>
+                chart1.MouseClick += (object sender, MouseEventArgs e) =>
                 {
-                    P12.frm3.chart4img_MouseClick4Img(sender, EventArgs, tupleXYZdbl, isYreversed);
+                    P12.frm3.chart4img_MouseClick4Img(sender, e, tupleXYZdbl, isYreversed);
                 };
                 chart1.Name = "chart4DispImg";
                 series1.Name = "Series4nothing";
@@ -764,8 +754,8 @@ namespace _1DPC4all
                 area.AxisY.Enabled = AxisEnabled.True;
                 //
                 series1.ChartType = SeriesChartType.Point;
-                var nextLine = new DataPoint(d4imgAx[4], d4imgAx[1]);
-                chart1.Series["Series4nothing"].Points.Add(nextLine);
+                var centrePoint = new DataPoint(d4imgAx[4], d4imgAx[1]);
+                chart1.Series["Series4nothing"].Points.Add(centrePoint);
                 //
                 chart1.Images.Add(new NamedImage("bwImage4trash", img));
                 area.BackImage = chart1.Images[0].Name;
@@ -804,7 +794,7 @@ namespace _1DPC4all
                     markPlot.Marker.Color = Color.Red;
                     if (labels4Plot != null)
                     {
-                        markPlot.Label.Text = labels4Plot.ToString();
+                        markPlot.Label.Text = labels4Plot;
                         panel.Legend.Visible = true;
                     }
                 }

@@ -146,7 +146,7 @@ namespace _1DPC4all
             );
         }
 
-        public void PlotInChart(ILInArray<double> xx4in, ILInArray<double> yy4in, Dictionary<string, string> dict4Ch, SplitterPanel panel12 = null, (ILArray<ILNumerics.complex> Rs, ILArray<ILNumerics.complex> Rp, ILArray<double> lambda0Array, ILArray<ILNumerics.complex> epsEall, ILArray<ILNumerics.complex> epsMall, bool isTM)? tuple4Plot = default, ILInArray<Double> d4vLines4in = null)
+        public void PlotInChart(ILInArray<double> xx4in, ILInArray<double> yy4in, Dictionary<string, string> dict4Ch, SplitterPanel panel12 = null, (ILArray<ILNumerics.complex> T01, ILArray<ILNumerics.complex> R01, ILArray<double> lambda0Array, ILArray<ILNumerics.complex> d4all, ILArray<ILNumerics.complex> n4all, bool isTM)? tuple4Plot = default, ILInArray<Double> d4vLines4in = null)
         {
             // ILNumerics input arrays must be entered into a scope before they are used locally.
             using var _d = ILScope.Enter(xx4in, yy4in, d4vLines4in);
@@ -287,7 +287,7 @@ namespace _1DPC4all
                     FittingTitle.ForeColor = Color.DarkGray;
                     // Numbers count the labels back from NL, so the last drawn line is labelled
                     // NL.
-                    FittingTitle.Text = ((i_cntLine2draw + frm2.NL - cntLine2draw + 1) + 0).ToString();
+                    FittingTitle.Text = (i_cntLine2draw + frm2.NL - cntLine2draw + 1).ToString();
                     i_cntLine2draw = i_cntLine2draw + 1;
                     FittingTitle.Font = new Font("Arial", 8);
                     chart4img.Annotations.Add(FittingTitle);
@@ -391,14 +391,14 @@ namespace _1DPC4all
             var widthHalfMax_nm = frm0.ILArrayTo1DSystemArray<double>(sqrt(abs(-8 * Max * dx * dx / dy[indOfMax - 1])))[0];
             // The loss length is λ/(2π·Δρ). For example, λ=600 and Δρ=0.001 give about 95493,
             // which is divided by 1000 below for display in μm.
-            var thickLossLength_um = frm1.str2dbl(frm1.textBox4Lambda.Text) / (2 * Math.PI * widthHalfMax_nm);
+            var lossLength_nm = frm1.str2dbl(frm1.textBox4Lambda.Text) / (2 * Math.PI * widthHalfMax_nm);
             currChart.Annotations.Clear(); // to clear previous  annotation
             var colorAnnot = ControlPaint.Light(currChart.Series[0].Color);
             lastTipedPointIndex = (int)(indOfMax + indofminX);
             string annotText = $"{currArea.AxisY.Title} = {currChart.Series[0].Points[lastTipedPointIndex].YValues[0].ToString("0.##", CultureInfo.InvariantCulture)}" + $"\n{currArea.AxisX.Title} = {currChart.Series[0].Points[lastTipedPointIndex].XValue.ToString("0.####", CultureInfo.InvariantCulture)}" + $"\n\n  ↔\n" + $"Δ{currArea.AxisX.Title} = {widthHalfMax_nm.ToString("0.######", CultureInfo.InvariantCulture)}";
             if (currArea.AxisX.Title == "ρ")
             {
-                annotText = annotText + "\nLₛₘ = " + (thickLossLength_um / 1000).ToString("0.#", CultureInfo.InvariantCulture) + " μm";
+                annotText = annotText + "\nLₛₘ = " + (lossLength_nm / 1000).ToString("0.#", CultureInfo.InvariantCulture) + " μm";
             }
 
             AddAnnotationText2Point(new TextAnnotation(), currChart, annotText, colorAnnot);
@@ -435,17 +435,17 @@ namespace _1DPC4all
                 splitContainer.Visible = true;// set one-column double-row CA
                 if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls["chart4DispImg"].Dispose(); // clear previous chart4DispImg
 
-                ILArray<ILNumerics.complex> rs = 0 * imUnit;
-                ILArray<ILNumerics.complex> rp = 0 * imUnit;
-                ILArray<double> aTm_p_outDouble = 0.0;
+                ILArray<ILNumerics.complex> t01 = 0 * imUnit;
+                ILArray<ILNumerics.complex> r01 = 0 * imUnit;
+                ILArray<double> R4plot = 0.0;
                 ILArray<double> lambda0DoubleAarray = frm1.str2dbl(frm1.textBox4Lambda.Text);
                 if (isLuminescence && frm2.DicLumIndxPS.Count > 0) // radiative emission:
                 {
-                    ILArray<double> aTm_p_outILArray = CalculateToutR<double>(lambda0DoubleAarray, rhoInLS4outDouble, d4, n4, isPol_p, aTm_p_outDouble, rs, rp, isLuminescence); // calculate to out  T_p or  T_s!
+                    ILArray<double> aTm_p_outILArray = CalculateToutR<double>(lambda0DoubleAarray, rhoInLS4outDouble, d4, n4, isPol_p, R4plot, t01, r01, isLuminescence); // calculate to out  T_p or  T_s!
 
-                    var tuple4Plot1 = (Rs: rs, Rp: rp, lambda0Array: lambda0DoubleAarray, epsEall: d4, epsMall: n4, isTM: isPol_p);
+                    var tuple4Plot1 = (T01: t01, R01: r01, lambda0Array: lambda0DoubleAarray, d4all: d4, n4all: n4, isTM: isPol_p);
                     dirAux["nameY"] = "R"; dirAux["nameX"] = "ρ"; dirAux["color"] = "RoyalBlue";
-                    PlotInChart(rhoInLS4outDouble, aTm_p_outDouble, dirAux, splitContainer.Panel1, tuple4Plot: tuple4Plot1);
+                    PlotInChart(rhoInLS4outDouble, R4plot, dirAux, splitContainer.Panel1, tuple4Plot: tuple4Plot1);
 
                     dirAux["nameY"] = "∫ T(z₊₋)dz"; dirAux["color"] = "MediumVioletRed";
                     PlotInChart(rhoInLS4outDouble, aTm_p_outILArray, dirAux, splitContainer.Panel2);
@@ -471,10 +471,10 @@ namespace _1DPC4all
                 }
                 else
                 {
-                    ILArray<double> aTILArray = CalculateToutR<double>(lambda0DoubleAarray, rhoInLS4outDouble, d4, n4, isPol_p, aTm_p_outDouble, rs, rp, isCalc4Luminescence: false); // calculate to out  T_p or  T_s!
-                    var tuple4Plot1 = (Rs: rs, Rp: rp, lambda0Array: lambda0DoubleAarray, epsEall: d4, epsMall: n4, isTM: isPol_p);
+                    ILArray<double> aTILArray = CalculateToutR<double>(lambda0DoubleAarray, rhoInLS4outDouble, d4, n4, isPol_p, R4plot, t01, r01, isCalc4Luminescence: false); // calculate to out  T_p or  T_s!
+                    var tuple4Plot1 = (T01: t01, R01: r01, lambda0Array: lambda0DoubleAarray, d4all: d4, n4all: n4, isTM: isPol_p);
                     dirAux["nameY"] = "R"; dirAux["nameX"] = "ρ"; dirAux["color"] = "RoyalBlue";
-                    PlotInChart(rhoInLS4outDouble, aTm_p_outDouble, dirAux, splitContainer.Panel1, tuple4Plot: tuple4Plot1);
+                    PlotInChart(rhoInLS4outDouble, R4plot, dirAux, splitContainer.Panel1, tuple4Plot: tuple4Plot1);
                     dirAux["nameY"] = "T"; dirAux["color"] = "MediumVioletRed";
                     PlotInChart(rhoInLS4outDouble, aTILArray, dirAux, splitContainer.Panel2, tuple4Plot: tuple4Plot1);
                 }
@@ -485,21 +485,21 @@ namespace _1DPC4all
 
                 ILArray<double> lambdaInLS4outDouble = ILNumerics.ILMath.linspace(frm1.str2dbl(frm2.textBox4LambdaMin.Text), frm1.str2dbl(frm2.textBox4LambdaMax.Text), numPointsPerPlot);
                 ILArray<ILNumerics.complex> n4Array = PopulateRI4allLambda(lambdaInLS4outDouble);
-                ILArray<ILNumerics.complex> rs = 0 * imUnit;
-                ILArray<ILNumerics.complex> rp = 0 * imUnit;
-                ILArray<double> tmSpectrumDouble = 0.0;
+                ILArray<ILNumerics.complex> t01 = 0 * imUnit;
+                ILArray<ILNumerics.complex> r01 = 0 * imUnit;
+                ILArray<double> rSpectrum = 0.0;
                 ILArray<double> rhoDoubleArray = frm1.str2dbl(frm1.textBox4Rho.Text);
-                ILArray<double> sTmArray = CalculateToutR<double>(lambdaInLS4outDouble, rhoDoubleArray, d4, n4Array, isPol_p, tmSpectrumDouble, rs, rp, false);
+                ILArray<double> tSpectrum = CalculateToutR<double>(lambdaInLS4outDouble, rhoDoubleArray, d4, n4Array, isPol_p, rSpectrum, t01, r01, false);
                 splitContainer.Visible = true;// set one-column double-row CA
                 if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls["chart4DispImg"].Dispose(); // clear previous chart4DispImg
 
                 // In the lambda scan the tuple's lambda0Array slot holds rho. SpatialDistrib
                 // depends on this.
-                var tuple4Plot1 = (Rs: rs, Rp: rp, lambda0Array: rhoDoubleArray, epsEall: d4, epsMall: n4Array, isTM: isPol_p);
+                var tuple4Plot1 = (T01: t01, R01: r01, lambda0Array: rhoDoubleArray, d4all: d4, n4all: n4Array, isTM: isPol_p);
                 dirAux["nameY"] = "R"; dirAux["nameX"] = "λ, nm"; dirAux["color"] = "Cyan";
-                PlotInChart(lambdaInLS4outDouble, tmSpectrumDouble, dirAux, splitContainer.Panel1, tuple4Plot: tuple4Plot1);
+                PlotInChart(lambdaInLS4outDouble, rSpectrum, dirAux, splitContainer.Panel1, tuple4Plot: tuple4Plot1);
                 dirAux["nameY"] = "T"; dirAux["color"] = "Magenta";
-                PlotInChart(lambdaInLS4outDouble, sTmArray, dirAux, splitContainer.Panel2, tuple4Plot: tuple4Plot1);
+                PlotInChart(lambdaInLS4outDouble, tSpectrum, dirAux, splitContainer.Panel2, tuple4Plot: tuple4Plot1);
             }
             else // 2D map
             {
@@ -512,11 +512,11 @@ namespace _1DPC4all
                 {
                     if (isLuminescence && frm2.DicLumIndxPS.Count > 0) // radiative emission:
                     {
-                        ILArray<ILNumerics.complex> rs = 0 * imUnit;
-                        ILArray<ILNumerics.complex> rp = 0 * imUnit;
+                        ILArray<ILNumerics.complex> t01 = 0 * imUnit;
+                        ILArray<ILNumerics.complex> r01 = 0 * imUnit;
                         // Each column is one wavelength, so CalculateToutR sees a single λ and
                         // takes rho as its column axis.
-                        aT4disp[full, cntL] = CalculateToutR<double>(lambdaInLS4disp[cntL], rhoInLS4disp, d4, RIforAllLambda[full, cntL], isPol_p, null, rs, rp, isLuminescence);
+                        aT4disp[full, cntL] = CalculateToutR<double>(lambdaInLS4disp[cntL], rhoInLS4disp, d4, RIforAllLambda[full, cntL], isPol_p, null, t01, r01, isLuminescence);
                     }
                     else
                     {
@@ -544,7 +544,7 @@ namespace _1DPC4all
                 splitContainer.Visible = false;// set one-column double-row CA
                 if (frm3.Controls.ContainsKey("chart4DispImg")) frm3.Controls["chart4DispImg"].Dispose(); // clear previous chart4DispImg
                 // log10 of zero transmission gives -Infinity in the map.
-                frm0.ShowImageInNewForm("log10[T(ρ,λ)]", (rhoInLS4disp, lambdaInLS4disp, log10(aT4disp), null), isGray: false, cornersDouble, frm3, isYreversed);
+                frm0.ShowImageInNewForm("log10[T(ρ,λ)]", (rhoInLS4disp, lambdaInLS4disp, log10(aT4disp), null), isRedHot: false, cornersDouble, frm3, isYreversed);
                 var currChart = frm3.Controls[frm3.Controls.IndexOfKey("chart4DispImg")] as Chart;
                 currChart.ChartAreas[0].AxisX.Title = "ρ = n₀×sin(θ₀) = kₓ(λ/2π)";
                 currChart.ChartAreas[0].AxisY.Title = "λ, nm";
@@ -587,16 +587,13 @@ namespace _1DPC4all
             }
             numL = d4.Length;
 
-            int k4i0 = 0;
-
             ILArray<ILNumerics.complex> theta = zeros<ILNumerics.complex>(numL, numEk);
             ILArray<ILNumerics.complex> cosTheta = zeros<ILNumerics.complex>(numL, numEk);
             ILArray<ILNumerics.complex> Z = zeros<ILNumerics.complex>(numL, numEk);
-            var isPol_p4PLL = isPol_p;
             // The layers are independent here, so each iteration writes only its own row kk of
             // theta, cosTheta and Z. Any later step that reads another row must stay outside this
             // loop.
-            System.Threading.Tasks.Parallel.For(k4i0, numL, (kk) =>
+            System.Threading.Tasks.Parallel.For(0, numL, (kk) =>
              {
                  // Calculate theta for the current layer based on RI and rho
                  theta[kk, full] = asin(rho / n4[kk, full]);
@@ -606,7 +603,7 @@ namespace _1DPC4all
 
                  // p-polarisation uses Z = cosθ/n and s-polarisation uses Z = 1/(n·cosθ). Swapping
                  // the branches swaps the polarisations of every result.
-                 Z[kk, full] = isPol_p4PLL ? cosTheta[kk, full] / n4[kk, full] : (pow((n4[kk, full] * cosTheta[kk, full]), (tocomplex(-1))));
+                 Z[kk, full] = isPol_p ? cosTheta[kk, full] / n4[kk, full] : (pow((n4[kk, full] * cosTheta[kk, full]), (tocomplex(-1))));
              });
 
             ILArray<ILNumerics.complex> M = zeros<ILNumerics.complex>(numL, numEk);
@@ -616,7 +613,7 @@ namespace _1DPC4all
 
             // This is the 2πi/λ factor of the phase exponent. lambda0Array must use the same
             // length unit as d4 for the phase to be right.
-            ILArray<ILNumerics.complex> beaming4PolL = tocomplex(2 * pi) * imUnit / lambda0Array;
+            ILArray<ILNumerics.complex> ik0 = tocomplex(2 * pi) * imUnit / lambda0Array;
 
             // This walks from the last medium towards the front. Each M[cntL-1] needs the M[cntL]
             // already computed, so the loop direction must not be reversed. Layer 0 is never given
@@ -625,7 +622,7 @@ namespace _1DPC4all
             {
                 // This is the phase thickness of layer cntL-1. For example, n=1.5, cosθ=1, d=100
                 // and λ=600 give 2π·1.5·100/600 = π/2, times i.
-                ILArray<ILNumerics.complex> arg = beaming4PolL * n4[cntL - 1, full] * cosTheta[cntL - 1, full] * d4[cntL - 1];
+                ILArray<ILNumerics.complex> arg = ik0 * n4[cntL - 1, full] * cosTheta[cntL - 1, full] * d4[cntL - 1];
                 ILArray<ILNumerics.complex> ex1 = exp(arg);
                 ILArray<ILNumerics.complex> ex2 = tocomplex(1) / ex1;
                 M[cntL - 1, full] = Z[cntL - 1, full] * ((Z[cntL - 1, full] + M[cntL, full]) * ex2 + (M[cntL, full] - Z[cntL - 1, full]) * ex1) / ((Z[cntL - 1, full] + M[cntL, full]) * ex2 + (Z[cntL - 1, full] - M[cntL, full]) * ex1);
@@ -648,7 +645,7 @@ namespace _1DPC4all
             // makes prod(tr) ignore that row.
             for (int img = 1; img < numL; img++)
             {
-                tr[img - 1, full] = -tocomplex(1) / ((M[img, full] + Z[img - 1, full]) * exp(-beaming4PolL * n4[img, full] * cosTheta[img, full] * d4[img]) / (Z[img, full] + M[img, full]));
+                tr[img - 1, full] = -tocomplex(1) / ((M[img, full] + Z[img - 1, full]) * exp(-ik0 * n4[img, full] * cosTheta[img, full] * d4[img]) / (Z[img, full] + M[img, full]));
                 t[img - 1, full] = (M[img, full] - Z[img - 1, full]) / (M[img, full] + Z[img - 1, full]);
             }
 
@@ -673,7 +670,7 @@ namespace _1DPC4all
                     calcTanComponent = 0 * imUnit; calcNormComponent = 0 * imUnit; // defenition of zero complex value
                     for (int cntLdeposit = 0; cntLdeposit < frm2.DicLumIndxPS.Count; cntLdeposit++)
                     {
-                        var Zspatial4Lum_pAndCoeffAB = Zspatial4Lum(tr, t, lambda0Array, rho[cntkm], d4, n4, isPol_p4PLL,
+                        var Zspatial4Lum_pAndCoeffAB = Zspatial4Lum(tr, t, lambda0Array, rho[cntkm], d4, n4, isPol_p,
                                               frm2.DicLumIndxPS.ElementAt(cntLdeposit).Key, 30);
 
                         E1S1 = (Zspatial4Lum_pAndCoeffAB.E1, Zspatial4Lum_pAndCoeffAB.S1);
@@ -827,25 +824,25 @@ namespace _1DPC4all
                 switch (Path.GetExtension(nFile))
                 {
                     case ".slmr":
-                        ILArray<double> table4Cauchy = frm0.ReadSlmrDrdFile(@"Resources\calcRI\" + nFile);
+                        ILArray<double> table4Sellmeier = frm0.ReadSlmrDrdFile(@"Resources\calcRI\" + nFile);
                         // Wavelengths go from nm to μm, as expected by the Sellmeier and Drude
                         // tables.
-                        ILArray<double> indxCalc = frm0.Sellmeier((lambdaInLS4in / 1000), table4Cauchy);
+                        ILArray<double> indxCalc = frm0.Sellmeier((lambdaInLS4in / 1000), table4Sellmeier);
                         forCompexRIs.Add(nFile, ILMath.tocomplex(indxCalc) + imUnit * ILMath.tocomplex(imagForIndex));
                         break;
                     case ".drd":
                         ILArray<double> tableLorentzLike = frm0.ReadSlmrDrdFile(@"Resources\calcRI\" + nFile);
                         ILArray<ILNumerics.complex> empt4DRD = ILNumerics.ILMath.zeros<ILNumerics.complex>(1, 1);
-                        ILArray<ILNumerics.complex> epsInf = ILMath.sqrt(frm0.Drude((lambdaInLS4in / 1000), tableLorentzLike));
-                        ILArray<double> indxReal = ILNumerics.ILMath.real(epsInf);
-                        ILArray<double> indxImagMayBeZero = ILNumerics.ILMath.imag(epsInf);
+                        ILArray<ILNumerics.complex> nDrude = ILMath.sqrt(frm0.Drude((lambdaInLS4in / 1000), tableLorentzLike));
+                        ILArray<double> indxReal = ILNumerics.ILMath.real(nDrude);
+                        ILArray<double> indxImagMayBeZero = ILNumerics.ILMath.imag(nDrude);
                         forCompexRIs.Add(nFile, ILMath.tocomplex(indxReal) + imUnit * ILMath.tocomplex(indxImagMayBeZero));
                         break;
                     case ".gnt":
                         List<string> gntCatalogTable = new List<string>();
                         ILArray<double> matr4gnt = frm0.ReadGarnettFile(@"Resources\calcRI\" + nFile, ref gntCatalogTable);
-                        ILArray<ILNumerics.complex> epsEffCrossings = frm0.MaxwellGarnett((lambdaInLS4in / 1000), gntCatalogTable);
-                        forCompexRIs.Add(nFile, epsEffCrossings);
+                        ILArray<ILNumerics.complex> nMaxwellGarnett = frm0.MaxwellGarnett((lambdaInLS4in / 1000), gntCatalogTable);
+                        forCompexRIs.Add(nFile, nMaxwellGarnett);
                         break;
                     default:
                         // A file with an unknown extension is not added to the dictionary. The
@@ -875,17 +872,16 @@ namespace _1DPC4all
             }
             StringBuilder messageBoxCS = new StringBuilder();
 
-            ILArray<int> ind = 0; // starts from 0 ends in (lambda.Length - 2)
+            ILArray<int> ind = 0; // starts from 0 ends in (lambda.Length - 1)
             if (IsCellValueWasChangedByUser) // if  N.D.F. was changed in Step2
             {
-                int cnt4init = 1;
                 int cntEnd = lambdaInLS4disp4in.Length;
 
-                var lambda0ILArray = frm1.str2dbl(frm1.textBox4Lambda.Text);
+                var lambdaNow = frm1.str2dbl(frm1.textBox4Lambda.Text);
 
-                ILArray<double> lambdaINLS4disMatrix = ILMath.repmat(lambdaInLS4disp4in, new int[2] { cnt4init, 1 });
+                ILArray<double> lambdaINLS4disMatrix = ILMath.repmat(lambdaInLS4disp4in, 1, 1);
 
-                ILArray<double> lambdaNowMatrix = ILMath.repmat(lambda0ILArray, new int[2] { 1, cntEnd });
+                ILArray<double> lambdaNowMatrix = ILMath.repmat(lambdaNow, 1, cntEnd);
 
                 // The index of the last grid wavelength at or below the current λ.
                 ind = ILMath.sum(ILMath.toint32(lambdaINLS4disMatrix <= lambdaNowMatrix)) - 1;
@@ -903,7 +899,7 @@ namespace _1DPC4all
                     if ((string)frm2.copyOfDataGridView2n.Rows[i].Cells[0].Tag == "editedByUser")
                     {
                         string[] pieces = frm2.copyOfDataGridView2n.Rows[i].Cells[0].Value.ToString().Split(char4Split, StringSplitOptions.RemoveEmptyEntries);
-                        ILArray<ILNumerics.complex> corrInd = pieces.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(pieces[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(pieces[0].ToString()) + imUnit * frm1.str2dbl(pieces[2].ToString().Remove(0, 2)));
+                        ILArray<ILNumerics.complex> corrInd = pieces.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(pieces[0])) : ILMath.tocomplex(frm1.str2dbl(pieces[0]) + imUnit * frm1.str2dbl(pieces[2].Remove(0, 2)));
                         messageBoxCS.AppendLine($"n(λ) in the Layer #{i} is corrected by user. Δn (for all λ) = {((corrInd - RIforAllLambda[i, ind])).ToString().Remove(0, 22)}" + "\n");
                         // A constant offset keeps the curve's shape and makes it match the user's
                         // value at index ind.
@@ -1077,15 +1073,14 @@ namespace _1DPC4all
         /// </summary>
         public void SpatialDistrib(Chart sendingChart, int N_last)
         {
-            (ILArray<ILNumerics.complex> Rs, ILArray<ILNumerics.complex> Rp, ILArray<double> lambda0Array, ILArray<ILNumerics.complex> epsEall, ILArray<ILNumerics.complex> epsMall, bool isTM) = ((ILArray<ILNumerics.complex> Rs, ILArray<ILNumerics.complex> Rp, ILArray<double> lambda0Array, ILArray<ILNumerics.complex> epsEall, ILArray<ILNumerics.complex> epsMall, bool isTM))sendingChart.Tag;
+            (ILArray<ILNumerics.complex> T01, ILArray<ILNumerics.complex> R01, ILArray<double> lambda0Array, ILArray<ILNumerics.complex> d4all, ILArray<ILNumerics.complex> n4all, bool isTM) = ((ILArray<ILNumerics.complex> T01, ILArray<ILNumerics.complex> R01, ILArray<double> lambda0Array, ILArray<ILNumerics.complex> d4all, ILArray<ILNumerics.complex> n4all, bool isTM))sendingChart.Tag;
 
-            ILArray<ILNumerics.complex> d4 = epsEall; // tag values saved with the chart
-            ILArray<ILNumerics.complex> n4 = epsMall; // tag values saved with the chart
-            // The tuple slot named Rs carries the transfers (out_T01) and Rp the local reflections
-            // (out_R01), as ShowInForm3 passes them, so t and tr swap their meaning in
-            // CalculateToutR; ABfromT01R01 gets them in its own order.
-            ILArray<ILNumerics.complex> t = Rs; // tag values saved with the chart
-            ILArray<ILNumerics.complex> tr = Rp; // tag values saved with the chart
+            ILArray<ILNumerics.complex> d4 = d4all; // tag values saved with the chart
+            ILArray<ILNumerics.complex> n4 = n4all; // tag values saved with the chart
+            // t holds the transfers (out_T01) and tr the local reflections (out_R01), the reverse
+            // of their meaning in CalculateToutR; ABfromT01R01 gets them in its own order.
+            ILArray<ILNumerics.complex> t = T01; // tag values saved with the chart
+            ILArray<ILNumerics.complex> tr = R01; // tag values saved with the chart
 
             var Xtitle = sendingChart.ChartAreas[0].AxisX.Title.Split(char4Split);
             double x4Indx = sendingChart.Series[0].Points[lastTipedPointIndex].XValue;
@@ -1109,9 +1104,9 @@ namespace _1DPC4all
 
             int numL4Zs = d4.Length; 
             // C counts the plotted layers plus the two bounding media. The loops cover indices
-            // from llllst-1 down to lastSkippedLayer+1.
+            // from lastMedium-1 down to lastSkippedLayer+1.
             int C = N_last + 2; // amount of calc layers
-            int llllst = numL4Zs - 1;
+            int lastMedium = numL4Zs - 1;
             int lastSkippedLayer = numL4Zs - C;
             int ind = 0;
 
@@ -1126,7 +1121,7 @@ namespace _1DPC4all
 
             // The first pass only totals the sample counts, so the output arrays can be allocated
             // once before they are filled.
-            for (int cntLayer = llllst - 1; cntLayer > lastSkippedLayer; cntLayer--)
+            for (int cntLayer = lastMedium - 1; cntLayer > lastSkippedLayer; cntLayer--)
             {
                 ILArray<ILNumerics.complex> zTH = tocomplex(frm2.zLSinLayer<ILNumerics.complex>(d4[cntLayer], lambda0, numXYpoints4disp));
                 ind = ind + zTH.Length;
@@ -1145,7 +1140,7 @@ namespace _1DPC4all
             ILArray<ILNumerics.complex> a = abN.a;
             ILArray<ILNumerics.complex> b = abN.b;
 
-            for (int cntLayer = llllst - 1; cntLayer > lastSkippedLayer; cntLayer--)
+            for (int cntLayer = lastMedium - 1; cntLayer > lastSkippedLayer; cntLayer--)
             {
                 ILArray<ILNumerics.complex> zTH1 = tocomplex(frm2.zLSinLayer<ILNumerics.complex>(d4[cntLayer], lambda0, numXYpoints4disp));
                 for (int cntZ = 0; cntZ < zTH1.Length; cntZ++)
@@ -1165,7 +1160,7 @@ namespace _1DPC4all
                         hTan[indx + cntZ] = (forward - backward) * n4[cntLayer, rho_lambdaIndex] * Costh1[cntLayer];
                     }
                     // Positions are cumulative from the back. Each layer's samples start at the
-                    // edge of the previously filled layer. layerEdges[llllst] stays 0 as the
+                    // edge of the previously filled layer. layerEdges[lastMedium] stays 0 as the
                     // origin.
                     xPositions[indx + cntZ] = layerEdges[cntLayer + 1] + zTH1[cntZ];
                 }
@@ -1177,7 +1172,7 @@ namespace _1DPC4all
             sNorm = 0.5 * real(eTan * conj(hTan));
             sTan = 0.5 * real(eNorm * conj(hTan));
             // These are the interior layer edges, where vertical dashed lines are drawn.
-            ILArray<double> d4vLines = todouble(layerEdges[r(lastSkippedLayer + 1, llllst - 1)]);
+            ILArray<double> d4vLines = todouble(layerEdges[r(lastSkippedLayer + 1, lastMedium - 1)]);
 
             Dictionary<string, string> dirAux = new Dictionary<string, string>();
             dirAux.Add("nameY", "E1 or S1");
@@ -1250,7 +1245,7 @@ namespace _1DPC4all
             // value in a larger font.
             if (currAnnot.GetType().Name == "CalloutAnnotation")
             {
-                sendingChart.Annotations.Add(currAnnot as CalloutAnnotation);
+                sendingChart.Annotations.Add(currAnnot);
             }
             else
             {
@@ -1303,19 +1298,19 @@ namespace _1DPC4all
         {
             var dateAndTime = DateTime.Now.ToString(new System.Globalization.CultureInfo("ru-RU")).Replace(' ', '_');
 
-            string strForN4;
+            string xVarName;
 
             // The switch labels are cut to the truncated titles, so a title only matches on its
             // first 6 characters.
             switch (chart4img.ChartAreas[0].AxisX.Title.TruncateLongString(6))
             {
-                case "ρ": strForN4 = "rho"; break;
-                case "λ, nm": strForN4 = "lambda_nm"; break;
-                case "z, nm": strForN4 = "z_nm"; break;
-                case "x, nm": strForN4 = "x_nm"; break;
-                case "y, nm": strForN4 = "y_nm"; break;
-                case "max(ρ)": strForN4 = "max_rho"; break;
-                default: strForN4 = "xValues"; break; // Default case
+                case "ρ": xVarName = "rho"; break;
+                case "λ, nm": xVarName = "lambda_nm"; break;
+                case "z, nm": xVarName = "z_nm"; break;
+                case "x, nm": xVarName = "x_nm"; break;
+                case "y, nm": xVarName = "y_nm"; break;
+                case "max(ρ)": xVarName = "max_rho"; break;
+                default: xVarName = "xValues"; break; // Default case
             }
 
             // Long names are matched on their first 13 characters. These names must stay valid
@@ -1340,8 +1335,8 @@ namespace _1DPC4all
                 default: chart4img.Series[0].Name = "SpatialFieldDistrib"; chart4img.ChartAreas[0].AxisY.Title = "Ytitle"; break; // Default case
             }
 
-            var matFileName = frm2.pathName4Dir + "\\" + $"{chart4img.ChartAreas[0].AxisY.Title}_{strForN4}_{frm1.textBox4Lambda.Text}nm_" + dateAndTime.Replace(':', '_') + ".mat";
-            var xmlFileName = frm2.pathName4Dir + "\\" + $"{chart4img.ChartAreas[0].AxisY.Title}_{strForN4}_{frm1.textBox4Lambda.Text}nm_" + dateAndTime.Replace(':', '_') + ".xml";
+            var matFileName = frm2.pathName4Dir + "\\" + $"{chart4img.ChartAreas[0].AxisY.Title}_{xVarName}_{frm1.textBox4Lambda.Text}nm_" + dateAndTime.Replace(':', '_') + ".mat";
+            var xmlFileName = frm2.pathName4Dir + "\\" + $"{chart4img.ChartAreas[0].AxisY.Title}_{xVarName}_{frm1.textBox4Lambda.Text}nm_" + dateAndTime.Replace(':', '_') + ".xml";
             // The XML is kept only inside the zip. The loose file is deleted after it is archived.
             string zipFileName = xmlFileName.Remove(xmlFileName.Length - 4, 4) + ".zip";
             int seriesPointsCount = chart4img.Series[0].Points.Count;
@@ -1349,18 +1344,18 @@ namespace _1DPC4all
             double[] yDoubles = new double[seriesPointsCount];
             object[] dataPointsObjectArray = new object[seriesPointsCount];
             DataTable dt = new DataTable(chart4img.ChartAreas[0].AxisY.Title);
-            dt.Columns.Add($"" + strForN4, typeof(double));
+            dt.Columns.Add(xVarName, typeof(double));
 
             using (ILMatFile matFile = new ILMatFile()) // saving to .mat
             {
-                dt.Columns.Add($"" + chart4img.Series[0].Name, typeof(double));
+                dt.Columns.Add(chart4img.Series[0].Name, typeof(double));
                 for (int i = 0; i < chart4img.Series[0].Points.Count; i++)
                 {
                     yDoubles[i] = chart4img.Series[0].Points[i].YValues[0];
                     dataPointsObjectArray[i] = yDoubles[i];
                 };
                 ILArray<double> ILdoublesYvalues = ILMath.array<double>(yDoubles, 1, yDoubles.Length);
-                matFile[$"" + chart4img.Series[0].Name] = ILdoublesYvalues;
+                matFile[chart4img.Series[0].Name] = ILdoublesYvalues;
                 for (int i = 0; i < seriesPointsCount; i++)
                 {
                     xDoubles[i] = chart4img.Series[0].Points[i].XValue;
@@ -1370,7 +1365,7 @@ namespace _1DPC4all
                     dt.Rows.Add(row);
                 };
                 ILArray<double> ILdoublesXvalues = ILMath.array<double>(xDoubles, 1, xDoubles.Length);
-                matFile[$"" + strForN4] = ILdoublesXvalues;
+                matFile[xVarName] = ILdoublesXvalues;
                 if (File.Exists(matFileName)) File.Delete(matFileName);
                 matFile.Write(matFileName);
                 dt.WriteXml(xmlFileName);
@@ -1386,7 +1381,7 @@ namespace _1DPC4all
             File.Delete(xmlFileName);
 
             (chart4img.FindForm().Controls.Find("label1", true)[0] as Label).Text = "saved as\n.mat & .xml";
-            hintForMatFile(matFileName, $"" + strForN4, $"" + chart4img.Series[0].Name);
+            hintForMatFile(matFileName, xVarName, chart4img.Series[0].Name);
         }
 
         private void saveOne2DsetOfData()
@@ -1395,14 +1390,14 @@ namespace _1DPC4all
             var matFileName = frm2.pathName4Dir + "\\" + $"T_rho_lambda_" + dateAndTime.Replace(':', '_') + ".mat";
             using (ILMatFile matFile = new ILMatFile())
             {
-                matFile[$"" + "rho"] = rhoInLS4disp;
-                matFile[$"" + "lambda"] = lambdaInLS4disp;
-                matFile[$"" + "T"] = aT4disp;
+                matFile["rho"] = rhoInLS4disp;
+                matFile["lambda"] = lambdaInLS4disp;
+                matFile["T"] = aT4disp;
 
                 if (File.Exists(matFileName)) File.Delete(matFileName);
                 matFile.Write(matFileName);
             }
-            (label1).Text = "saved as\n.mat-file";
+            label1.Text = "saved as\n.mat-file";
 
             using (StreamWriter sw = new StreamWriter(Path.GetFullPath(matFileName.Remove(matFileName.Length - 4, 4) + "_commandsForMatLab.txt"), false, new System.Text.ASCIIEncoding()))
             {
@@ -1427,15 +1422,15 @@ namespace _1DPC4all
 
                 // The y and x names are intentionally swapped to match the orientation expected by
                 // contourf(y, x, T).
-                matFile[$"" + "y"] = xDispImageArray;
-                matFile[$"" + "x"] = yDispImageArray;
-                matFile[$"" + "mask"] = maskArray;
-                matFile[$"" + "T"] = aTmatrix;
+                matFile["y"] = xDispImageArray;
+                matFile["x"] = yDispImageArray;
+                matFile["mask"] = maskArray;
+                matFile["T"] = aTmatrix;
 
                 if (File.Exists(matFileName)) File.Delete(matFileName);
                 matFile.Write(matFileName);
             }
-            (label1).Text = "saved as\n.mat-file";
+            label1.Text = "saved as\n.mat-file";
 
             using (StreamWriter sw = new StreamWriter(Path.GetFullPath(matFileName.Remove(matFileName.Length - 4, 4) + "_commandsForMatLab.txt"), false, new System.Text.ASCIIEncoding()))
             {
@@ -1465,12 +1460,12 @@ namespace _1DPC4all
                 saveTwo1DsetsOfData(chart4img2);
 
             }
-            else if ((form3orUndocked.Text).Contains("I(y,x)"))
+            else if (form3orUndocked.Text.Contains("I(y,x)"))
             {
                 var tupleXYZdbl = ((double[] xDoubles, double[] yDoubles, double[,] zDoubles, int[,] maskBoolInts))form3orUndocked.Tag;
                 saveIxyData(tupleXYZdbl);
             }
-            else if ((form3orUndocked.Text).Contains("log10[T(ρ,λ)]"))
+            else if (form3orUndocked.Text.Contains("log10[T(ρ,λ)]"))
             {
                 saveOne2DsetOfData();
             }
