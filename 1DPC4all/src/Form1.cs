@@ -127,21 +127,21 @@ namespace _1DPC4all
 		/// <summary>
 		/// set the default refractive indexes (settings.xml was checked first)
 		/// </summary>
-		public void DefaultEntries(string ne_str, DataGridView currTable, int indxRow)
+		public void DefaultEntries(string materialName, DataGridView currTable, int indxRow)
 		{
-			string ext = Path.GetExtension(ne_str);
+			string ext = Path.GetExtension(materialName);
 			if (ext == ".slmr" || ext == ".drd" || ext == ".gnt")
 			{
 				currTable.Rows[indxRow].Cells[3].Value = true;
 				this.dataGridViewAny_CellValueChanged(currTable, new DataGridViewCellEventArgs(3, indxRow));
-				int idx_el = entryNamesDispFormula.IndexOf(ne_str);
+				int idx_el = entryNamesDispFormula.IndexOf(materialName);
 				try
 				{
 					currTable.Rows[indxRow].Cells[2].Value = entryNamesDispFormula[idx_el];
 				}
 				catch (Exception err)
 				{
-					MessageBox.Show($"Name '{ne_str}' is noncorrect (check extension also)\n\n'{err.Message}'");
+					MessageBox.Show($"Name '{materialName}' is noncorrect (check extension also)\n\n'{err.Message}'");
 				}
 				currTable.Rows[indxRow].Cells[1].Value = null;
 			}
@@ -149,14 +149,14 @@ namespace _1DPC4all
 			{
 				currTable.Rows[indxRow].Cells[3].Value = false;
 				this.dataGridViewAny_CellValueChanged(currTable, new DataGridViewCellEventArgs(3, indxRow));
-				int idx_el = entryNamesRIzip.IndexOf(ne_str);
+				int idx_el = entryNamesRIzip.IndexOf(materialName);
 				try
 				{
 					currTable.Rows[indxRow].Cells[1].Value = entryNamesRIzip[idx_el];
 				}
 				catch (Exception err)
 				{
-					MessageBox.Show($"Name '{ne_str}' is noncorrect (check extension also)\n\n'{err.Message}'");
+					MessageBox.Show($"Name '{materialName}' is noncorrect (check extension also)\n\n'{err.Message}'");
 				}
 				currTable.Rows[indxRow].Cells[2].Value = null;
 			}
@@ -187,7 +187,6 @@ namespace _1DPC4all
 			List<string> listEntryNames =
 				Directory.EnumerateFiles(formulaDirName, "*", SearchOption.AllDirectories)
 					.Select(Path.GetFileName)
-					.Select(p => p.ToString())
 					.ToList();
 			listEntryNames.Sort();
 			return listEntryNames;
@@ -231,19 +230,19 @@ namespace _1DPC4all
 				// Only one of the two thickness modes can be active; setting the other checkbox
 				// re-enters its handler, which does nothing when unchecked.
 				checkBox4optimalD1D2.Checked = false;
-				if (str2dbl(n1[0].ToString()) < str2dbl(textBox4Rho.Text) || str2dbl(n2[0].ToString()) < str2dbl(textBox4Rho.Text))
+				if (str2dbl(n1[0]) < str2dbl(textBox4Rho.Text) || str2dbl(n2[0]) < str2dbl(textBox4Rho.Text))
 				{
 					MessageBox.Show(" TIR inside a layer!\n ρ must be less than RIs n₁ and n₂", "Total Internal Reflection", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					// ρ is reset to 0.999 of the smaller layer index so that both layers stay
 					// below total internal reflection; for n1 = 1.46 that gives 1.4585.
-					double m = 0.999 * Math.Min(str2dbl(n1[0].ToString()), str2dbl(n2[0].ToString()));
+					double m = 0.999 * Math.Min(str2dbl(n1[0]), str2dbl(n2[0]));
 					textBox4Rho.Text = m.ToString();
 					this.textBox4Rho_TextChanged(null, null);
 					textBox4Rho.SelectAll();
 					checkBox4lmbd4.Checked = false;
 					return;
 				}
-				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n3[0].ToString(), true, null, 200);
+				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0], n1[0], n2[0], n3[0], true, null, 200);
 				d12 = P12.frm0.ILArrayTo1DSystemArray<double>(found_d123);
 				MessageBox.Show($" at the current λ, ρ, n₁ and n₂,\n the quarter-wavelength layer's thickness, which is: \n" +
 					$" d_(λ ̷ ₄) = λ/[4 sqrt(n² - ρ²)], \n for the corresponding n₁ and n₂, is equal to: " +
@@ -275,20 +274,20 @@ namespace _1DPC4all
 				string[] n1 = dataGridView2n.Rows[0].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 				string[] n2 = dataGridView2n.Rows[1].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 				string[] n3 = dataGridView2n.Rows.Count > 2 ? dataGridView2n.Rows[2].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries) : n1; // the n₃ row exists when ρ > nₑ
-				if (str2dbl(n1[0].ToString()) < str2dbl(textBox4Rho.Text) || str2dbl(n2[0].ToString()) < str2dbl(textBox4Rho.Text))
+				if (str2dbl(n1[0]) < str2dbl(textBox4Rho.Text) || str2dbl(n2[0]) < str2dbl(textBox4Rho.Text))
 				{
 					MessageBox.Show(" TIR inside a layer!\n ρ must be less than RIs n₁ and n₂", "Total Internal Reflection", MessageBoxButtons.OK, MessageBoxIcon.Error);
-					double m = 0.999 * Math.Min(str2dbl(n1[0].ToString()), str2dbl(n2[0].ToString()));
+					double m = 0.999 * Math.Min(str2dbl(n1[0]), str2dbl(n2[0]));
 					textBox4Rho.Text = m.ToString();
 					this.textBox4Rho_TextChanged(null, null);
 					textBox4Rho.SelectAll();
 					checkBox4optimalD1D2.Checked = false;
 					return;
 				}
-				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n3[0].ToString(), false, null, 200);
+				ILArray<double> found_d123 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0], n1[0], n2[0], n3[0], false, null, 200);
 				// The second call passes the first result, so the scan is narrowed to ±2 % around
 				// it and the answer gets finer.
-				ILArray<double> found_d123_2 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0].ToString(), n1[0].ToString(), n2[0].ToString(), n3[0].ToString(), false, found_d123, 200);
+				ILArray<double> found_d123_2 = (ILArray<double>)Find_d123(textBox4Lambda.Text, textBox4Rho.Text, ne[0], n1[0], n2[0], n3[0], false, found_d123, 200);
 				d12 = P12.frm0.ILArrayTo1DSystemArray<double>(found_d123_2);
 				RadioButton checkedButton = panel4polarization.Controls.OfType<RadioButton>().FirstOrDefault(r => r.Checked);
 				richTextBox1.Text += "optimal layer's thicknesses: \n" +
@@ -359,7 +358,7 @@ namespace _1DPC4all
 			ILArray<double> n1 = str2dbl(n10);
 			ILArray<double> n2 = str2dbl(n20);
 			ILArray<double> n3 = str2dbl(n30);
-			ILArray<double> found_d12 = zeros(5, 1);
+			ILArray<double> found_d123 = zeros(5, 1);
 
 			//The approximative search improves next: // fixes error when Acr or PC-1 substrate
 			ILArray<double> dq1 = lambda / (4 * sqrt(n1 * n1 - rho * rho));  // approximation
@@ -375,9 +374,9 @@ namespace _1DPC4all
 			// entries 2..4 stay zero.
 			if (lmbd4 && (bool)(rho < ne))
 			{
-				found_d12[0] = append_q1;
-				found_d12[1] = append_q2;
-				return found_d12;
+				found_d123[0] = append_q1;
+				found_d123[1] = append_q2;
+				return found_d123;
 			}
 			ILArray<complex> lambda_c = tocomplex(lambda);
 			CalcParams.rho = tocomplex(rho);
@@ -386,12 +385,12 @@ namespace _1DPC4all
 			ILArray<complex> n2_c = tocomplex(n2);
 			ILArray<complex> n3_c = tocomplex(n3);
 			// Order matters: indices 0..3 are n1, n2, n3, ne, and the s/p assignment below reads Z
-			// and freq in that order.
-			ILArray<complex> n12 = zeros<complex>(new ILSize(4, 1));
-			n12[0] = n1_c;
-			n12[1] = n2_c;
-			n12[2] = n3_c;
-			n12[3] = ne_c;
+			// and Zp in that order.
+			ILArray<complex> n123e = zeros<complex>(new ILSize(4, 1));
+			n123e[0] = n1_c;
+			n123e[1] = n2_c;
+			n123e[2] = n3_c;
+			n123e[3] = ne_c;
 			// k0 = 2π/λ; λ is in nm here, so all thicknesses that follow are in nm too.
 			CalcParams.k0 = tocomplex(2 * pi) / lambda_c;  // wave number in empty space
 			CalcParams.ky = CalcParams.rho * CalcParams.k0;  // wave number along layer (Y-axis)
@@ -399,17 +398,17 @@ namespace _1DPC4all
 			CalcParams.k2z = sqrt(n2_c * n2_c * CalcParams.k0 * CalcParams.k0 - CalcParams.ky * CalcParams.ky);
 			CalcParams.k3z = sqrt(n3_c * n3_c * CalcParams.k0 * CalcParams.k0 - CalcParams.ky * CalcParams.ky);
 			ILArray<complex> Z = zeros<complex>(new ILSize(4, 1));
-			ILArray<complex> freq = zeros<complex>(new ILSize(4, 1));
+			ILArray<complex> Zp = zeros<complex>(new ILSize(4, 1));
 			ILArray<complex> theta = zeros<complex>(new ILSize(4, 1));
 			for (int i = 0; i < 4; i++)
 			{
 				// For ρ > n, asin returns a complex angle, which gives evanescent fields in that
 				// medium without a separate case.
-				theta[i] = asin(CalcParams.rho / n12[i]);
+				theta[i] = asin(CalcParams.rho / n123e[i]);
 				// For s-polarization the impedance is 1/(n cos θ); p-polarization uses cos θ / n
-				// in freq, selected below by the radio buttons.
-				Z[i] = pow(n12[i] * cos(theta[i]), tocomplex(-1.0));
-				freq[i] = cos(theta[i]) / n12[i];
+				// in Zp, selected below by the radio buttons.
+				Z[i] = pow(n123e[i] * cos(theta[i]), tocomplex(-1.0));
+				Zp[i] = cos(theta[i]) / n123e[i];
 			}
 
 			if (radio4s_pol.Checked)
@@ -421,10 +420,10 @@ namespace _1DPC4all
 			}
 			else // radio4p_pol.Checked
 			{
-				CalcParams.Z1 = freq[0];
-				CalcParams.Z2 = freq[1];
-				CalcParams.Z3 = freq[2];
-				CalcParams.Z_e = freq[3];
+				CalcParams.Z1 = Zp[0];
+				CalcParams.Z2 = Zp[1];
+				CalcParams.Z3 = Zp[2];
+				CalcParams.Z_e = Zp[3];
 			}
 			using (ILScope.Enter(d12firstApprox))
 			{
@@ -450,97 +449,96 @@ namespace _1DPC4all
 						d2lin = linspace(d12firstApprox[1] * 0.98, 1.02 * d12firstApprox[1], nPoints);
 						plotTitle = "maxAttenuation per length (enlarged view)";
 					}
-					ILArray<double> x = 0.0;
-					ILArray<double> d1mesh = meshgrid(d1lin, d2lin, x);
+					ILArray<double> d2mesh = 0.0;
+					ILArray<double> d1mesh = meshgrid(d1lin, d2lin, d2mesh);
 					ILArray<complex> d1_c = tocomplex(d1mesh);
-					ILArray<complex> d2_c = tocomplex(x);
-					ILArray<complex> tmp = tocomplex(0.0);
-					// meshgrid writes the d2 mesh into x, so d1_c and d2_c are the d1 and d2 meshes; tmp
-					// receives Z_pc through the out argument; the plotted expression below relies
+					ILArray<complex> d2_c = tocomplex(d2mesh);
+					ILArray<complex> Z_pc = tocomplex(0.0);
+					// meshgrid writes the d2 mesh into d2mesh, so d1_c and d2_c are the d1 and d2 meshes;
+					// CalcZpc writes Z_pc through its out argument; the plotted expression below relies
 					// on this pairing.
-					ILArray<complex> calculated_Z_pc = CalcZpc(ref CalcParams, d1_c, d2_c, false, tmp);   // 2. calculation
+					ILArray<complex> calculated_Z_pc = CalcZpc(ref CalcParams, d1_c, d2_c, false, Z_pc);   // 2. calculation
 					// IL Log-plot:
-					ILArray<double> Z_plot = abs(log(abs(((CalcParams.Z2 + tmp) * (CalcParams.Z1 + calculated_Z_pc)) * exp(imUnit * (CalcParams.k2z * d2_c + CalcParams.k1z * d1_c)) / ((calculated_Z_pc + CalcParams.Z2) * (tmp + CalcParams.Z1))))) / (d1mesh + x);
+					ILArray<double> Z_plot = abs(log(abs(((CalcParams.Z2 + Z_pc) * (CalcParams.Z1 + calculated_Z_pc)) * exp(imUnit * (CalcParams.k2z * d2_c + CalcParams.k1z * d1_c)) / ((calculated_Z_pc + CalcParams.Z2) * (Z_pc + CalcParams.Z1))))) / (d1mesh + d2mesh);
 					// The first and last rows and columns are dropped; this shifts every index by
-					// one, which is why d1lin and d2lin are read at tmp0 + 1 and tmp1 + 1 below.
+					// one, which is why d1lin and d2lin are read at iBestD1 + 1 and iBestD2 + 1 below.
 					Z_plot = Z_plot[r(1, end - 1), r(1, end - 1)]; // remove border line artefacts
-					ILArray<double> tmp0 = 0.0, tmp1 = 0.0;
+					ILArray<double> iBestD1 = 0.0, iBestD2 = 0.0;
 					// The inner max takes column maxima and the outer call writes the index of the
-					// best column into tmp0, giving the d1 position.
-					max(max(Z_plot), tmp0);
-					// Within the best column, tmp1 receives the row index of the maximum, giving
+					// best column into iBestD1, giving the d1 position.
+					max(max(Z_plot), iBestD1);
+					// Within the best column, iBestD2 receives the row index of the maximum, giving
 					// the d2 position.
-					max(Z_plot[full, tmp0], tmp1);
+					max(Z_plot[full, iBestD1], iBestD2);
 					// Mesh columns follow d1lin and rows follow d2lin, so the column index selects
 					// d1 and the row index selects d2.
-					d1 = d1lin[tmp0 + 1];   // [d1; d2]: 1st index by columns, 2nd index by rows
-					d2 = d2lin[tmp1 + 1];
-					ILArray<double> tst = zeros(1, 6);
-					tst[0] = d1lin[0]; tst[2] = d1lin[end];
-					tst[1] = d1;
-					tst[4] = d2;
-					tst[3] = d2lin[0];
-					tst[5] = d2lin[end];
-					var sysDbl = tst.ToSystem();   // extension from Extensions4FENVOVEL class
+					d1 = d1lin[iBestD1 + 1];   // [d1; d2]: 1st index by columns, 2nd index by rows
+					d2 = d2lin[iBestD2 + 1];
+					ILArray<double> d4imgAx = zeros(1, 6);
+					d4imgAx[0] = d1lin[0]; d4imgAx[2] = d1lin[end];
+					d4imgAx[1] = d1;
+					d4imgAx[4] = d2;
+					d4imgAx[3] = d2lin[0];
+					d4imgAx[5] = d2lin[end];
 					// The map's X axis is d₂ (rows of Z_plot) and its Y axis d₁; the grids lose the same border as Z_plot.
-					P12.frm0.ShowImageInNewForm(plotTitle, (d2lin[r(1, end - 1)], d1lin[r(1, end - 1)], Z_plot, (int[,])null), true, sysDbl, null, true);
+					P12.frm0.ShowImageInNewForm(plotTitle, (d2lin[r(1, end - 1)], d1lin[r(1, end - 1)], Z_plot, null), true, d4imgAx.ToSystem(), null, true);
 				}
 				// Below the external index no top layer is needed, so the d3 entries stay zero;
 				// PrintOutputValues counts these zeros to hide the d3 list.
 				if ((bool)(rho < ne)) // PCSW
 				{
-					found_d12[0] = d1;
-					found_d12[1] = d2;
-					return found_d12;
+					found_d123[0] = d1;
+					found_d123[1] = d2;
+					return found_d123;
 				}
 				bool withMetal = checkBox2addMetal.Checked && checkBox4LRSPP.Checked;
 				ILArray<complex> d3;
 				if (lmbd4) // Search for d3 at the quarter-wavelength d1, d2: d_λ_4 = λ/[4 sqrt(n² - ρ²)]
 				{
-					found_d12[0] = append_q1;
-					found_d12[1] = append_q2;
-					// PCSMcents is true exactly when d1 is below its quarter-wave value or d2 is
+					found_d123[0] = append_q1;
+					found_d123[1] = append_q2;
+					// isPlus is true exactly when d1 is below its quarter-wave value or d2 is
 					// above its quarter-wave value, but not both at once; this decides the root
 					// branch passed to CalcD3.
-					bool PCSMcents = (bool)((found_d12[0] < dq1) != (found_d12[1] > dq2));
+					bool isPlus = (bool)((found_d123[0] < dq1) != (found_d123[1] > dq2));
 					// altSign inverts the chosen branch; it is only toggled through the hidden
 					// checkbox shown after pressing A.
 					if (altSign)
 					{
 						d3 = (withMetal)
-							? CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), !PCSMcents, withMetal)
-							: CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), !PCSMcents, false);
+							? CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), !isPlus, withMetal)
+							: CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), !isPlus, false);
 					}
 					else
 					{
 						d3 = (withMetal)
-							? CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), PCSMcents, withMetal)
-							: CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), PCSMcents, false);
+							? CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), isPlus, withMetal)
+							: CalcD3(ref CalcParams, tocomplex(append_q1), tocomplex(append_q2), isPlus, false);
 					}
 				}
 				else
 				{
-					found_d12[0] = d1;
-					found_d12[1] = d2;
-					bool PCSMcents = (bool)((found_d12[0] < dq1) != (found_d12[1] > dq2));
+					found_d123[0] = d1;
+					found_d123[1] = d2;
+					bool isPlus = (bool)((found_d123[0] < dq1) != (found_d123[1] > dq2));
 					if (altSign)
 					{
 						d3 = (withMetal)
-							? CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), !PCSMcents, withMetal)
-							: CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), !PCSMcents, false);
+							? CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), !isPlus, withMetal)
+							: CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), !isPlus, false);
 					}
 					else
 					{
 						d3 = (withMetal)
-							? CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), PCSMcents, withMetal)
-							: CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), PCSMcents, false);
+							? CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), isPlus, withMetal)
+							: CalcD3(ref CalcParams, tocomplex(d1), tocomplex(d2), isPlus, false);
 					}
 				}
 				// d3 is complex; only the real part is kept for the three orders M = 0, 1, 2.
-				found_d12[2] = todouble(d3[0]);
-				found_d12[3] = todouble(d3[1]);
-				found_d12[4] = todouble(d3[2]);
-				return found_d12;
+				found_d123[2] = todouble(d3[0]);
+				found_d123[3] = todouble(d3[1]);
+				found_d123[4] = todouble(d3[2]);
+				return found_d123;
 			}
 		}
 
@@ -579,13 +577,13 @@ namespace _1DPC4all
 		/// <summary>
 		/// thickness d₃ of the top layer for the orders M = 0, 1, 2 (optionally with a metal nanolayer on top)
 		/// </summary>
-		private ILRetArray<complex> CalcD3(ref CalcParamsStruct p, ILInArray<complex> d1in, ILInArray<complex> d2in, bool sign12, bool isMetal = false)
+		private ILRetArray<complex> CalcD3(ref CalcParamsStruct p, ILInArray<complex> d1in, ILInArray<complex> d2in, bool isPlus, bool isMetal = false)
 		{
 			using (ILScope.Enter(d1in, d2in))
 			{
 				ILArray<complex> d1 = d1in;
 				ILArray<complex> d2 = d2in;
-				ILArray<complex> Z_pc = CalcZpc(ref p, d1, d2, sign12);
+				ILArray<complex> Z_pc = CalcZpc(ref p, d1, d2, isPlus);
 				// M = [0, 1, 2]; each order adds π/k3z to d3, so the three returned thicknesses
 				// differ by one half-period of the wave in layer 3.
 				ILArray<complex> M = counter<complex>(0.0, 1.0, new ILSize(3, 1));
@@ -595,7 +593,7 @@ namespace _1DPC4all
 					string[] nmStr = dataGridView2n.Rows[3].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 					// Metal row text is parsed as "n + i×k"; the third token starts with "i×", so
 					// its first two characters are removed before parsing k.
-					ILArray<complex> nm = tocomplex(str2dbl(nmStr[0].ToString()) + imUnit * str2dbl(nmStr[2].ToString().Remove(0, 2)));
+					ILArray<complex> nm = tocomplex(str2dbl(nmStr[0]) + imUnit * str2dbl(nmStr[2].Remove(0, 2)));
 					ILArray<complex> Zm = cos(asin(p.rho / nm)) / nm;
 					ILArray<complex> kmz = sqrt(nm * nm * p.k0 * p.k0 - p.ky * p.ky);
 					ILArray<complex> tanM = tan(kmz * dm);
@@ -667,7 +665,7 @@ namespace _1DPC4all
 		/// </summary>
 		private void checkBox4LRSPP_CheckedChanged(object sender, EventArgs e)
 		{
-			double console = 0;
+			double rhoLRSP = 0;
 			if (checkBox4LRSPP.Checked)
 			{
 				// LRSP requires p-polarization, so s-polarization is switched off and locked.
@@ -680,11 +678,11 @@ namespace _1DPC4all
 					mThickness = str2dbl(textBox4metalThickness.Text);
 				// ρ = ne(1 + 2(ne π dm / (2λ))²); for ne = 1.5, dm = 8 nm, λ = 739 nm this gives
 				// about 1.5020.
-				console = currNe * (1 + 2 * Math.Pow(currNe * Math.PI * mThickness / (2 * wavelen), 2)); // (PHYS_STATUS_SOLID_G1) p.191
+				rhoLRSP = currNe * (1 + 2 * Math.Pow(currNe * Math.PI * mThickness / (2 * wavelen), 2)); // (PHYS_STATUS_SOLID_G1) p.191
 				MessageBox.Show($" at the current λ = {textBox4Lambda.Text} nm, nₑ = {neStr[0]} and dₘ = {textBox4metalThickness.Text} nm \n" +
-					$"  ρ₁ ̷ ₂ = nₑ + 2nₑ³[(π dₘ)/(2λ)]² = {console.ToString("0.#####", CultureInfo.InvariantCulture)}",
+					$"  ρ₁ ̷ ₂ = nₑ + 2nₑ³[(π dₘ)/(2λ)]² = {rhoLRSP.ToString("0.#####", CultureInfo.InvariantCulture)}",
 					"optimal ρ for propagation along metal nanofilm", MessageBoxButtons.OK, MessageBoxIcon.Information);
-				textBox4Rho.Text = console.ToString("0.#####", CultureInfo.InvariantCulture);
+				textBox4Rho.Text = rhoLRSP.ToString("0.#####", CultureInfo.InvariantCulture);
 				textBox4Rho.BackColor = Color.Lime;
 				checkBox2addMetal.Visible = true;
 				checkBox2addMetal.Enabled = true;
@@ -773,7 +771,7 @@ namespace _1DPC4all
 					DataGridViewComboBoxCell cell4slmr_drd = ((DataGridViewComboBoxCell)senderGrid.Rows[e.RowIndex].Cells[2]);
 					if (cell4slmr_drd.Value != null)
 					{
-						ILArray<double> slmrOr2; //global coefficients from the Sellmeier file or Drude file
+						ILArray<double> formulaCoeffs; //global coefficients from the Sellmeier file or Drude file
 						string ext = Path.GetExtension(cell4slmr_drd.Value.ToString());
 						double[] print_nVals = { 0 };
 						double[] print_kVals = { 0 };
@@ -781,19 +779,19 @@ namespace _1DPC4all
 						{
 							case ".slmr":
 								{
-									slmrOr2 = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + cell4slmr_drd.Value.ToString()); // "SiO2.slmr"
+									formulaCoeffs = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + cell4slmr_drd.Value.ToString()); // "SiO2.slmr"
 									// Sellmeier and Drude take λ in µm, so the nm value is divided
 									// by 1000.
-									ILArray<double> nri = P12.frm0.Sellmeier(str2dbl(textBox4Lambda.Text) / 1000, slmrOr2);
+									ILArray<double> nri = P12.frm0.Sellmeier(str2dbl(textBox4Lambda.Text) / 1000, formulaCoeffs);
 									nri.ExportValues(ref print_nVals);
 								}
 								break;
 							case ".drd":
 								{
-									slmrOr2 = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + cell4slmr_drd.Value.ToString());
+									formulaCoeffs = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + cell4slmr_drd.Value.ToString());
 									// Drude gives the permittivity, so the square root turns it
 									// into a complex index.
-									ILArray<complex> n12 = sqrt(P12.frm0.Drude(str2dbl(textBox4Lambda.Text) / 1000, slmrOr2));
+									ILArray<complex> n12 = sqrt(P12.frm0.Drude(str2dbl(textBox4Lambda.Text) / 1000, formulaCoeffs));
 									ILArray<double> n12real = real(n12);
 									ILArray<double> n12imag = imag(n12);
 									n12real.ExportValues(ref print_nVals);
@@ -888,12 +886,12 @@ namespace _1DPC4all
 					{
 						this.dataGridViewAny_CellValueChanged(dataGridView4ne, new DataGridViewCellEventArgs(1, 0));
 					}
-					bool checkBox2loss4fPCSWmode = P12.frm2.checkBox4loss.Checked;
-					string i4PCSW = P12.frm2.textBox4Im_n.Text;
+					bool lossWasChecked = P12.frm2.checkBox4loss.Checked;
+					string savedImN = P12.frm2.textBox4Im_n.Text;
 					// The loss setting on step 2 is cleared while rows are recalculated and
 					// restored afterwards, so the refresh reads lossless data.
 					P12.frm2.textBox4Im_n.Text = "0"; // assume Spectroscopic Ellipsometry (SE) mode with extinction coefficient k = 0
-					if (checkBox2loss4fPCSWmode)
+					if (lossWasChecked)
 					{
 						P12.frm2.checkBox4loss.Checked = false;
 					}
@@ -908,13 +906,13 @@ namespace _1DPC4all
 							RenewAllRows(P12.frm2.listDGVfor2D[i]);
 						}
 					}
-					if (checkBox2loss4fPCSWmode)
+					if (lossWasChecked)
 					{
-						P12.frm2.checkBox4loss.Checked = checkBox2loss4fPCSWmode;
-						P12.frm2.textBox4Im_n.Text = i4PCSW;
+						P12.frm2.checkBox4loss.Checked = lossWasChecked;
+						P12.frm2.textBox4Im_n.Text = savedImN;
 						P12.frm2.checkBox4loss_CheckedChanged(null, null);
 					}
-					P12.frm2.textBox4Im_n.Text = i4PCSW;
+					P12.frm2.textBox4Im_n.Text = savedImN;
 				}
 				else { MessageBox.Show("Insert double from 1 to 300000", "wrong format", MessageBoxButtons.OK, MessageBoxIcon.Error); textBox4Lambda.Text = "739.0"; }
 			}
@@ -1224,57 +1222,57 @@ namespace _1DPC4all
 			{
 				var formulaCell = (DataGridViewComboBoxCell)senderGrid.Rows[e.RowIndex].Cells[2];
 				filename = formulaCell.Value.ToString();
-				ILArray<double> x1to2000nm = linspace(str2dbl(P12.frm2.textBox4LambdaMin.Text), str2dbl(P12.frm2.textBox4LambdaMax.Text), 1000);
-				ILArray<double> nri, imum;
+				ILArray<double> lambdaGrid = linspace(str2dbl(P12.frm2.textBox4LambdaMin.Text), str2dbl(P12.frm2.textBox4LambdaMax.Text), 1000);
+				ILArray<double> nri, kri;
 				string ext = Path.GetExtension(filename);
 				switch (ext)
 				{
 					case ".slmr":
-						ILArray<double> slmrOr2 = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + filename);
-						nri = P12.frm0.Sellmeier(x1to2000nm / 1000, slmrOr2);
-						imum = ones(1, x1to2000nm.Length);
-						if (P12.frm2.checkBox4loss.Checked) { imum = P12.frm1.str2dbl(P12.frm2.textBox4Im_n.Text) * imum; }
-						else { imum = 0.0 * imum; }
+						ILArray<double> formulaCoeffs = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + filename);
+						nri = P12.frm0.Sellmeier(lambdaGrid / 1000, formulaCoeffs);
+						kri = ones(1, lambdaGrid.Length);
+						if (P12.frm2.checkBox4loss.Checked) { kri = P12.frm1.str2dbl(P12.frm2.textBox4Im_n.Text) * kri; }
+						else { kri = 0.0 * kri; }
 						frm4plot = new FormAuxImages(filename);
 						frm4plot.Show();
 						settings["nameY"] = "n";
 						settings["nameX"] = "λ, nm";
 						settings["color"] = "RoyalBlue";
-						P12.frm3.PlotInChart(x1to2000nm, nri, settings, frm4plot.splitContainer.Panel1);
+						P12.frm3.PlotInChart(lambdaGrid, nri, settings, frm4plot.splitContainer.Panel1);
 						settings["nameY"] = "k";
 						settings["color"] = "MediumVioletRed";
-						P12.frm3.PlotInChart(x1to2000nm, imum, settings, frm4plot.splitContainer.Panel2);
+						P12.frm3.PlotInChart(lambdaGrid, kri, settings, frm4plot.splitContainer.Panel2);
 						frm4plot.Refresh();
 						return;
 					case ".drd":
-						slmrOr2 = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + filename);
-						ILArray<complex> n12 = P12.frm0.Drude(x1to2000nm / 1000, slmrOr2);
+						formulaCoeffs = P12.frm0.ReadSlmrDrdFile("Resources\\calcRI\\" + filename);
+						ILArray<complex> eps = P12.frm0.Drude(lambdaGrid / 1000, formulaCoeffs);
 						frm4plot = new FormAuxImages(filename);
 						frm4plot.Show();
 						settings["nameY"] = "ε' = Re(ε)";
 						settings["nameX"] = "λ, nm";
 						settings["color"] = "DarkBlue";
-						P12.frm3.PlotInChart(x1to2000nm, real(n12), settings, frm4plot.splitContainer.Panel1);
+						P12.frm3.PlotInChart(lambdaGrid, real(eps), settings, frm4plot.splitContainer.Panel1);
 						settings["nameY"] = "ε'' = Im(ε)";
 						settings["color"] = "DarkMagenta";
-						P12.frm3.PlotInChart(x1to2000nm, imag(n12), settings, frm4plot.splitContainer.Panel2);
+						P12.frm3.PlotInChart(lambdaGrid, imag(eps), settings, frm4plot.splitContainer.Panel2);
 						frm4plot.Refresh();
 						return;
 					case ".gnt":
 						var tabulatedData = new List<string>();
 						P12.frm0.ReadGarnettFile("Resources\\calcRI\\" + filename, ref tabulatedData);
-						ILArray<complex> n2 = P12.frm0.MaxwellGarnett(x1to2000nm / 1000, tabulatedData);
-						nri = real(n2);
-						imum = imag(n2);
+						ILArray<complex> n_complex = P12.frm0.MaxwellGarnett(lambdaGrid / 1000, tabulatedData);
+						nri = real(n_complex);
+						kri = imag(n_complex);
 						frm4plot = new FormAuxImages(filename);
 						frm4plot.Show();
 						settings["nameY"] = "n";
 						settings["nameX"] = "λ, nm";
 						settings["color"] = "RoyalBlue";
-						P12.frm3.PlotInChart(x1to2000nm, nri, settings, frm4plot.splitContainer.Panel1);
+						P12.frm3.PlotInChart(lambdaGrid, nri, settings, frm4plot.splitContainer.Panel1);
 						settings["nameY"] = "k";
 						settings["color"] = "MediumVioletRed";
-						P12.frm3.PlotInChart(x1to2000nm, imum, settings, frm4plot.splitContainer.Panel2);
+						P12.frm3.PlotInChart(lambdaGrid, kri, settings, frm4plot.splitContainer.Panel2);
 						frm4plot.Refresh();
 						return;
 					default:
