@@ -15,9 +15,9 @@ public partial class Form2 : Form
     /// Perform linear interpolations (LI) of the field squared.
     /// Beyond the threshold distance the field follows an exponential envelope.
     /// </summary>
-    /// <param name="z014in">Complex propagation constant of FSDW only</param>
-    /// <param name="absE24in">Absolute value of the electric field squared across the monopole</param>
-    /// <param name="z4Max4in">Maximum propagation distance into the bulk</param>
+    /// <param name="z014in">z coordinates of the samples</param>
+    /// <param name="absE24in">Absolute value of the electric field squared at those z</param>
+    /// <param name="z4Max4in">Common z grid the samples are interpolated onto</param>
     /// <param name="dTotalSum_i4in">Threshold distance</param>
     /// <param name="kz0N4in">Complex propagation constants; the first one sets the decay of the tail</param>
     /// <returns>Field squared at each z value</returns>
@@ -56,7 +56,7 @@ public partial class Form2 : Form
     }
 
     private ILRetArray<complex> LinearEpsilon_tails(ILInArray<complex> z014in, ILInArray<complex> eps4in, ILInArray<double> z4Max4in, ILInArray<double> dTotalSum_i4in)
-    {//find the distance of interpolation  complex Propagation constant
+    {//find the distance of interpolation
         using (ILScope.Enter(z014in, eps4in, z4Max4in, dTotalSum_i4in))
         {
             ILArray<complex> z01 = z014in;
@@ -80,37 +80,36 @@ public partial class Form2 : Form
     }
 
     /// <summary>
-    /// Builds the profile from a forward and a reversed pass over the complex propagation constants,
+    /// Builds the profile from a forward and a reversed pass over the layer thicknesses and refractive indices,
     /// joined at the break index of the forward pass.
     /// </summary>
-    /// <param name="tupleFinal">Pair of complex propagation constant arrays</param>
-    /// <param name="out_z01">Optional output of the forward pass solution</param>
+    /// <param name="tupleFinal">Pair of layer thickness and refractive index arrays</param>
+    /// <param name="out_z01">Optional output of the z coordinates of the forward pass</param>
     /// <param name="numPoints4lambda">Number of points per wavelength</param>
     /// <returns>Squared joined profile</returns>
-    public ILRetArray<complex> EpsilonProfile((ILInArray<complex> ze_01, ILInArray<complex> ze) tupleFinal, ILOutArray<complex> out_z01 = null, int numPoints4lambda=30)
+    public ILRetArray<complex> EpsilonProfile((ILInArray<complex> d4in, ILInArray<complex> n4in) tupleFinal, ILOutArray<complex> out_z01 = null, int numPoints4lambda=30)
     {
-        using (ILScope.Enter(tupleFinal.ze_01, tupleFinal.ze))
+        using (ILScope.Enter(tupleFinal.d4in, tupleFinal.n4in))
         {
-            ILArray<complex> ze_01 = tupleFinal.ze_01;
-            ILArray<complex> ze = tupleFinal.ze;
-            ILArray<complex> out_z01out = 0 * imUnit;
+            ILArray<complex> dL = tupleFinal.d4in;
+            ILArray<complex> nL = tupleFinal.n4in;
+            ILArray<complex> zFwd = 0 * imUnit;
             (int, int) tup_1;//tup wrapper
-            ILArray<complex> eps4_0 = AllZ2infTopLayersIL((ze_01, ze),out tup_1,out_z01out, numPoints4lambda);
+            ILArray<complex> nFwd = AllZ2infTopLayersIL((dL, nL),out tup_1,zFwd, numPoints4lambda);
 
-            ILArray<complex> out_z01outRev = 0 * imUnit;
+            ILArray<complex> zRev = 0 * imUnit;
             (int, int) tup_1Rev;
             // The inputs are reversed before the pass and the result reversed back, so both passes
             // are indexed in the same direction before joining.
-            ILArray<complex> eps4_R2 = Extensions4FENVOVEL.Reverse4IL<complex>(AllZ2infTopLayersIL((ze_01.Reverse4IL(), ze.Reverse4IL()), out tup_1Rev, out_z01outRev,numPoints4lambda));
+            ILArray<complex> nRev = Extensions4FENVOVEL.Reverse4IL<complex>(AllZ2infTopLayersIL((dL.Reverse4IL(), nL.Reverse4IL()), out tup_1Rev, zRev,numPoints4lambda));
 
-            var eps4 = out_z01out;// near field dispersive limit solution
             int indx1 = tup_1.Item1;// break at Real Range for Forward pass
             // The break index appears once: the forward pass supplies points 0..indx1 and the
             // reversed pass starts at indx1+1, so the joined length matches the full grid.
-            ILArray<complex> eps4Joined = eps4_0[0, r(0, indx1)].Concat(eps4_R2[0, r(indx1 + 1, end)], 1);// forward pass up to the break, reversed pass after it
+            ILArray<complex> nJoined = nFwd[0, r(0, indx1)].Concat(nRev[0, r(indx1 + 1, end)], 1);// forward pass up to the break, reversed pass after it
             if (!isnull(out_z01))
-                out_z01.a = eps4;
-            return eps4Joined * eps4Joined;
+                out_z01.a = zFwd;
+            return nJoined * nJoined;
         }
     }
 }

@@ -47,8 +47,8 @@ namespace _1DPC4all
             // - layerN3 in the reversed arrays.
             ILArray<complex> r_Left5 = ZintoLayer(2 + N_pol - layerN3, lambda, rhoT, dFinalReflected, nFinalReflected, p_Pol);
             ILArray<complex> n5Num = nFinal[layerN3];
-            ILArray<complex> neff5 = ILMath.asin(rhoT / n5Num);
-            ILArray<complex> chk5 = (p_Pol ? ILMath.cos(neff5) / n5Num : ILMath.pow(n5Num * ILMath.cos(neff5), ILMath.tocomplex(-1.0)));
+            ILArray<complex> theta5 = ILMath.asin(rhoT / n5Num);
+            ILArray<complex> chk5 = (p_Pol ? ILMath.cos(theta5) / n5Num : ILMath.pow(n5Num * ILMath.cos(theta5), ILMath.tocomplex(-1.0)));
             if (chk5[ILMath.end] == r_Left5[ILMath.end] && chk5[ILMath.end] == r_Right5[ILMath.end])
             {
                 // When both input impedances equal the layer's own impedance, the atan argument
@@ -56,17 +56,17 @@ namespace _1DPC4all
                 // the tie. Only the last element is compared, so the nudge applies to the whole
                 // array or to none of it.
                 n5Num = nFinal[layerN3] + 1e-05 * imUnit + ILMath.tocomplex(1e-06);
-                neff5 = ILMath.asin(rhoT / n5Num);
-                chk5 = (p_Pol ? ILMath.cos(neff5) / n5Num : ILMath.pow(n5Num * ILMath.cos(neff5), ILMath.tocomplex(-1.0)));
+                theta5 = ILMath.asin(rhoT / n5Num);
+                chk5 = (p_Pol ? ILMath.cos(theta5) / n5Num : ILMath.pow(n5Num * ILMath.cos(theta5), ILMath.tocomplex(-1.0)));
             }
 
-            // commonDenominator5 is 2π/λ · n · cos(θ) with cos θ = sqrt(1 - (ρ/n)²), i.e. the
+            // kz5 is 2π/λ · n · cos(θ) with cos θ = sqrt(1 - (ρ/n)²), i.e. the
             // normal wavenumber component in the chosen layer.
-            ILArray<complex> commonDenominator5 = ILMath.tocomplex(2 * ILMath.pi) / lambda * n5Num * ILMath.sqrt(ILMath.tocomplex(1.0) - ILMath.pow(rhoT / n5Num, ILMath.tocomplex(2.0)));
+            ILArray<complex> kz5 = ILMath.tocomplex(2 * ILMath.pi) / lambda * n5Num * ILMath.sqrt(ILMath.tocomplex(1.0) - ILMath.pow(rhoT / n5Num, ILMath.tocomplex(2.0)));
             // Combines the left and right input impedances with the layer impedance chk5 into a
-            // penetration depth, dividing by the normal wavenumber commonDenominator5.
-            r_Right5 = ILMath.atan(-imUnit * chk5 * (r_Right5 + r_Left5) / (chk5 * chk5 + r_Left5 * r_Right5)) / commonDenominator5;
-            return (r_Right5, commonDenominator5);
+            // penetration depth, dividing by the normal wavenumber kz5.
+            r_Right5 = ILMath.atan(-imUnit * chk5 * (r_Right5 + r_Left5) / (chk5 * chk5 + r_Left5 * r_Right5)) / kz5;
+            return (r_Right5, kz5);
         }
 
         public ILRetArray<complex> ZintoLayer(int layerNum, ILInArray<complex> lambda4in, ILInArray<complex> rho4in,
@@ -149,14 +149,14 @@ namespace _1DPC4all
             yValues_plusOne4Right[ILMath.end] = 0d;
             ILLogical ypl4L = yValues_plusOne4Left <= 0;
             ILLogical ypl4R = yValues_plusOne4Right >= 0;
-            ILLogical boundIsRight = ILMath.and(ypl4L, ypl4R);
+            ILLogical isLocalMax = ILMath.and(ypl4L, ypl4R);
             // d2repeat equals 2y[k]-y[k-1]-y[k+1], the negated second difference. For y = 1,3,2 it
             // gives 3 at the middle point.
             ILArray<double> d2repeat = yValues_plusOne4Right - yValues_plusOne4Left;
-            ILLogical out_diff2ZZ_isAboveThreshold = (d2repeat >= diff2yThreshold);
+            ILLogical isAboveThreshold = (d2repeat >= diff2yThreshold);
             out_diff2ZZ.a = d2repeat;
 
-            return Extensions4FENVOVEL.ToSystem<int>(ILMath.toint32(ILMath.find(ILMath.toint32(ILMath.and(boundIsRight, out_diff2ZZ_isAboveThreshold)))));
+            return Extensions4FENVOVEL.ToSystem<int>(ILMath.toint32(ILMath.find(ILMath.toint32(ILMath.and(isLocalMax, isAboveThreshold)))));
 
         }
 
@@ -189,8 +189,7 @@ namespace _1DPC4all
 
                 // The width is estimated from the curvature, sqrt(8·y·h²/|d²y|), so it assumes the
                 // peak shape is close to a parabola.
-                var FWHM_y = P12.frm0.ILArrayTo1DSystemArray<double>(ILMath.sqrt(ILMath.abs((8 * yValues[index] * (xValues[index + 1] - xValues[index]) * (xValues[index + 1] - xValues[index])) / (d2ZZ[index]))))[0];
-                results[i].FWHM_y =  FWHM_y;
+                results[i].FWHM_y = P12.frm0.ILArrayTo1DSystemArray<double>(ILMath.sqrt(ILMath.abs((8 * yValues[index] * (xValues[index + 1] - xValues[index]) * (xValues[index + 1] - xValues[index])) / (d2ZZ[index]))))[0];
                 results[i].originalIndex = peakIndices[i];
             }
             if (isConsole)

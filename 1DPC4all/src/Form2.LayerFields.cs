@@ -11,10 +11,10 @@ using System.Runtime.InteropServices;
 public partial class Form2 : Form
 {
     public ILRetArray<complex> AllLayersFields(
-    (ILInArray<complex> kz0in, ILInArray<complex> Epsin) tupleFinal,
+    (ILInArray<complex> d4in, ILInArray<complex> n4in) tupleFinal,
     bool isPol_p,
     ILInArray<complex> rho4in,
-    int _maxN,
+    int maxN,
     ILOutArray<double> out_absE2 = null,
     ILOutArray<complex> out_z01 = null,
     bool hasPlot = false,
@@ -25,47 +25,46 @@ public partial class Form2 : Form
     {
         // The scope releases temporary ILNumerics arrays on exit. The result is returned through
         // the ILRetArray return type.
-        using var scope = ILScope.Enter(tupleFinal.kz0in, tupleFinal.Epsin, rho4in);
-        ILArray<complex> kz0 = tupleFinal.kz0in;
-        ILArray<complex> Eps = tupleFinal.Epsin;
+        using var scope = ILScope.Enter(tupleFinal.d4in, tupleFinal.n4in, rho4in);
+        ILArray<complex> dL = tupleFinal.d4in;
+        ILArray<complex> nL = tupleFinal.n4in;
         ILArray<complex> rho = rho4in;
-        ILArray<double> q = P12.frm1.str2dbl(P12.frm1.textBox4Lambda.Text);
-        int nrLds = kz0.Length;
-        ILArray<complex> v = zeros<complex>(nrLds, 1);
-        ILArray<complex> y = zeros<complex>(nrLds, 1);
-        int maxN = _maxN;
+        ILArray<double> lambda = P12.frm1.str2dbl(P12.frm1.textBox4Lambda.Text);
+        int nrLds = dL.Length;
+        ILArray<complex> theta = zeros<complex>(nrLds, 1);
+        ILArray<complex> kz = zeros<complex>(nrLds, 1);
         for (int w = 0; w < nrLds; w++)
         {
-            // Each layer gets a complex angle from rho relative to that layer's Eps value; y is
-            // 2π/q times Eps times the cosine of that angle.
-            v[w] = asin(rho / Eps[w]);
-            y[w] = tocomplex(2 * pi / q) * Eps[w] * cos(v[w]);
+            // Each layer gets a complex angle from rho relative to that layer's nL value; kz is
+            // 2π/lambda times nL times the cosine of that angle.
+            theta[w] = asin(rho / nL[w]);
+            kz[w] = tocomplex(2 * pi / lambda) * nL[w] * cos(theta[w]);
         }
-        ILArray<complex> RTs11 = 0.0 * imUnit, zNs = 0.0 * imUnit, RTs21 = 0.0 * imUnit, RBs21 = 0.0 * imUnit, RsA = 0.0 * imUnit;
-        ILArray<complex> kzkn = tocomplex(0.0);
-        ILArray<complex> fieldsN = AllZ1infLowerLayersIL((kz0, Eps), out (int, int) imEdges, isPol_p, rho, maxN, out (int, int) imIdxN, RTs11, zNs, RTs21, RBs21, numPoints4lambda, RsA, kzkn, imZnum);
-        ILArray<complex> RTs11_ = 0.0 * imUnit, zPs = 0.0 * imUnit, RTs21_ = 0.0 * imUnit, RBs21_ = 0.0 * imUnit, RsA_ = 0.0 * imUnit;
+        ILArray<complex> EnormN = 0.0 * imUnit, zNs = 0.0 * imUnit, EtanN = 0.0 * imUnit, zEndCutN = 0.0 * imUnit, nN = 0.0 * imUnit;
+        ILArray<complex> fieldAtMaxN = tocomplex(0.0);
+        ILArray<complex> fieldsN = AllZ1infLowerLayersIL((dL, nL), out (int, int) imEdges, isPol_p, rho, maxN, out (int, int) maxNRange, EnormN, zNs, EtanN, zEndCutN, numPoints4lambda, nN, fieldAtMaxN, imZnum);
+        ILArray<complex> EnormP = 0.0 * imUnit, zPs = 0.0 * imUnit, EtanP = 0.0 * imUnit, zEndCutP = 0.0 * imUnit, nP = 0.0 * imUnit;
         // The reversed pass runs over the layers in opposite order, so its split layer and image
         // layer are mirrored as nrLds - maxN - 1 and nrLds - 1 - imZnum. For example, with 5
         // layers and maxN = 1 the split is 3.
-        ILArray<complex> fieldsP = AllZ1infLowerLayersIL((Extensions4FENVOVEL.Reverse4IL<complex>(kz0), Extensions4FENVOVEL.Reverse4IL<complex>(Eps)), out _, isPol_p, rho, nrLds - maxN - 1, out _, RTs11_, zPs, RTs21_, RBs21_, numPoints4lambda, RsA_, kzkn, nrLds - 1 - imZnum);
+        ILArray<complex> fieldsP = AllZ1infLowerLayersIL((Extensions4FENVOVEL.Reverse4IL<complex>(dL), Extensions4FENVOVEL.Reverse4IL<complex>(nL)), out _, isPol_p, rho, nrLds - maxN - 1, out _, EnormP, zPs, EtanP, zEndCutP, numPoints4lambda, nP, fieldAtMaxN, nrLds - 1 - imZnum);
         // The reversed-pass results are flipped back into forward layer order before they are
         // spliced with the forward-pass results.
-        RTs11_ = Extensions4FENVOVEL.Reverse4IL<complex>(RTs11_);
-        RTs21_ = Extensions4FENVOVEL.Reverse4IL<complex>(RTs21_);
+        EnormP = Extensions4FENVOVEL.Reverse4IL<complex>(EnormP);
+        EtanP = Extensions4FENVOVEL.Reverse4IL<complex>(EtanP);
         fieldsP = Extensions4FENVOVEL.Reverse4IL<complex>(fieldsP);
-        RsA_ = Extensions4FENVOVEL.Reverse4IL<complex>(RsA_);
-        int imIdx = imIdxN.Item1;
+        nP = Extensions4FENVOVEL.Reverse4IL<complex>(nP);
+        int imIdx = maxNRange.Item1;
         // Rescales the reversed-side tangential field so its magnitude at column imIdx equals the
         // forward-side value there; the two halves then join without a jump. A zero forward
         // magnitude at imIdx makes the divisor zero.
-        RTs21_ = RTs21_ / tocomplex(abs(RTs21_[0, imIdx]) / abs(RTs21[0, imIdx]));
+        EtanP = EtanP / tocomplex(abs(EtanP[0, imIdx]) / abs(EtanN[0, imIdx]));
         // Columns 0..imIdx come from the forward pass and columns after imIdx come from the
         // reversed pass, so each column appears exactly once.
-        ILArray<complex> Ets = RTs21[0, r(0, imIdx)].Concat(RTs21_[0, r(imIdx + 1, end)], 1);
-        ILArray<complex> Ebs = RTs11[0, r(0, imIdx)].Concat(RTs11_[0, r(imIdx + 1, end)], 1);
+        ILArray<complex> Ets = EtanN[0, r(0, imIdx)].Concat(EtanP[0, r(imIdx + 1, end)], 1);
+        ILArray<complex> Ebs = EnormN[0, r(0, imIdx)].Concat(EnormP[0, r(imIdx + 1, end)], 1);
         ILArray<complex> fields = fieldsN[0, r(0, imIdx)].Concat(fieldsP[0, r(imIdx + 1, end)], 1);
-        ILArray<complex> nProf = RsA[0, r(0, imIdx)].Concat(RsA_[0, r(imIdx + 1, end)], 1);
+        ILArray<complex> nProf = nN[0, r(0, imIdx)].Concat(nP[0, r(imIdx + 1, end)], 1);
         ILArray<double> absEb = abs(Ebs);
         ILArray<double> absEt = abs(Ets);
 
@@ -74,7 +73,7 @@ public partial class Form2 : Form
         if (hasPlot) {
             P12.frm0.ShowILPlotInNewForm($"from maxN: profile of abs(E) at rho ={rho}",
             abs(zNs),
-            abs(Ets), abs(zNs), abs(RTs21_), "UpDown");
+            abs(Ets), abs(zNs), abs(EtanP), "UpDown");
         }
 
         if (!isnull(out_absE2))
@@ -92,8 +91,8 @@ public partial class Form2 : Form
         // Only the outer two values are returned: the value for the first layer and the value for
         // the last layer, each shifted by kz0NimAdd times i.
         ILArray<complex> out_kz02_0 = zeros<complex>(2);
-        out_kz02_0[0] = y[0];
-        out_kz02_0[1] = y[end];
+        out_kz02_0[0] = kz[0];
+        out_kz02_0[1] = kz[end];
         ILArray<complex> kyamcpx1 = kz0NimAdd * imUnit;
         out_kz02_0 = out_kz02_0 + kyamcpx1;
         if (hasPlot)
@@ -105,15 +104,15 @@ public partial class Form2 : Form
             string eds = string.Join(", ρ =", rho.ToString().Remove(0, 28));
             ILArray<complex> aux1 = imUnit * tocomplex(imag(out_kz02_0[0]));
             ILArray<complex> aux2 = imUnit * tocomplex(imag(out_kz02_0[1]));
-            ILArray<double> lambda_m = 1.0 * q;
+            ILArray<double> lambda_m = 1.0 * lambda;
             // The field is extended one wavelength past the last boundary, using numPoints4lambda
             // samples per wavelength.
-            ILArray<double> x_nm1 = linspace(zNs[zNs.Length - 1], todouble(zNs[zNs.Length - 1]) + lambda_m, numPoints4lambda / q * lambda_m);
+            ILArray<double> x_nm1 = linspace(zNs[zNs.Length - 1], todouble(zNs[zNs.Length - 1]) + lambda_m, numPoints4lambda / lambda * lambda_m);
             // The outside field decays as exp(i·i·Im(k)·dx), that is exp(-Im(k)·dx). The intensity
             // uses twice the distance because it is the square of the amplitude.
             ILArray<double> fieldsPlus = abs(fields[fields.Length - 1] * exp(imUnit * aux1 * tocomplex(x_nm1 - todouble(zNs[zNs.Length - 1]))));
             ILArray<double> out_abs_1k000_ = absE2[absE2.Length - 1] * abs(exp(imUnit * aux1 * tocomplex(2 * (x_nm1 - todouble(zNs[zNs.Length - 1])))));
-            ILArray<double> x_0nm1 = linspace(zNs[0], todouble(zNs[0]) - lambda_m, numPoints4lambda / q * lambda_m);
+            ILArray<double> x_0nm1 = linspace(zNs[0], todouble(zNs[0]) - lambda_m, numPoints4lambda / lambda * lambda_m);
             ILArray<double> fieldsMinus = abs(fields[0] * exp(-imUnit * aux2 * tocomplex(x_0nm1 - todouble(zNs[0]))));
             ILArray<double> out_abs_0k0001_ = absE2[0] * abs(exp(-imUnit * aux2 * tocomplex(2 * (x_0nm1 - todouble(zNs[0])))));
             // The plotted series are assembled in reverse order. The right-hand tail is reversed,
@@ -151,15 +150,15 @@ public partial class Form2 : Form
     }
     public ILRetArray<double> zLSinLayer<T>(ILInArray<T> dFin_jj4in, ILInArray<T> lambda04in, int numPoints4lambda)
     {
-        using var a = ILScope.Enter(dFin_jj4in, lambda04in);
-        ILArray<double> q = todouble(dFin_jj4in);
+        using var scope = ILScope.Enter(dFin_jj4in, lambda04in);
+        ILArray<double> d = todouble(dFin_jj4in);
         ILArray<double> lambda0 = todouble(lambda04in);
         // The point count scales with thickness, numPoints4lambda per lambda0. For example, with
         // thickness 100, lambda0 500 and 30 points it is 6 points.
-        ILArray<double> b = linspace(0, q, toint32((double)(numPoints4lambda) / lambda0 * q));
+        ILArray<double> z = linspace(0, d, toint32((double)(numPoints4lambda) / lambda0 * d));
         // When only one point would result, a second equal point is added so the layer still spans
         // two samples.
-        if (b.Length == 1) { b[0, 1] = b[0]; }
-        return b;
+        if (z.Length == 1) { z[0, 1] = z[0]; }
+        return z;
     }
 }

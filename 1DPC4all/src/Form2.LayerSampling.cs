@@ -23,7 +23,7 @@ namespace _1DPC4all
         public static readonly complex imUnit = complex.i;
         public static readonly complex inf4IL = complex.INF;
 
-        private void SliceDiffDGV4width_SizeChanged(object obj, DataGridViewRowsAddedEventArgs arg)
+        private void SliceDiffDGV4width_RowsAdded(object obj, DataGridViewRowsAddedEventArgs arg)
         {
             AutoHeightGrid(SliceDiffDGV4width);
         }
@@ -38,12 +38,12 @@ namespace _1DPC4all
         // Method to build the z-coordinates across the layers of the 1D structure,
         // running from the top layer down. It outputs the refractive index at each
         // z-point and, optionally, the z-coordinates themselves (out_z1).
-        private ILRetArray<complex> AllZ2infTopLayersIL((ILInArray<complex> Ts, ILInArray<complex> Vs) tupleFinal, out (int Nend, int MZind) lastZ1MZind, ILOutArray<complex> out_z1 = null, int numPoints4lambda = 30, ILOutArray<complex> out_n02_1 = null)
+        private ILRetArray<complex> AllZ2infTopLayersIL((ILInArray<complex> d4in, ILInArray<complex> n4in) tupleFinal, out (int Nend, int MZind) lastZ1MZind, ILOutArray<complex> out_z1 = null, int numPoints4lambda = 30, ILOutArray<complex> out_n02_1 = null)
         {
-            using (ILScope.Enter(tupleFinal.Ts, tupleFinal.Vs))
+            using (ILScope.Enter(tupleFinal.d4in, tupleFinal.n4in))
             {
-                ILArray<complex> arT = tupleFinal.Ts;
-                ILArray<complex> nn = tupleFinal.Vs;
+                ILArray<complex> arT = tupleFinal.d4in;
+                ILArray<complex> nn = tupleFinal.n4in;
                 // Define layers in spheres on main layers
                 ILArray<double> wIL = P12.frm1.str2dbl(P12.frm1.textBox4Lambda.Text);
                 int NN = arT.Length;
@@ -62,7 +62,7 @@ namespace _1DPC4all
 
 
                 ILArray<complex> z4Out = zeros<complex>(1, kOut);
-                ILArray<complex> Vs = zeros<complex>(1, kOut);
+                ILArray<complex> nAtZ = zeros<complex>(1, kOut);
                 ILArray<complex> Yl1 = zeros<complex>(NN);
                 int kTop = 0;
                 // This default stays in place; nothing in the loop overwrites it.
@@ -78,7 +78,7 @@ namespace _1DPC4all
                         // layer below. For example, if layer NN-2 ends at 120, layer NN-3's
                         // samples are 120 plus its own offsets.
                         z4Out[kTop + n1] = Yl1[tt1 + 1] + LayerOUTx1[n1];
-                        Vs[kTop + n1] = nn[tt1];
+                        nAtZ[kTop + n1] = nn[tt1];
                     }
                     kTop += LayerOUTx1.Length;
                     // This stores the end position of the layer so that the next layer up (tt1-1)
@@ -90,7 +90,7 @@ namespace _1DPC4all
                 {
                     out_z1.a = z4Out;
                 }
-                return Vs;
+                return nAtZ;
             }
         } // AllZ2infTopLayersIL end
 
@@ -111,38 +111,38 @@ namespace _1DPC4all
                 ILArray<complex> nn = tupleFinal.nn;
                 // Only the real part of rho4in is kept. It acts as the invariant n·sin(angle) that
                 // is shared by every layer.
-                ILArray<complex> thiz2inf = tocomplex(real(rho4in));
+                ILArray<complex> rhoRe = tocomplex(real(rho4in));
                 ILArray<double> wIL = P12.frm1.str2dbl(P12.frm1.textBox4Lambda.Text);
                 int NN = arT.Length;
-                ILArray<complex> zv = (0.0 * imUnit);
-                ILArray<complex> fv = (0.0 * imUnit);
-                frm3.CalculateToutR<complex>(wIL, thiz2inf, arT, nn, isPol_p, null, zv, fv);
-                var arDuplicate2 = frm3.ABfromT01R01(zv, fv, 0, maxN);
-                ILArray<complex> aa = arDuplicate2.Item1;
-                ILArray<complex> bb = arDuplicate2.Item2;
-                ILArray<complex> ab1inf2inf1 = zeros<complex>(NN, 1);
+                ILArray<complex> T01 = (0.0 * imUnit);
+                ILArray<complex> R01 = (0.0 * imUnit);
+                frm3.CalculateToutR<complex>(wIL, rhoRe, arT, nn, isPol_p, null, T01, R01);
+                var ab = frm3.ABfromT01R01(T01, R01, 0, maxN);
+                ILArray<complex> aa = ab.Item1;
+                ILArray<complex> bb = ab.Item2;
+                ILArray<complex> theta = zeros<complex>(NN, 1);
                 for (int i = 0; i < NN; i++)
                 {
                     // Complex asin of rho/n gives each layer's angle. When rho exceeds n the
                     // result is complex, which covers evanescent layers without a special case.
-                    ab1inf2inf1[i] = asin(thiz2inf / nn[i]);
+                    theta[i] = asin(rhoRe / nn[i]);
                 }
-                ILArray<complex> sigma1inf = sin(ab1inf2inf1);
-                ILArray<complex> cosSigma1inf = cos(ab1inf2inf1);
+                ILArray<complex> sinTheta = sin(theta);
+                ILArray<complex> cosTheta = cos(theta);
                 ILArray<complex> c2 = tocomplex(2.0);
                 if (out_Bmax == tocomplex(0.0))
                 { // if passed from Stand this would be something other than 0 again
 
                     // This is the phase accumulated across the full thickness of layer maxN, with
                     // k0 = 2π/wIL. It evaluates the field at the far edge of that layer.
-                    ILArray<complex> B1Minfk = (tocomplex(2 * pi / wIL) * imUnit) * nn[maxN] * cosSigma1inf[maxN] * arT[maxN];
+                    ILArray<complex> B1Minfk = (tocomplex(2 * pi / wIL) * imUnit) * nn[maxN] * cosTheta[maxN] * arT[maxN];
                     // For s-polarisation the field is the sum of the two waves. For p-polarisation
                     // it is the magnitude sqrt(Etan² + Enorm²), with the normal part scaled by
                     // sin/cos of the layer angle.
                     ILArray<complex> B1OutLay = !isPol_p
                         ? (aa[maxN] * exp(-B1Minfk)) + (bb[maxN] * exp(B1Minfk))
                         : sqrt(pow((aa[maxN] * exp(-B1Minfk)) + (bb[maxN] * exp(B1Minfk)), c2)
-                            + pow((((aa[maxN] * exp(-B1Minfk)) - (bb[maxN] * exp(B1Minfk))) * sigma1inf[maxN]) / cosSigma1inf[maxN], c2));
+                            + pow((((aa[maxN] * exp(-B1Minfk)) - (bb[maxN] * exp(B1Minfk))) * sinTheta[maxN]) / cosTheta[maxN], c2));
                     out_Bmax.a = B1OutLay;
                 }
                 else
@@ -152,7 +152,7 @@ namespace _1DPC4all
                     ILArray<complex> B1OutLay = !isPol_p
                         ? (aa[maxN] + bb[maxN])
                         : sqrt(pow((aa[maxN] + bb[maxN]), c2) + pow(((aa[maxN] - bb[maxN])
-                            * sigma1inf[maxN]) / cosSigma1inf[maxN], c2));
+                            * sinTheta[maxN]) / cosTheta[maxN], c2));
                     aa = aa * out_Bmax / B1OutLay;
                     bb = bb * out_Bmax / B1OutLay;
                 }
@@ -175,9 +175,9 @@ namespace _1DPC4all
                 }
 
 
-                ILArray<complex> z4Out = zeros<complex>(1, kOut);
-                ILArray<complex> Enorm = zeros<complex>(1, kOut);
                 ILArray<complex> Etan = zeros<complex>(1, kOut);
+                ILArray<complex> Enorm = zeros<complex>(1, kOut);
+                ILArray<complex> Htan = zeros<complex>(1, kOut);
                 ILArray<complex> zEndCut = zeros<complex>(1, kOut);
                 ILArray<complex> n02_1 = zeros<complex>(1, kOut);
 
@@ -203,15 +203,15 @@ namespace _1DPC4all
                     {
                         // lhs is the phase i·k0·n·cos(angle)·z at this sample. A and B are the
                         // down- and up-going parts of the field.
-                        ILArray<complex> lhs = tocomplex(2 * pi / wIL) * (imUnit * nn[tt1]) * cosSigma1inf[tt1] * LayerOUTx1[n1];
+                        ILArray<complex> lhs = tocomplex(2 * pi / wIL) * (imUnit * nn[tt1]) * cosTheta[tt1] * LayerOUTx1[n1];
                         ILArray<complex> A1OutLayer1 = aa[tt1] * exp(-lhs);
                         ILArray<complex> B1OutLayer1 = bb[tt1] * exp(lhs);
 
-                        z4Out[kTop + n1] = A1OutLayer1 + B1OutLayer1; // sum of total field in z points
-                        Enorm[kTop + n1] = !isPol_p ? tocomplex(0) : ((A1OutLayer1 - B1OutLayer1) * sigma1inf[tt1]) / cosSigma1inf[tt1];
-                        Etan[kTop + n1] = !isPol_p
-                            ? (A1OutLayer1 - B1OutLayer1) * nn[tt1] * cosSigma1inf[tt1]
-                            : ((A1OutLayer1 - B1OutLayer1) * nn[tt1]) / cosSigma1inf[tt1];
+                        Etan[kTop + n1] = A1OutLayer1 + B1OutLayer1; // sum of total field in z points
+                        Enorm[kTop + n1] = !isPol_p ? tocomplex(0) : ((A1OutLayer1 - B1OutLayer1) * sinTheta[tt1]) / cosTheta[tt1];
+                        Htan[kTop + n1] = !isPol_p
+                            ? (A1OutLayer1 - B1OutLayer1) * nn[tt1] * cosTheta[tt1]
+                            : ((A1OutLayer1 - B1OutLayer1) * nn[tt1]) / cosTheta[tt1];
                         zEndCut[kTop + n1] = Yl1[tt1 + 1] + LayerOUTx1[n1];
                         n02_1[kTop + n1] = nn[tt1];
 
@@ -265,13 +265,13 @@ namespace _1DPC4all
                 }
                 if (!isnull(out_Etan))
                 {
-                    out_Etan.a = z4Out;
+                    out_Etan.a = Etan;
                 }
                 if (!isnull(out_n02_1))
                 {
                     out_n02_1.a = n02_1;
                 }
-                return Etan;
+                return Htan;
             }
 
         } // AllZ1infLowerLayersIL end

@@ -16,7 +16,7 @@ namespace _1DPC4all
 {
     public partial class Form2 : Form
     {
-        private void CombineMaxwellGarnett(List<int> listSelectedCells) // called from Form0.cs
+        private void CombineMaxwellGarnett(List<int> listSelectedCells) // called from the right-click merge (copyOfDataGridView2n_CellMouseDown)
         {
             ILArray<double> values = zeros(1, 3);
             ILArray<complex> re_n_m_4in = ones<complex>(1, 3);
@@ -28,7 +28,7 @@ namespace _1DPC4all
                 // A token count of three or more is read as real part, separator, then an
                 // imaginary token whose first two characters are stripped; fewer tokens give a
                 // purely real index.
-                re_n_m_4in[i] = toks1.Length < 3 ? tocomplex(P12.frm1.str2dbl(toks1[0].ToString())) : tocomplex(P12.frm1.str2dbl(toks1[0].ToString()) + Form0MDIMain.imUnit * P12.frm1.str2dbl(toks1[2].ToString().Remove(0, 2)));
+                re_n_m_4in[i] = toks1.Length < 3 ? tocomplex(P12.frm1.str2dbl(toks1[0])) : tocomplex(P12.frm1.str2dbl(toks1[0]) + Form0MDIMain.imUnit * P12.frm1.str2dbl(toks1[2].Remove(0, 2)));
                 // Cells[3] selects the source column: true means the formula file in Cells[2],
                 // false means the tabulated entry in Cells[1].
                 str2[i] = (bool)copyOfDataGridView2n.Rows[listSelectedCells[i]].Cells[3].Value ? copyOfDataGridView2n.Rows[listSelectedCells[i]].Cells[2].Value.ToString() : copyOfDataGridView2n.Rows[listSelectedCells[i]].Cells[1].Value.ToString();

@@ -61,36 +61,36 @@ namespace _1DPC4all
             if (realeventSender.Checked) {
                 // The Tag must hold exactly this four-field tuple; any other value makes the
                 // unboxing cast throw.
-                var realRho = ((double nReal, double nImag, double rho, int Jm))realeventSender.Tag;
-                button4E2xу.Tag = realRho;
+                var mode = ((double nReal, double nImag, double rho, int Jm))realeventSender.Tag;
+                button4E2xу.Tag = mode;
                 button4E2xу.Enabled = true;
                 flowLayoutPanel4nEff.Enabled = true;
             }
         }
         void button4E2xу_Click(object sender, EventArgs e) {
-            bool dbg = false;
-            // Alt held at click time turns on the debug flag passed to the image viewer.
-            if (ModifierKeys == Keys.Alt) { dbg = true; }
+            bool isRedHot = false;
+            // Alt held at click time picks the alternative (red-hot) colour map in the image viewer.
+            if (ModifierKeys == Keys.Alt) { isRedHot = true; }
             System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
             var rhoTuple = ((double nReal, double nImag, double rho, int Jm))((Button)sender).Tag;
 
-            ILArray<double> z4MaxSlices = 0d;
-            ILArray<complex> FinalCalcLayers = 0d * imUnit;
-            int currLayer2Rp = rhoTuple.Jm;
+            ILArray<double> absE2Slices = 0d;
+            ILArray<complex> zSlices = 0d * imUnit;
+            int maxN = rhoTuple.Jm;
             // The complex index passed on is nReal + i·ρ, with the mode's ρ as the imaginary part,
             // not nImag.
             var n2Use = tocomplex(rhoTuple.nReal) + imUnit * tocomplex(rhoTuple.rho);
             AllLayersFields((d_eff, n_eff), !frm1.radio4p_pol.Checked,
-                n2Use, currLayer2Rp, z4MaxSlices, FinalCalcLayers, false,
+                n2Use, maxN, absE2Slices, zSlices, false,
                 Math.Min(300, numDispPointsAsMinYpoints), null, 0, 0);
 
-            ILArray<double> z4MaxRes = todouble(FinalCalcLayers);
+            ILArray<double> z4MaxRes = todouble(zSlices);
             ILLogical logiDx4E2xY = (ILLogical)true;
             // Repeated neighbouring coordinates at slice joints are dropped; the mask it fills is
             // then used to pick the matching intensity samples, so values and coordinates stay the
             // same length.
             ILArray<double> z4MaxResRemoved = Extensions4FENVOVEL.RemoveAdjacentDuplicates(z4MaxRes, logiDx4E2xY);
-            ILArray<double> z_h = z4MaxSlices[0, logiDx4E2xY];
+            ILArray<double> absE2y = absE2Slices[0, logiDx4E2xY];
 
             ILArray<double> linearAbsE2zDbl = todouble(linearAbsE2zBest);
             ILLogical logiDx4Layers = (ILLogical)true;
@@ -99,8 +99,8 @@ namespace _1DPC4all
 
             // The layer profile is reversed and repeated once per slice row, so each row
             // multiplied by that slice's weight gives the separable map I(y,x) = I(x)·w(y).
-            ILArray<double> linearAbsE2z4Matrix = repmat(Extensions4FENVOVEL.Reverse4IL(linearAbsE2zSelected), new int[] { z_h.Length, 1 });
-            ILArray<double> aE2xy = multiplyElem(linearAbsE2z4Matrix, z_h.Reshape(z_h.Length));
+            ILArray<double> linearAbsE2z4Matrix = repmat(Extensions4FENVOVEL.Reverse4IL(linearAbsE2zSelected), new int[] { absE2y.Length, 1 });
+            ILArray<double> aE2xy = multiplyElem(linearAbsE2z4Matrix, absE2y.Reshape(absE2y.Length));
 
             ILArray<double> cumSum4d_eff = Extensions4FENVOVEL.CumSum<double>(todouble(Extensions4FENVOVEL.Reverse4IL(d_eff)), false);
             // Slice edges are located on the reversed cumulative thicknesses, so slice ip runs
@@ -168,7 +168,7 @@ namespace _1DPC4all
             ChartNames["nameY"] = "I(y) [distribution along Slices]";
             ChartNames["nameX"] = "y, nm";
             ChartNames["color"] = "MediumVioletRed";
-            frm3.PlotInChart(z4MaxResRemoved, z_h, ChartNames, frm4plot1.splitContainer.Panel2);
+            frm3.PlotInChart(z4MaxResRemoved, absE2y, ChartNames, frm4plot1.splitContainer.Panel2);
 
             frm4plot1.Refresh();
 
@@ -212,9 +212,9 @@ namespace _1DPC4all
                     return;
                 }
             }
-            var gmMillimetersResult = false;
+            var isYreversed = false;
             frm0.ShowImageInNewForm($"I(y,x), S_eff={sEffmkm.ToString("0.##", CultureInfo.InvariantCulture)} μm²",
-                (z4MaxResRemoved, offsetXPlotAreaLayers, aE2xy, Mask4Lrs), dbg, yxS4RectArray, frm3, gmMillimetersResult);
+                (z4MaxResRemoved, offsetXPlotAreaLayers, aE2xy, Mask4Lrs), isRedHot, yxS4RectArray, frm3, isYreversed);
             // This assumes ShowImageInNewForm has put a chart named "chart4DispImg" on frm3; if it
             // has not, the lookup index is −1 and the access throws.
             var chart1 = frm3.Controls[frm3.Controls.IndexOfKey("chart4DispImg")] as Chart;
@@ -245,8 +245,7 @@ namespace _1DPC4all
             // Effective area S = dx·dy·(ΣI)² / ΣI², with 1E-06 turning nm² into μm²; e.g. a
             // uniform 100×100 map at 10 nm steps gives 1 μm². An all-zero map divides zero by
             // zero.
-            double effArea_um2 = (dx * dy * sumP_x * sumP_x / sumP2_x * 1E-06).ToSystem()[0];
-            return effArea_um2;
+            return (dx * dy * sumP_x * sumP_x / sumP2_x * 1E-06).ToSystem()[0];
         }
 
 
@@ -259,29 +258,29 @@ namespace _1DPC4all
             ILArray<complex> nFinal = nFinal4in;
             // Mode orders m = 0, 1, 2 are tried against the two neighbouring layers, layerN3−1 and
             // layerN3+1, so layerN3 must have a layer on each side.
-            ILArray<complex> mx2R = ILMath.counter<complex>(0d, 1d, 3);
-            ILArray<complex> Layer2R = zeros<complex>(2, 1);
-            ILArray<complex> a_0000 = zeros<complex>(mx2R.Length, Layer2R.Length);
-            ILArray<complex> mTreshR = zeros<complex>(mx2R.Length, 1);
-            Layer2R[0] = nFinal[layerN3 - 1];
-            Layer2R[1] = nFinal[layerN3 + 1];
-            (ILArray<complex> k3L, ILArray<complex> k3y) = d30_k3ofLayer(dFinal, nFinal, layerN3, Layer2R, tocomplex(frm1.str2dbl(frm1.textBox4Lambda.Text)), frm1.radio4p_pol.Checked);
+            ILArray<complex> mOrders = ILMath.counter<complex>(0d, 1d, 3);
+            ILArray<complex> nNeighbours = zeros<complex>(2, 1);
+            ILArray<complex> dCutCandidates = zeros<complex>(mOrders.Length, nNeighbours.Length);
+            ILArray<complex> mTreshR = zeros<complex>(mOrders.Length, 1);
+            nNeighbours[0] = nFinal[layerN3 - 1];
+            nNeighbours[1] = nFinal[layerN3 + 1];
+            (ILArray<complex> k3L, ILArray<complex> k3y) = d30_k3ofLayer(dFinal, nFinal, layerN3, nNeighbours, tocomplex(frm1.str2dbl(frm1.textBox4Lambda.Text)), frm1.radio4p_pol.Checked);
 
-            for (int ia = 0; ia < mx2R.Length; ia++) {
-                for (int ib = 0; ib < Layer2R.Length; ib++) {
+            for (int ia = 0; ia < mOrders.Length; ia++) {
+                for (int ib = 0; ib < nNeighbours.Length; ib++) {
                     // Candidate cutoff thickness for each order and neighbour: π·m / k3y + k3L.
-                    a_0000[ia, ib] = (tocomplex(ILMath.pi) * mx2R[ia]) / k3y[ib] + k3L[ib];
+                    dCutCandidates[ia, ib] = (tocomplex(ILMath.pi) * mOrders[ia]) / k3y[ib] + k3L[ib];
                 }
             }
 
-            var realsMeanDelta_a = ILMath.mean(abs(ILMath.real(a_0000[full, 0])), -1) / ILMath.mean(abs(ILMath.imag(a_0000[full, 0])), -1);
-            var realsMeanDelta_b = ILMath.mean(abs(ILMath.real(a_0000[full, 1])), -1) / ILMath.mean(abs(ILMath.imag(a_0000[full, 1])), -1);
+            var realsMeanDelta_a = ILMath.mean(abs(ILMath.real(dCutCandidates[full, 0])), -1) / ILMath.mean(abs(ILMath.imag(dCutCandidates[full, 0])), -1);
+            var realsMeanDelta_b = ILMath.mean(abs(ILMath.real(dCutCandidates[full, 1])), -1) / ILMath.mean(abs(ILMath.imag(dCutCandidates[full, 1])), -1);
             // The neighbour whose candidates have the larger ratio of mean |real| to mean |imag|,
             // that is the more nearly real set, is kept.
             if ((realsMeanDelta_a > realsMeanDelta_b)) {
-                mTreshR = a_0000[full, 0];
+                mTreshR = dCutCandidates[full, 0];
             } else {
-                mTreshR = a_0000[full, 1];
+                mTreshR = dCutCandidates[full, 1];
             }
             if (isM3return) { return mTreshR; }
             for (int i2R = 0; i2R < mTreshR.Length; i2R++) {

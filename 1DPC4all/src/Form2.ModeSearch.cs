@@ -25,7 +25,7 @@ namespace _1DPC4all
         /// </summary>
         private void button2DCalc_Click(object sender, EventArgs e)
         {
-            bool saveZnZpAlpha4AllK0 = false;
+            bool showPlots = false;
 
             if ((frm1.str2dbl(textBox4LambdaMin.Text) >= frm1.str2dbl(textBox4LambdaMax.Text)))
             {
@@ -66,42 +66,42 @@ namespace _1DPC4all
             deltaExtL = ILMath.tocomplex(1 * fenvovel0);
             // Two rows more than the layer count plus the two original boundary rows, holding the
             // extended outer layers; one column per slice.
-            ILArray<complex> z4Layers = ILMath.zeros<complex>(NL + 2 + 2, totalSliceN);
+            ILArray<complex> d4Layers = ILMath.zeros<complex>(NL + 2 + 2, totalSliceN);
             ILArray<complex> nOfL4lyrs = ILMath.zeros<complex>(NL + 2 + 2, totalSliceN);
-            ILArray<complex> dummy = ILMath.zeros<complex>(NL + 2, 2);
+            ILArray<complex> dn4ri = ILMath.zeros<complex>(NL + 2, 2);
             #endregion
 
             ILArray<double> sumdN4totalSliceN = ILMath.zeros<double>(totalSliceN);
-            revCumulativeSumDx = ILMath.zeros<double>(z4Layers.S);
+            revCumulativeSumDx = ILMath.zeros<double>(d4Layers.S);
             for (int ri = 0; ri < totalSliceN; ri++)
             {
                 var currentDGV = listDGVfor2D[ri];
 
                 #region for increasing Index; Calculation dn and z Layers matrices:
-                dummy = FilldnFinal(currentDGV, false);
-                ILArray<complex> d4ri = dummy[ILMath.full, 0];
-                ILArray<complex> n4ri = dummy[ILMath.full, 1];
+                dn4ri = FilldnFinal(currentDGV, false);
+                ILArray<complex> d4ri = dn4ri[ILMath.full, 0];
+                ILArray<complex> n4ri = dn4ri[ILMath.full, 1];
 
                 // The first and last entries are the semi-infinite surroundings, so their
                 // thickness is zeroed before the outer layers are added.
                 d4ri[0] = 0 * imUnit; d4ri[ILMath.end] = 0 * imUnit;
 
-                z4Layers[ILMath.full, ri] = Extensions4FENVOVEL.Add2extDLayers<complex>(d4ri, deltaExtL);
+                d4Layers[ILMath.full, ri] = Extensions4FENVOVEL.Add2extDLayers<complex>(d4ri, deltaExtL);
                 nOfL4lyrs[ILMath.full, ri] = Extensions4FENVOVEL.Add2extNLayers<complex>(n4ri);
 
-                var dN4ri = ILMath.todouble(z4Layers[ILMath.full, ri]);
+                var dN4ri = ILMath.todouble(d4Layers[ILMath.full, ri]);
                 sumdN4totalSliceN[ri] = ILMath.sum(dN4ri);
                 #endregion
             }
-            ILArray<double> z4max = ILMath.max(sumdN4totalSliceN);
+            ILArray<double> dTotalMax = ILMath.max(sumdN4totalSliceN);
             // The common z grid spans the thickest slice with numPoints4Lambda_dMaxTotal points
             // per wavelength, so every slice profile can be sampled on the same points.
-            z4Max = ILMath.linspace(0, z4max, z4max * numPoints4Lambda_dMaxTotal / fenvovel0);
+            z4Max = ILMath.linspace(0, dTotalMax, dTotalMax * numPoints4Lambda_dMaxTotal / fenvovel0);
             var dzN = z4Max[1] - z4Max[0];
 
-            int nlay = z4Max.Length;
-            ILArray<complex> linearAbsE2z = ILMath.zeros<complex>(totalSliceN, nlay);
-            linearAbsE2zBest = ILMath.zeros<complex>(1, nlay);
+            int nZ = z4Max.Length;
+            ILArray<complex> linearEpsZ = ILMath.zeros<complex>(totalSliceN, nZ);
+            linearAbsE2zBest = ILMath.zeros<complex>(1, nZ);
 
 
             ILArray<complex> n_lmn = ILMath.zeros<complex>(totalSliceN, 2);
@@ -119,8 +119,8 @@ namespace _1DPC4all
             List<int> neffIndx = new List<int>();
             for (int ri = 0; ri < totalSliceN; ri++)
             {
-                var rho_peake_nmax_abs_sin4ri = FindNmaxAndAllRhoPeaks(((z4Layers[ILMath.full, ri], nOfL4lyrs[ILMath.full, ri])),
-                        frm1.radio4p_pol.Checked, rho_nd, saveZnZpAlpha4AllK0);
+                var rho_peake_nmax_abs_sin4ri = FindNmaxAndAllRhoPeaks(((d4Layers[ILMath.full, ri], nOfL4lyrs[ILMath.full, ri])),
+                        frm1.radio4p_pol.Checked, rho_nd, showPlots);
                 // Zero peaks leaves the slice's n_eff at zero and records the slice; several peaks
                 // keep the one with the largest real index.
                 int len_rpaa = rho_peake_nmax_abs_sin4ri.Count();
@@ -147,7 +147,7 @@ namespace _1DPC4all
                 // A slice with no peak keeps the default tuple, so its product here is zero.
                 lambda4dMaxTotal[ri] = ILMath.todouble(d_eff[ri]) * rho_peake_nmax_abs_sin_L[ri].rho_l_m_n;
 
-                var ardVector = ILMath.todouble(z4Layers[ILMath.full, ri]);
+                var ardVector = ILMath.todouble(d4Layers[ILMath.full, ri]);
                 revCumulativeSumDx[ILMath.full, ri] = Extensions4FENVOVEL.CumSum<double>(ardVector, true);
                 // The first pass fills the first half of the progress shown on the button.
                 frm2.button2DCalc.Text = $"{((ri + 1) * 50 / totalSliceN)}%\n completed";
@@ -171,45 +171,45 @@ namespace _1DPC4all
             // reference slice whose field is used for all overlaps.
             _ = ILMath.max(lambda4dMaxTotal, maxLambdaInt);
             int rowIndx = (int)(double)maxLambdaInt;
-            ILArray<complex> i2dx = 0 * imUnit;
-            ILArray<double> maxRho_nd = 0;
-            ILArray<complex> posPtsMaxRho = 0 * imUnit;
-            // i2dx, maxRho_nd and posPtsMaxRho are passed in to be filled; the next two calls read
+            ILArray<complex> zBest = 0 * imUnit;
+            ILArray<double> absE2Best = 0;
+            ILArray<complex> epsBest = 0 * imUnit;
+            // zBest, absE2Best and epsBest are passed in to be filled; the next two calls read
             // them.
-            n_lmn[rowIndx, ILMath.full] = AllLayersFields(((z4Layers[ILMath.full, rowIndx], nOfL4lyrs[ILMath.full, rowIndx])),
+            n_lmn[rowIndx, ILMath.full] = AllLayersFields(((d4Layers[ILMath.full, rowIndx], nOfL4lyrs[ILMath.full, rowIndx])),
                                                     frm1.radio4p_pol.Checked,
                                                     n_eff[rowIndx],
                                                     rho_peake_nmax_abs_sin_L[rowIndx].maxRhoNum,
-                                                    maxRho_nd, i2dx, saveZnZpAlpha4AllK0, numPoints4Lambda_dMaxTotal,
-                                                    posPtsMaxRho, 0, deltaardNdx);
-            linearAbsE2zBest = LinearAbsE2_expTails(i2dx, maxRho_nd, z4Max, sumdN4totalSliceN[rowIndx], n_lmn[rowIndx, ILMath.full]);
-            linearAbsE2z[rowIndx, ILMath.full] = LinearEpsilon_tails(i2dx, posPtsMaxRho, z4Max, sumdN4totalSliceN[rowIndx]);
-            ILArray<complex> reZ4Max = ILMath.tocomplex(dzN);
+                                                    absE2Best, zBest, showPlots, numPoints4Lambda_dMaxTotal,
+                                                    epsBest, 0, deltaardNdx);
+            linearAbsE2zBest = LinearAbsE2_expTails(zBest, absE2Best, z4Max, sumdN4totalSliceN[rowIndx], n_lmn[rowIndx, ILMath.full]);
+            linearEpsZ[rowIndx, ILMath.full] = LinearEpsilon_tails(zBest, epsBest, z4Max, sumdN4totalSliceN[rowIndx]);
+            ILArray<complex> dz = ILMath.tocomplex(dzN);
             // Each tail term is n² times the edge field divided by twice the decay rate, the
             // integral of an exponential tail; column 1 pairs with the last layer and column 0
             // with the first.
             var term1 = nOfL4lyrs[ILMath.end, rowIndx] * nOfL4lyrs[ILMath.end, rowIndx] * linearAbsE2zBest[0] / (ILMath.tocomplex(2 * ILMath.abs(ILMath.imag(n_lmn[rowIndx, 1]))));
             var term2 = nOfL4lyrs[0, rowIndx] * nOfL4lyrs[0, rowIndx] * linearAbsE2zBest[ILMath.end] / (ILMath.tocomplex(2 * ILMath.abs(ILMath.imag(n_lmn[rowIndx, 0]))));
             // Interior overlap integral as a rectangle sum with step dzN.
-            var term3 = reZ4Max * ILMath.sum(linearAbsE2z[rowIndx, ILMath.full] * linearAbsE2zBest);
+            var term3 = dz * ILMath.sum(linearEpsZ[rowIndx, ILMath.full] * linearAbsE2zBest);
             // Same integrals without the n² weight, giving the field normalization.
             ILArray<complex> denT = linearAbsE2zBest[0] / (ILMath.tocomplex(2 * ILMath.abs(ILMath.imag(n_lmn[rowIndx, 1])))) +
                         linearAbsE2zBest[ILMath.end] / (ILMath.tocomplex(2 * ILMath.abs(ILMath.imag(n_lmn[rowIndx, 0])))) +
-                        reZ4Max * ILMath.sum(linearAbsE2zBest);
+                        dz * ILMath.sum(linearAbsE2zBest);
             ILArray<complex> sumT = term1 + term2 + term3;
             for (int i = 0; i < totalSliceN; i++)
             {
                 if (i != rowIndx)
                 {
-                    ILArray<complex> z4RealMaxABSE2 = 0 * imUnit;
-                    ILArray<complex> eps4OtherLayers = EpsilonProfile(((z4Layers[ILMath.full, i], nOfL4lyrs[ILMath.full, i])),
-                                                                                z4RealMaxABSE2, numPoints4Lambda_dMaxTotal);
+                    ILArray<complex> zSlice = 0 * imUnit;
+                    ILArray<complex> eps4OtherLayers = EpsilonProfile(((d4Layers[ILMath.full, i], nOfL4lyrs[ILMath.full, i])),
+                                                                                zSlice, numPoints4Lambda_dMaxTotal);
 
-                    linearAbsE2z[i, ILMath.full] = LinearEpsilon_tails(z4RealMaxABSE2, eps4OtherLayers,
+                    linearEpsZ[i, ILMath.full] = LinearEpsilon_tails(zSlice, eps4OtherLayers,
                                                                 z4Max, sumdN4totalSliceN[i]);
                     var term1L = nOfL4lyrs[ILMath.end, i] * nOfL4lyrs[ILMath.end, i] * linearAbsE2zBest[0] / (ILMath.tocomplex(2 * ILMath.abs(ILMath.imag(n_lmn[rowIndx, 1]))));
                     var term2R = nOfL4lyrs[0, i] * nOfL4lyrs[0, i] * linearAbsE2zBest[ILMath.end] / (ILMath.tocomplex(2 * ILMath.abs(ILMath.imag(n_lmn[rowIndx, 0]))));
-                    var term3L = reZ4Max * ILMath.sum(linearAbsE2z[i, ILMath.full] * linearAbsE2zBest);
+                    var term3L = dz * ILMath.sum(linearEpsZ[i, ILMath.full] * linearAbsE2zBest);
                     // Perturbation step: n_eff² of slice i is the reference n_eff² plus the
                     // difference between its weighted overlap and that of the reference slice,
                     // both normalized by denT.
@@ -229,10 +229,9 @@ namespace _1DPC4all
 
             #region  Finding maximal index value. NBest have to be ~ the maximal (3rd) index. NeffIndx contains the NO index (Neff = 0) and we clear it.
             // The second pass uses the opposite polarization to the first.
-            var rho_peake_nmax_abs_sin = FindNmaxAndAllRhoPeaks(((d_eff, n_eff)), !frm1.radio4p_pol.Checked, rho_nd, saveZnZpAlpha4AllK0);
+            var rho_peake_nmax_abs_sin = FindNmaxAndAllRhoPeaks(((d_eff, n_eff)), !frm1.radio4p_pol.Checked, rho_nd, showPlots);
             if ((rho_peake_nmax_abs_sin != null) && (rho_peake_nmax_abs_sin.Length != 0))
             {
-                ILArray<complex> NBestLArray = ILMath.zeros<complex>(rho_peake_nmax_abs_sin.Length, 2);
                 #region Only Calculation part left:
                 for (int j = 0; j < rho_peake_nmax_abs_sin.Length; j++)
                 {

@@ -33,9 +33,9 @@ namespace _1DPC4all
             {
                 // The comparison uses the regular font, but the width is then measured in bold, so
                 // headers get the bold width.
-                if (g.MeasureString(copyOfDataGridView2n.Columns[colIndex].HeaderText.ToString(), fCell).Width > columnWidths[colIndex])
+                if (g.MeasureString(copyOfDataGridView2n.Columns[colIndex].HeaderText, fCell).Width > columnWidths[colIndex])
                 {
-                    columnWidths[colIndex] = (int)g.MeasureString(copyOfDataGridView2n.Columns[colIndex].HeaderText.ToString(),
+                    columnWidths[colIndex] = (int)g.MeasureString(copyOfDataGridView2n.Columns[colIndex].HeaderText,
                                                                   fHeader).Width;
                 }
             }
@@ -73,7 +73,7 @@ namespace _1DPC4all
                 myHeight = 2 * copyOfDataGridView2n[colIndex, rowIndex].Size.Height;
                 System.Drawing.Rectangle cellRect = new System.Drawing.Rectangle(xposition, yposition, cellWidth, myHeight);
                 //значения колонок
-                text = copyOfDataGridView2n.Columns[colIndex].HeaderText.ToString();
+                text = copyOfDataGridView2n.Columns[colIndex].HeaderText;
                 g.DrawRectangle(System.Drawing.Pens.Black, cellRect);
                 g.DrawString(text, fHeader, cellBrush,
                                xposition, (int)Math.Round(yposition * 1.4));
@@ -481,8 +481,7 @@ namespace _1DPC4all
                 // Hue i·360/n spreads the colours evenly. For n=4 that gives 0, 90, 180, 270.
                 // Saturation and luminance use the 0..240 scale: full saturation, mid luminance
                 // (240 would be white for every hue).
-                var oldHSL = new HSLColor(i*360d/ numChan, 240, 120);
-                retColors[i] = oldHSL;
+                retColors[i] = new HSLColor(i*360d/ numChan, 240, 120);
             }
             return retColors;
         }

@@ -48,12 +48,12 @@ namespace _1DPC4all
 			// the first point.
 			frm3.lastTipedPointIndex = 0;
 
-			bool onTheSameScreen = false;
+			bool isLuminescence = false;
 			// The Alt state is read at click time. Holding Alt while pressing the button passes
 			// true to ShowInForm3.
-			if (ModifierKeys == Keys.Alt) onTheSameScreen = true;
+			if (ModifierKeys == Keys.Alt) isLuminescence = true;
 
-			frm3.ShowInForm3(onTheSameScreen, checkBox2D.Checked, frm1.radio4p_pol.Checked);
+			frm3.ShowInForm3(isLuminescence, checkBox2D.Checked, frm1.radio4p_pol.Checked);
 
 			frm0.step3ToolStripMenuItem_Click(null, null);
 		}
@@ -75,7 +75,7 @@ namespace _1DPC4all
 				// three or more, the third token carries the imaginary part after its first two
 				// characters, which Remove(0, 2) drops.
 				string[] _dnFinal = DGVcopy.Rows[i].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				dnFinal[i, 1] = (_dnFinal.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_dnFinal[2].ToString().Remove(0, 2))));
+				dnFinal[i, 1] = (_dnFinal.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_dnFinal[0])) : ILMath.tocomplex(frm1.str2dbl(_dnFinal[0]) + Form0MDIMain.imUnit * frm1.str2dbl(_dnFinal[2].Remove(0, 2))));
 				// The second token is read as a polarisation marker only when isCalc4Lum is true.
 				// A grid row whose marker matches none of the three (or a bare "1.5") leaves no entry.
 				if (isCalc4Lum && _dnFinal.ElementAtOrDefault(1) == "++")
@@ -174,19 +174,19 @@ namespace _1DPC4all
 				copyOfDataGridView2n.Rows[NL - 1].Cells[0].Value =
 				dataGridView4Film.Rows[0].Cells[0].Value;
 
-				string[] _dnFinal = dataGridView4Film.Rows[0].Cells[0].Value.ToString()
+				string[] _n_film = dataGridView4Film.Rows[0].Cells[0].Value.ToString()
 					   .Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				ILArray<complex> n_film = (_dnFinal.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_dnFinal[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_dnFinal[2].ToString().Remove(0, 2))));
+				ILArray<complex> n_film = (_n_film.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_n_film[0])) : ILMath.tocomplex(frm1.str2dbl(_n_film[0]) + Form0MDIMain.imUnit * frm1.str2dbl(_n_film[2].Remove(0, 2))));
 
 				string[] _n_m2 = dataGridView4Film.Rows[1].Cells[0].Value.ToString()
 					.Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				ILArray<complex> n_m2 = (_n_m2.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_n_m2[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_n_m2[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_n_m2[2].ToString().Remove(0, 2))));
+				ILArray<complex> n_m2 = (_n_m2.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_n_m2[0])) : ILMath.tocomplex(frm1.str2dbl(_n_m2[0]) + Form0MDIMain.imUnit * frm1.str2dbl(_n_m2[2].Remove(0, 2))));
 
 				// The last grid row is taken as the outer medium ne for the thickness formula.
 				DataGridViewRowCollection rowsAsincolumn = copyOfDataGridView2n.Rows;
 				string[] _ne = rowsAsincolumn[rowsAsincolumn.Count - 1].Cells[0].Value.ToString()
 						   .Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
-				ILArray<complex> ne = (_ne.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_ne[0].ToString())) : ILMath.tocomplex(frm1.str2dbl(_ne[0].ToString()) + Form0MDIMain.imUnit * frm1.str2dbl(_ne[2].ToString().Remove(0, 2))));
+				ILArray<complex> ne = (_ne.Length < 3 ? ILMath.tocomplex(frm1.str2dbl(_ne[0])) : ILMath.tocomplex(frm1.str2dbl(_ne[0]) + Form0MDIMain.imUnit * frm1.str2dbl(_ne[2].Remove(0, 2))));
 
 				ILArray<complex> d_m2 = ActiveFilmThickness(frm1.str2dbl(frm1.textBox4Rho.Text),
 					frm1.str2dbl(frm1.textBox4Lambda.Text),
@@ -239,19 +239,19 @@ namespace _1DPC4all
 				ILArray<complex> ne = ne4in;
 
 				// Four slots are allocated, but only the first three are filled, one per medium in
-				// epsilon.
+				// nMedia.
 				ILArray<complex> theta_m2 = ILMath.zeros<complex>(1, 4, 1),
 				alpha_m2 = ILMath.zeros<complex>(1, 4, 1);
 
-				ILArray<complex> epsilon = ILMath.zeros<complex>(1, 3, 1);
-				epsilon[0] = n_film;
-				epsilon[1] = n_m2;
-				epsilon[2] = ne;
+				ILArray<complex> nMedia = ILMath.zeros<complex>(1, 3, 1);
+				nMedia[0] = n_film;
+				nMedia[1] = n_m2;
+				nMedia[2] = ne;
 
 				for (int i = 0; i < 3; i++)
 				{
-					alpha_m2[i] = ILMath.asin(rho / epsilon[i]);
-					theta_m2[i] = ILMath.cos(alpha_m2[i]) / epsilon[i];
+					alpha_m2[i] = ILMath.asin(rho / nMedia[i]);
+					theta_m2[i] = ILMath.cos(alpha_m2[i]) / nMedia[i];
 				}
 
 				// Slot 2 (ne) is used as theta_m2_z and slot 1 (n_m2) as theta_m2_x. This mapping
@@ -261,13 +261,13 @@ namespace _1DPC4all
 				ILArray<complex> theta_m2_x = theta_m2[1];
 
 				ILArray<complex> w = ILMath.tocomplex(2 * ILMath.pi) / lambda;  // in [1/nm]
-				ILArray<complex> arg0m1 = rho * w;
-				ILArray<complex> k2rho = ILMath.sqrt(n_film * n_film * w * w - arg0m1 * arg0m1);
-				ILArray<complex> k2z = ILMath.sqrt(n_m2 * n_m2 * w * w - arg0m1 * arg0m1);
+				ILArray<complex> kRho = rho * w;
+				ILArray<complex> k2rho = ILMath.sqrt(n_film * n_film * w * w - kRho * kRho);
+				ILArray<complex> k2z = ILMath.sqrt(n_m2 * n_m2 * w * w - kRho * kRho);
 
-				ILArray<complex> d4Denominator = ILMath.counter<complex>(0.0, 1.0, new ILSize(1, 3, 1));
+				ILArray<complex> modeOrder = ILMath.counter<complex>(0.0, 1.0, new ILSize(1, 3, 1));
 
-				return ILMath.tocomplex(ILMath.pi) * d4Denominator / k2rho
+				return ILMath.tocomplex(ILMath.pi) * modeOrder / k2rho
 				   - ILMath.atan(theta_m2_0 * ILMath.tan(k2z * d_m2) *
 				(-theta_m2_x * theta_m2_x + theta_m2_z * theta_m2_z) /
 				(-imUnit * theta_m2_x * theta_m2_x * ILMath.tan(k2z * d_m2) * theta_m2_z

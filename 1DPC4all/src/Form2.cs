@@ -567,8 +567,8 @@ namespace _1DPC4all
                 // (the luminescence mark "+-", "--" or "++") is kept. Example: "1.5 + i×0.01" with
                 // Im_n 0.002 checked gives "1.5 + i×0.012", unchecked gives "1.5 + i×0.008".
                 string iniPiecewise = wordsOFinitPiecewise.Length < 3
-                                      ? $"{wordsOFinitPiecewise[0].ToString()} + i×{(plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}"
-                                     : $"{wordsOFinitPiecewise[0].ToString()} {wordsOFinitPiecewise[1]} i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].ToString().Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
+                                      ? $"{wordsOFinitPiecewise[0]} + i×{(plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}"
+                                     : $"{wordsOFinitPiecewise[0]} {wordsOFinitPiecewise[1]} i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
                 copyOfDataGridView2n.Rows[i].Cells[0].Value = iniPiecewise;
             }
 
@@ -583,8 +583,8 @@ namespace _1DPC4all
                         string[] wordsOFinitPiecewise = listDGVfor2D[j].Rows[i].Cells[0].Value.ToString().Split(Form0MDIMain.char4Split, StringSplitOptions.RemoveEmptyEntries);
 
                         string iniPiecewise = wordsOFinitPiecewise.Length < 3
-                                              ? $"{wordsOFinitPiecewise[0].ToString()} + i×{(plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}"
-                                             : $"{wordsOFinitPiecewise[0].ToString()} {wordsOFinitPiecewise[1]} i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].ToString().Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
+                                              ? $"{wordsOFinitPiecewise[0]} + i×{(plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}"
+                                             : $"{wordsOFinitPiecewise[0]} {wordsOFinitPiecewise[1]} i×{(P12.frm1.str2dbl(wordsOFinitPiecewise[2].Remove(0, 2)) + plusPartOfImaginaryN * P12.frm1.str2dbl(textBox4Im_n.Text)).ToString("0.######", CultureInfo.InvariantCulture)}";
                         listDGVfor2D[j].Rows[i].Cells[0].Value = iniPiecewise;
                     }
                 }
